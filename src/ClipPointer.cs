@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ClipPointer : MonoBehaviour
+{
+	public Transform previous;
+	public Transform next;
+}

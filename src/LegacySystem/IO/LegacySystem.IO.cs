@@ -1,0 +1,9 @@
+using UnityEngine;
+using System.IO;
+
+namespace LegacySystem.IO
+{
+	public class File
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OrientationHelper : MonoBehaviour {
+	public OrientationHelper()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class sc_BackgroundColorInitializer : MonoBehaviour {
+
+	// Use this for initialization
+	void Awake () {
+		if(Manager.Instance!=null){
+			this.GetComponent<SpriteRenderer>().color=Manager.Instance.themesBackgrounds[(MatchManager.Instance!=null)?MatchManager.Instance.levelNumber/15:0];
+		}
+		Destroy(this);
+	}
+}
