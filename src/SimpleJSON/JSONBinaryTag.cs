@@ -1,0 +1,16 @@
+/*
+ * The one-byte tag that starts each node in the binary form written by Serialize.
+ */
+namespace SimpleJSON
+{
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7,
+	}
+}
