@@ -1,0 +1,155 @@
+// Engine stand-in: assets. Resources.Load reads text files under Assets/Resources, gives blank placeholder art for
+// sprites and textures (the art is missing), and prefabs from builders the player registers; the plainest AssetBundle.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] data;
+		public TextAsset(byte[] data) { this.data = data; }
+		public string text { get { return Encoding.UTF8.GetString(data); } }
+		public byte[] bytes { get { return data; } }
+	}
+
+	public class Texture : Object
+	{
+		public int width { get; set; } = 64;
+		public int height { get; set; } = 64;
+		public FilterMode filterMode { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+	}
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+	public class Texture2D : Texture
+	{
+		Color[] pixels;
+		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+		public void ReadPixels(Rect source, int destX, int destY) { }
+		public void Apply() { }
+		public byte[] EncodeToPNG() { return Png.Encode(width, height, pixels); }
+		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; set; }
+		public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
+		public float pixelsPerUnit { get; set; } = 100f;
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+		{
+			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+		}
+		public static Sprite Blank(string name) { return new Sprite { name = name, texture = new Texture2D(100, 100) { name = name } }; }
+	}
+	public static class Resources
+	{
+		static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
+		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; prefabs.Remove(path); }
+		internal static void Forget() { foreach (GameObject p in prefabs.Values) Engine.DestroyNow(p); prefabs.Clear(); }
+
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type type)
+		{
+			if (type == typeof(Sprite)) return Sprite.Blank(path);
+			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(64, 64) { name = path };
+			if (prefabBuilders.ContainsKey(path) && (type == typeof(Object) || type == typeof(GameObject)))
+			{
+				if (!prefabs.TryGetValue(path, out GameObject p) || p == null) prefabs[path] = p = Engine.BuildPrefab(prefabBuilders[path]);
+				return p;
+			}
+			if (type == typeof(Object) || type == typeof(TextAsset))
+			{
+				string file = FindFile(path);
+				if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+			}
+			return null;
+		}
+		static string FindFile(string path)
+		{
+			string full = Path.Combine(Engine.ProjectRoot, "Assets", "Resources", path);
+			string dir = Path.GetDirectoryName(full);
+			if (!Directory.Exists(dir)) return null;
+			return Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault();
+		}
+		public static void UnloadAsset(Object asset) { }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { doneFrame = 0 }; }
+	}
+
+	public class AssetBundle : Object
+	{
+		public Object mainAsset { get; private set; }
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		{
+			return new AssetBundleCreateRequest { assetBundle = FromBytes(binary), doneFrame = Time.frameCount + 1 };
+		}
+		internal static AssetBundle FromBytes(byte[] binary) { return new AssetBundle { mainAsset = new TextAsset(binary) }; }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
+
+	public static class Caching
+	{
+		internal static readonly HashSet<string> cached = new HashSet<string>();
+		public static bool IsVersionCached(string url, int version) { return cached.Contains(url + "#" + version); }
+		public static bool CleanCache() { cached.Clear(); return true; }
+	}
+
+	public sealed class WWW : IDisposable
+	{
+		readonly byte[] data;
+		readonly int readyFrame;
+		readonly bool bundle;
+		public string url { get; }
+		public WWW(string url) : this(url, false) { }
+		public WWW(string url, WWWForm form) : this(url, false) { }
+		WWW(string url, bool bundle)
+		{
+			this.url = url;
+			this.bundle = bundle;
+			readyFrame = Time.frameCount + 1;
+			string file = Engine.WebFile(url);
+			if (file != null) data = File.ReadAllBytes(file);
+			else error = "404 Not Found";
+			if (Application.internetReachability == NetworkReachability.NotReachable) { data = null; error = "Could not resolve host"; }
+			responseHeaders = new Dictionary<string, string> { { "DATE", DateTime.UtcNow.ToString("r") } };
+			if (data != null) responseHeaders["STATUS"] = "HTTP/1.1 200 OK";
+		}
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			var w = new WWW(url, true);
+			if (w.error == null) Caching.cached.Add(url + "#" + version);
+			return w;
+		}
+		public bool isDone { get { return Time.frameCount >= readyFrame; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get; }
+		public byte[] bytes { get { return isDone ? data : null; } }
+		public string text { get { return isDone && data != null ? Encoding.UTF8.GetString(data) : ""; } }
+		public Dictionary<string, string> responseHeaders { get; }
+		public Texture2D texture { get { return isDone && data != null ? new Texture2D(64, 64) { name = url } : null; } }
+		public AssetBundle assetBundle { get { return isDone && data != null ? AssetBundle.FromBytes(data) : null; } }
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
+		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
+		public void Dispose() { }
+	}
+
+	public sealed class WWWForm
+	{
+		internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
+		public void AddField(string name, string value) { fields[name] = value; }
+		public void AddField(string name, int value) { fields[name] = value.ToString(); }
+	}
+}
