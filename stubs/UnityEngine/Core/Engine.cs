@@ -135,6 +135,7 @@ namespace UnityEngine
 				load.op.doneFrame = Time.frameCount + 1;
 				foreach (MonoBehaviour mb in Live()) Messages.Call(mb, "OnLevelWasLoaded", SceneIndex(load.name));
 			}
+			Input.EndFrame();
 		}
 
 		static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }

@@ -1,0 +1,45 @@
+// Engine stand-in: Canvas, CanvasGroup, CanvasScaler, layout groups and TextAnchor, holding their values.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	[RequireComponent(typeof(RectTransform))]
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+		public static void ForceUpdateCanvases() { }
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+}
+
+namespace UnityEngine.UI
+{
+	[RequireComponent(typeof(Canvas))]
+	public class CanvasScaler : UIBehaviour
+	{
+		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		public TextAnchor childAlignment { get; set; }
+	}
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public int constraintCount { get; set; } = 2;
+	}
+	public class VerticalLayoutGroup : LayoutGroup
+	{
+		public bool childForceExpandHeight { get; set; } = true;
+	}
+}
