@@ -5,15 +5,15 @@ public static class Scenes
 {
 	public static void Register()
 	{
-		Engine.RegisterScene("Splash", () => Camera());
-		Engine.RegisterScene("Home", () => Camera());
-		Engine.RegisterScene("Game", () => Camera());
+		Engine.RegisterScene("Splash", Common);
+		Engine.RegisterScene("Home", Common);
+		Engine.RegisterScene("Game", Common);
 	}
 
-	static GameObject Camera()
+	// What every scene holds: the camera and the EventSystem that lets clicks through.
+	static void Common()
 	{
-		var go = new GameObject("Main Camera") { tag = "MainCamera" };
-		go.AddComponent<UnityEngine.Camera>().orthographic = true;
-		return go;
+		new GameObject("Main Camera") { tag = "MainCamera" };
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 	}
 }
