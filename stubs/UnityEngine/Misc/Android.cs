@@ -1,0 +1,56 @@
+// Engine stand-in: the Java bridge (AndroidJavaClass, AndroidJavaObject) and SystemInfo. Java classes are C# stand-ins
+// registered by class name; the factory gets the constructor's arguments, or null for an AndroidJavaClass (statics).
+// A class with no stand-in throws AndroidJavaException, as on a device without it.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AndroidJavaException : Exception { public AndroidJavaException(string message) : base(message) { } }
+
+	public abstract class JavaStandIn
+	{
+		public virtual object Call(string method, object[] args) { throw new AndroidJavaException("no such method " + method); }
+		public virtual object CallStatic(string method, object[] args) { throw new AndroidJavaException("no such method " + method); }
+		public virtual object Get(string field) { throw new AndroidJavaException("no such field " + field); }
+		public virtual object GetStatic(string field) { throw new AndroidJavaException("no such field " + field); }
+	}
+
+	public static class AndroidJavaRegistry
+	{
+		static readonly Dictionary<string, Func<object[], JavaStandIn>> classes = new Dictionary<string, Func<object[], JavaStandIn>>();
+		public static void Register(string className, Func<object[], JavaStandIn> create) { classes[className] = create; }
+		internal static JavaStandIn Create(string className, object[] args)
+		{
+			if (!classes.TryGetValue(className, out var create)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
+			return create(args);
+		}
+	}
+
+	// A JavaStandIn returned by a call comes back wrapped in an AndroidJavaObject.
+	public class AndroidJavaObject : IDisposable
+	{
+		readonly JavaStandIn target;
+		internal AndroidJavaObject(JavaStandIn target) { this.target = target; }
+		public AndroidJavaObject(string className, params object[] args) : this(AndroidJavaRegistry.Create(className, args)) { }
+		public void Call(string method, params object[] args) { target.Call(method, args); }
+		public void CallStatic(string method, params object[] args) { target.CallStatic(method, args); }
+		public T CallStatic<T>(string method, params object[] args) { return To<T>(target.CallStatic(method, args)); }
+		public T GetStatic<T>(string field) { return To<T>(target.GetStatic(field)); }
+		static T To<T>(object v)
+		{
+			if (v is JavaStandIn s) v = new AndroidJavaObject(s);
+			return v is T t ? t : v == null ? default(T) : (T)Convert.ChangeType(v, typeof(T));
+		}
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(AndroidJavaRegistry.Create(className, null)) { } }
+
+	// This stand-in device.
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return "Stand-in device"; } }
+		public static string deviceUniqueIdentifier { get { return "0000standin0000device0000"; } }
+	}
+}
