@@ -13,7 +13,7 @@ public static class Scenes
 	// What every scene holds: the camera and the EventSystem that lets clicks through.
 	static void Common()
 	{
-		new GameObject("Main Camera") { tag = "MainCamera" };
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 	}
 }

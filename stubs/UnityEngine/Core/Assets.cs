@@ -36,6 +36,7 @@ namespace UnityEngine
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
+		public byte[] EncodeToJPG() { return EncodeToPNG(); }
 		public byte[] EncodeToPNG() { return Png.Encode(width, height, pixels); }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
@@ -96,6 +97,7 @@ namespace UnityEngine
 			return new AssetBundleCreateRequest { assetBundle = FromBytes(binary), doneFrame = Time.frameCount + 1 };
 		}
 		internal static AssetBundle FromBytes(byte[] binary) { return new AssetBundle { mainAsset = new TextAsset(binary) }; }
+		public T[] LoadAllAssets<T>() where T : Object { return mainAsset is T t ? new[] { t } : new T[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }

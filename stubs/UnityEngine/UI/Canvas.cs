@@ -10,6 +10,7 @@ namespace UnityEngine
 	public sealed class Canvas : Behaviour
 	{
 		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
 		public static void ForceUpdateCanvases() { }
 	}
 

@@ -10,6 +10,7 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable { get; set; } = true;
+		public Animator animator { get { return GetComponent<Animator>(); } }
 		// As in Unity, a CanvasGroup above with interactable off makes it not interactable.
 		public bool IsInteractable()
 		{

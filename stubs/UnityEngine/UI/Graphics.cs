@@ -7,6 +7,7 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
+		public Material material { get; set; }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 	}
 
