@@ -44,6 +44,18 @@ public class Player
 				Input.PressKey(key);
 				Engine.Step();
 				break;
+			case "drag":
+			case "tap":
+				string[] cells = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (!Drag(cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
+					output.WriteLine("no grid slot at: " + arg);
+				break;
+			case "tilt":
+				int o = Array.IndexOf(new[] { "portrait", "upsidedown", "left", "right" }, arg);
+				if (o < 0) { output.WriteLine("unknown orientation: " + arg); return true; }
+				Input.SetDeviceOrientation(DeviceOrientation.Portrait + o);
+				Engine.Step();
+				break;
 			case "show":
 				foreach (string l in Screen()) output.WriteLine(l);
 				lastScreen = Screen();
@@ -73,6 +85,85 @@ public class Player
 		return path;
 	}
 
+	static sc_Grid Grid()
+	{
+		GameObject go = GameObject.FindGameObjectWithTag("Grid");
+		return go != null ? go.GetComponent<sc_Grid>() : null;
+	}
+
+	// A finger on the grid: presses on the slot at column x, row y of the first cell, moves over each next one and
+	// releases, through Input, with OnMouseDown/Enter/Over/Exit/Up sent to the slot under the pointer. First waits
+	// (up to 10 s) for the grid to take input. False when there is no such slot.
+	public static bool Drag(params (int x, int y)[] path)
+	{
+		sc_Grid grid = Grid();
+		if (grid == null || path.Length == 0 || path.Any(p => p.x < 0 || p.y < 0 || p.x >= grid.width || p.y >= grid.height)) return false;
+		for (int i = 0; i < 300 && (grid.currentStatus != sc_Grid.Status.Active || !grid.slots[path[0].x, path[0].y].GetComponent<sc_SlotInput>().enabled); i++) Engine.Step();
+		GameObject pressed = null, over = null;
+		foreach ((int x, int y) in path)
+		{
+			Camera cam = Camera.main;
+			float h = cam.orthographicSize, w = h * UnityEngine.Screen.width / UnityEngine.Screen.height;
+			Vector3 l = Quaternion.Inverse(cam.transform.rotation) * (grid.slots[x, y].transform.position - cam.transform.position);
+			Input.SetMousePosition(new Vector3((l.x / w + 1f) / 2f * UnityEngine.Screen.width, (l.y / h + 1f) / 2f * UnityEngine.Screen.height, 0f));
+			Collider2D hit = Physics2D.OverlapPoint(cam.ScreenToWorldPoint(Input.mousePosition));
+			GameObject now = hit != null ? hit.gameObject : null;
+			if (now != over) { Send(over, "OnMouseExit"); Send(now, "OnMouseEnter"); over = now; }
+			if (pressed == null) { Input.SetMouseButton(0, true); Send(pressed = now, "OnMouseDown"); }
+			Send(now, "OnMouseOver");
+			Engine.Step();
+		}
+		Input.SetMouseButton(0, false);
+		Send(pressed, "OnMouseUp");
+		Send(over, "OnMouseExit");
+		Engine.Step();
+		return true;
+	}
+
+	static void Send(GameObject go, string message) { if (go != null) go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver); }
+
+	// The grid a row a line: "#" hole, "." empty, a letter, "R3".."R1" rock, "T" token, "D" its door, "L" locked
+	// padlock; after a letter "*" line exploder, "2" double letter, "l" open padlock, "!n" bomb with its countdown;
+	// "~n" jelly layers. Then score, moves left and the objective.
+	static IEnumerable<string> GridView()
+	{
+		sc_Grid g = Grid();
+		MatchManager m = MatchManager.Instance;
+		if (g == null || g.slots == null || m == null) yield break;
+		for (int y = 0; y < g.height; y++)
+			yield return "grid row " + y + ": " + string.Concat(Enumerable.Range(0, g.width).Select(x => Cell(g.slots[x, y]).PadRight(6)));
+		MatchManager.LevelRules r = m.levelRules;
+		MatchManager.LevelScores s = m.Scores;
+		yield return "score " + s.score + ", moves left " + (r.timers_allowedMoves - s.totalMoves) + ", objective: " +
+			(!string.IsNullOrEmpty(r.objective_sentenceToFind) ? "sentence \"" + r.objective_sentenceToFind + "\", found \"" + new string(s.sentenceFound) + "\"" :
+			r.objective_jelliesToDestroy > 0 ? "jellies " + s.tilesDestroyed_jelly + "/" + r.objective_jelliesToDestroy :
+			r.objective_tilesToDestroy > 0 ? "letters " + s.tilesDestroyed + "/" + r.objective_tilesToDestroy :
+			"token to the door" + (sc_GameReferee.Instance != null && sc_GameReferee.Instance.HasTokenReachedTarget() ? " (reached)" : ""));
+	}
+
+	static string Cell(sc_Slot slot)
+	{
+		if (slot.slotType == sc_Slot.SlotType.Hidden) return "#";
+		string jelly = slot.slotType >= sc_Slot.SlotType.Jelly_3 ? "~" + (6 - (int)slot.slotType) : "";
+		sc_Tile t = slot.Tile;
+		if (t == null) return "." + jelly;
+		string c = t.Character.ToString();
+		switch (t.tileType)
+		{
+			case sc_Tile.TileType.Rock_3: c = "R3"; break;
+			case sc_Tile.TileType.Rock_2: c = "R2"; break;
+			case sc_Tile.TileType.Rock_1: c = "R1"; break;
+			case sc_Tile.TileType.Token: c = "T"; break;
+			case sc_Tile.TileType.TokenTarget: c = "D"; break;
+			case sc_Tile.TileType.Padlock_locked: c = "L"; break;
+			case sc_Tile.TileType.Padlock_unlocked: c += "l"; break;
+			case sc_Tile.TileType.LineXploder: c += "*"; break;
+			case sc_Tile.TileType.DoubleLetter: c += "2"; break;
+			case sc_Tile.TileType.Bomb: c += "!" + t.bombCountDown; break;
+		}
+		return c + jelly;
+	}
+
 	// The scene as text: the scene name, then each active panel's texts and buttons.
 	public static List<string> Screen()
 	{
@@ -84,6 +175,7 @@ public class Player
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add(PathOf(go) + ": \"" + text.text.Replace("\n", " ") + "\"");
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");
 		}
+		lines.AddRange(GridView());
 		return lines;
 	}
 

@@ -1,4 +1,5 @@
 // The scenes, built in code as the Unity scenes would hold them, in build order: Splash = 0, Home = 1, Game = 2.
+using System.Reflection;
 using UnityEngine;
 
 public static class Scenes
@@ -7,13 +8,34 @@ public static class Scenes
 	{
 		Engine.RegisterScene("Splash", Common);
 		Engine.RegisterScene("Home", Common);
-		Engine.RegisterScene("Game", Common);
+		Engine.RegisterScene("Game", GameScene.Build);
 	}
 
 	// What every scene holds: the camera and the EventSystem that lets clicks through.
-	static void Common()
+	public static void Common()
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+	}
+
+	// The objects kept across scenes, made by the first scene or by any scene that finds them missing:
+	// Manager with BetterPrefs (Encrypted off), and MatchManager.
+	public static void Persistent()
+	{
+		if (Manager.Instance == null)
+		{
+			var go = new GameObject("Manager");
+			go.SetActive(false);
+			Set(go.AddComponent<BetterPrefs>(), "Encrypted", false);
+			go.AddComponent<Manager>();
+			go.SetActive(true);
+		}
+		if (MatchManager.Instance == null) new GameObject("MatchManager").AddComponent<MatchManager>();
+	}
+
+	// Sets a field by name, as the inspector would (private serialized fields too).
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 }

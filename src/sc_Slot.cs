@@ -694,6 +694,7 @@ public class sc_Slot : MonoBehaviour
 
 					switch( explodeType )
 					{
+					case( XPLODE_NORMAL ):	scoreToAdd = sc_Tile.TILE_DESTROY_BASE_SCORE; break;
 					case( XPLODE_BONUS ): 	scoreToAdd = 250; break;
 					case( XPLODE_POWERUP ): scoreToAdd = 270; break;
 					}
