@@ -432,7 +432,7 @@ public class sc_Grid : MonoBehaviour
                                             slotToRespawn = slots_[width - tileRespawner.TilesToSpawn + i, slotIndex];
                                         break;
                                     case GridOrientation.West:
-                                        if (tileRespawner.TilesToSpawn - 1 + i < width && tileRespawner.TilesToSpawn - 1 + i >= 0)
+                                        if (tileRespawner.TilesToSpawn - 1 - i < width && tileRespawner.TilesToSpawn - 1 - i >= 0)
                                             slotToRespawn = slots_[tileRespawner.TilesToSpawn - 1 - i, slotIndex];
                                         break;
                                 }

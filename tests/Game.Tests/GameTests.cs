@@ -7,12 +7,14 @@ using Xunit;
 
 public class GameTests
 {
-	// The Game scene at level n, built by the player's own builder, in a new run with its own saved data.
-	static sc_Grid Play(int level)
+	// The Game scene at level n, built by the player's own builder, in a new run with its own saved data
+	// (where the level was played before, its tutorial stays away).
+	static sc_Grid Play(int level, bool played = false)
 	{
 		Engine.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
 		Input.SetDeviceOrientation(DeviceOrientation.Portrait);
+		if (played) PlayerPrefs.SetString("S_" + (level - 1), "1");
 		Scenes.Register();
 		Scenes.Persistent();
 		MatchManager.Instance.levelNumber = level - 1;
@@ -21,8 +23,8 @@ public class GameTests
 		return GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>();
 	}
 
-	// A path of adjacent selectable tiles, 3 to 5 long, that spells a dictionary word (or, with valid false, not one).
-	static (int, int)[] FindPath(sc_Grid grid, bool valid)
+	// A path of adjacent selectable tiles, min to 6 long, that spells a dictionary word (or, with valid false, not one).
+	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3)
 	{
 		var path = new List<sc_Slot>();
 		Func<sc_Slot, bool> search = null;
@@ -31,8 +33,8 @@ public class GameTests
 			if (slot == null || slot.Tile == null || !Rules.IsSelectable(slot.Tile) || path.Contains(slot)) return false;
 			path.Add(slot);
 			string word = string.Concat(path.Select(s => s.Tile.Character));
-			if (path.Count >= 3 && WordValidator.IsValid(word) == valid) return true;
-			if (path.Count < 5 && Enumerable.Range(0, 8).Any(d => search(slot.GetNeighbour((sc_Slot.NeighbourDir)d)))) return true;
+			if (path.Count >= min && WordValidator.IsValid(word) == valid) return true;
+			if (path.Count < 6 && Enumerable.Range(0, 8).Any(d => search(slot.GetNeighbour((sc_Slot.NeighbourDir)d)))) return true;
 			path.RemoveAt(path.Count - 1);
 			return false;
 		};
@@ -42,12 +44,15 @@ public class GameTests
 
 	static string Letters(sc_Grid grid) { return string.Concat(grid.slots.Cast<sc_Slot>().Select(s => s.Tile != null ? s.Tile.Character : '.')); }
 
-	[Fact]
-	public void LoadLevelN()
+	[Theory]
+	[InlineData(1)]
+	[InlineData(17)]
+	[InlineData(20)]
+	public void LoadLevelN(int n)
 	{
-		sc_Grid grid = Play(3);
+		sc_Grid grid = Play(n);
 		var level = new GridSaveStruct();
-		level.FromJson(Resources.Load<TextAsset>("Level Data/level_3").text);
+		level.FromJson(Resources.Load<TextAsset>("Level Data/level_" + n).text);
 		Assert.Equal((level.width, level.height), (grid.width, grid.height));
 		string queue = new string(level.respawnQueue.Reverse().ToArray()) + level.fixedLetters;
 		for (int x = 0; x < grid.width; x++)
@@ -58,15 +63,16 @@ public class GameTests
 				Assert.Equal(s.slotType, slot.slotType);
 				if (s.slotType == sc_Slot.SlotType.Hidden) { Assert.Null(slot.Tile); continue; }
 				Assert.Equal(s.spawnType, slot.Tile.tileType);
-				char c = y * grid.width + x < queue.Length ? queue[y * grid.width + x] : '0';
+				char c = queue[y * grid.width + x];
 				if (c != '0') Assert.Equal(c, slot.Tile.Character);
 			}
-		Assert.Equal(queue.Substring(Math.Min(queue.Length, grid.width * grid.height)), new string(WordsHelper.respawnQueue.ToArray()));
-		for (int i = 0; i < level.respawners_north.Length && i < grid.width; i++) Assert.Equal(level.respawners_north[i], grid.tileRespawners[0, i].enabled);
+		Assert.Equal(queue.Substring(grid.width * grid.height), new string(WordsHelper.respawnQueue.ToArray()));
+		Assert.All(level.forbiddenLetters, c => Assert.False(WordsHelper.validChar(c)));
+		for (int i = 0; i < grid.width; i++) Assert.Equal(i >= level.respawners_north.Length || level.respawners_north[i], grid.tileRespawners[0, i].enabled);
 		MatchManager.LevelRules rules = MatchManager.Instance.levelRules;
 		Assert.Equal(level.levelRules.timers_allowedMoves, rules.timers_allowedMoves);
 		Assert.Equal(level.levelRules.objective_tilesToDestroy, rules.objective_tilesToDestroy);
-		Assert.Equal(level.levelRules.objective_sentenceToFind, rules.objective_sentenceToFind);
+		Assert.Equal(level.levelRules.objective_jelliesToDestroy, rules.objective_jelliesToDestroy);
 		Assert.Equal(level.levelRules.stars_thresholds, rules.stars_thresholds);
 		Assert.True(rules.stars_thresholds[0] > 0 && rules.stars_thresholds[0] < rules.stars_thresholds[1]);
 	}
@@ -90,5 +96,43 @@ public class GameTests
 		Assert.Equal(path.Length * sc_Tile.TILE_DESTROY_BASE_SCORE, MatchManager.Instance.Scores.score);
 		Assert.Equal(sc_Grid.Status.Active, grid.currentStatus);
 		Assert.DoesNotContain('.', Letters(grid).Where((c, i) => grid.slots[i / grid.height, i % grid.height].IsPlayable));
+	}
+
+	static string Row(sc_Grid grid, int y) { return string.Concat(Enumerable.Range(0, grid.width).Select(x => grid.slots[x, y].Tile != null ? grid.slots[x, y].Tile.Character : '.')); }
+
+	[Fact]
+	public void TiltTurnsGravity()
+	{
+		sc_Grid grid = Play(1, true);
+		Input.SetDeviceOrientation(DeviceOrientation.LandscapeRight);
+		Assert.True(Player.Drag(Enumerable.Range(0, 6).Select(x => (x, 0)).ToArray()));
+		Engine.RunSeconds(3f);
+		Assert.Equal(sc_Grid.GridOrientation.West, grid.currentOrientation);
+		Assert.Equal(6, MatchManager.Instance.Scores.tilesDestroyed);
+		Assert.DoesNotContain('.', Row(grid, 0));
+		Input.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
+		Assert.True(Player.Drag((0, 1), (1, 1), (2, 1), (3, 1)));
+		Engine.RunSeconds(3f);
+		Assert.Equal(sc_Grid.GridOrientation.East, grid.currentOrientation);
+		Assert.StartsWith("ma", Row(grid, 1));
+	}
+
+	[Fact]
+	public void WinRunsTheEndBonus()
+	{
+		sc_Grid grid = Play(3);
+		MatchManager m = MatchManager.Instance;
+		while (m.Scores.tilesDestroyed < m.levelRules.objective_tilesToDestroy)
+		{
+			Assert.True(Player.Drag(FindPath(grid, true, 5)));
+			Engine.RunSeconds(1f);
+		}
+		int moves = m.Scores.totalMoves, tiles = m.Scores.tilesDestroyed;
+		Engine.RunSeconds(15f);
+		Assert.True(sc_GameReferee.Instance.gameHasEnded);
+		Assert.Equal(m.levelRules.timers_allowedMoves, m.Scores.totalMoves);
+		Assert.True(m.Scores.tilesDestroyed >= tiles + m.levelRules.timers_allowedMoves - moves);
+		Assert.True(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
+		Assert.False(GameUI.Instance.gameObject.activeSelf); // the won screen comes once the avatar's Animator reached "Finished"
 	}
 }
