@@ -24,7 +24,7 @@ public class GameTests
 	}
 
 	// A path of adjacent selectable tiles, min to 6 long, that spells a dictionary word (or, with valid false, not one).
-	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3)
+	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null)
 	{
 		var path = new List<sc_Slot>();
 		Func<sc_Slot, bool> search = null;
@@ -33,7 +33,7 @@ public class GameTests
 			if (slot == null || slot.Tile == null || !Rules.IsSelectable(slot.Tile) || path.Contains(slot)) return false;
 			path.Add(slot);
 			string word = string.Concat(path.Select(s => s.Tile.Character));
-			if (path.Count >= min && WordValidator.IsValid(word) == valid) return true;
+			if (path.Count >= min && WordValidator.IsValid(word) == valid && (want == null || want(path))) return true;
 			if (path.Count < 6 && Enumerable.Range(0, 8).Any(d => search(slot.GetNeighbour((sc_Slot.NeighbourDir)d)))) return true;
 			path.RemoveAt(path.Count - 1);
 			return false;
@@ -134,5 +134,31 @@ public class GameTests
 		Assert.True(m.Scores.tilesDestroyed >= tiles + m.levelRules.timers_allowedMoves - moves);
 		Assert.True(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
 		Assert.False(GameUI.Instance.gameObject.activeSelf); // the won screen comes once the avatar's Animator reached "Finished"
+	}
+
+	static sc_Slot.NeighbourDir[] Sides = { sc_Slot.NeighbourDir.N, sc_Slot.NeighbourDir.E, sc_Slot.NeighbourDir.S, sc_Slot.NeighbourDir.W };
+
+	[Fact]
+	public void SpecialTiles()
+	{
+		sc_Grid grid = Play(53);
+		List<sc_Slot> slots = grid.slots.Cast<sc_Slot>().ToList(), word = null;
+		Func<List<sc_Slot>, IEnumerable<sc_Slot>> rocksBeside = p => p.SelectMany(s => Sides.Select(d => s.GetNeighbour(d))).Where(n => n != null && n.Tile != null && n.Tile.isRock).Distinct();
+		(int, int)[] path = FindPath(grid, true, 3, p => p.Any(s => s.slotType >= sc_Slot.SlotType.Jelly_3) && rocksBeside(p).Any() && !p.Any(s => s.Tile.tileType == sc_Tile.TileType.Bomb));
+		word = path.Select(c => grid.slots[c.Item1, c.Item2]).ToList();
+		var rocks = rocksBeside(word).ToDictionary(s => s, s => s.Tile.tileType);
+		var jellies = word.Where(s => s.slotType >= sc_Slot.SlotType.Jelly_3).ToDictionary(s => s, s => s.slotType);
+		var tiles = slots.Where(s => s.Tile != null).ToDictionary(s => s.Tile, s => (s.Tile.tileType, s.Tile.bombCountDown));
+		Assert.True(Player.Drag(path));
+		Engine.RunSeconds(3f);
+		foreach (var r in rocks) Assert.True(r.Value == sc_Tile.TileType.Rock_1 ? !r.Key.Tile.isRock : r.Key.Tile.tileType == r.Value + 1);
+		foreach (var j in jellies) Assert.Equal(j.Value == sc_Slot.SlotType.Jelly_1 ? sc_Slot.SlotType.Normal : j.Value + 1, j.Key.slotType);
+		Assert.Equal(jellies.Count, MatchManager.Instance.Scores.tilesDestroyed_jelly);
+		foreach (var t in tiles.Where(t => t.Key != null && t.Key.alive))
+			if (t.Value.tileType == sc_Tile.TileType.Bomb) Assert.Equal(t.Value.bombCountDown - 1, t.Key.bombCountDown);
+			else if (t.Value.tileType == sc_Tile.TileType.Padlock_locked) Assert.Equal(sc_Tile.TileType.Padlock_unlocked, t.Key.tileType);
+			else if (t.Value.tileType == sc_Tile.TileType.Padlock_unlocked) Assert.Equal(sc_Tile.TileType.Padlock_locked, t.Key.tileType);
+		Assert.Contains(tiles, t => t.Value.tileType == sc_Tile.TileType.Bomb);
+		Assert.All(slots.Where(s => !s.IsPlayable), s => Assert.Null(s.Tile));
 	}
 }
