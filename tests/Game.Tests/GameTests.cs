@@ -161,4 +161,47 @@ public class GameTests
 		Assert.Contains(tiles, t => t.Value.tileType == sc_Tile.TileType.Bomb);
 		Assert.All(slots.Where(s => !s.IsPlayable), s => Assert.Null(s.Tile));
 	}
+
+	[Fact]
+	public void LineExploderAfterTenLetters()
+	{
+		sc_Grid grid = Play(5);
+		MatchManager m = MatchManager.Instance;
+		(int x, int y) last = (0, 0);
+		while (m.Scores.tilesDestroyed < 10)
+		{
+			(int, int)[] path = FindPath(grid, true, 4);
+			last = path[path.Length - 1];
+			Assert.True(Player.Drag(path));
+			Engine.RunSeconds(2f);
+		}
+		Assert.Equal(0f, m.Scores.XploderPercentage);
+		Assert.Equal(sc_Tile.TileType.LineXploder, grid.slots[last.x, last.y].Tile.tileType);
+		(int, int)[] word = FindPath(grid, true, 2, p => p.Any(s => s.Tile.tileType == sc_Tile.TileType.LineXploder));
+		int destroyed = m.Scores.tilesDestroyed;
+		Assert.True(Player.Drag(word));
+		Engine.RunSeconds(3f);
+		Assert.True(m.Scores.tilesDestroyed - destroyed >= word.Length + Math.Min(grid.width, grid.height) - 2);
+		Assert.DoesNotContain(grid.slots.Cast<sc_Slot>(), s => s.Tile == null || s.Tile.tileType == sc_Tile.TileType.LineXploder);
+	}
+
+	[Fact]
+	public void PowerUps()
+	{
+		sc_Grid grid = Play(5);
+		MatchManager m = MatchManager.Instance;
+		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.Powerup_Hammer; // as the power-up popup leaves it once bought
+		Assert.True(Player.Drag((2, 2)));
+		Engine.RunSeconds(2f);
+		Assert.Equal((1, 1, 270), (m.Scores.totalMoves, m.Scores.tilesDestroyed, m.Scores.score));
+		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_Bomb;
+		Assert.True(Player.Drag((2, 2)));
+		Engine.RunSeconds(2f);
+		Assert.Equal((2, 10), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
+		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_X2;
+		Assert.True(Player.Drag((2, 2)));
+		Engine.RunSeconds(1f);
+		Assert.Equal(sc_Tile.TileType.DoubleLetter, grid.slots[2, 2].Tile.tileType);
+		Assert.Equal((2, sc_SlotInput.PressMode.Normal), (m.Scores.totalMoves, sc_SlotInput.currentPressMode));
+	}
 }
