@@ -204,4 +204,22 @@ public class GameTests
 		Assert.Equal(sc_Tile.TileType.DoubleLetter, grid.slots[2, 2].Tile.tileType);
 		Assert.Equal((2, sc_SlotInput.PressMode.Normal), (m.Scores.totalMoves, sc_SlotInput.currentPressMode));
 	}
+
+	[Theory]
+	[InlineData(21)] // out of moves
+	[InlineData(53)] // the bomb reaches 0
+	public void LostLevel(int n)
+	{
+		sc_Grid grid = Play(n);
+		MatchManager m = MatchManager.Instance;
+		for (int i = 0; i < 20 && !sc_GameReferee.Instance.gameHasEnded; i++)
+		{
+			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType == sc_Tile.TileType.Normal))));
+			Engine.RunSeconds(1.5f);
+		}
+		Assert.Equal(n == 53 ? (8, 1) : (m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
+		Assert.False(sc_GameReferee.Instance.enabled);
+		Assert.False(grid.slots[0, 0].GetComponent<sc_SlotInput>().enabled);
+		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
+	}
 }
