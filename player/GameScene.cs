@@ -76,6 +76,8 @@ public static class GameScene
 		ui.overlay = Child(t, "Overlay", typeof(Image)).GetComponent<Image>();
 		ui.tutorialUI = Child(t, "Tutorial").gameObject.AddComponent<TutorialUI>();
 		ui.reshuffle = Child(t, "Reshuffle").gameObject.AddComponent<ZoomEntrance>();
+		ui.tutorialUI.gameObject.SetActive(false);
+		ui.reshuffle.gameObject.SetActive(false);
 		ui.finalAvatarAnimation = Child(t, "FinalAvatar");
 		Anim(ui.finalAvatarAnimation.gameObject, null, 2f);
 		ui.finalAvatarAnimation.gameObject.SetActive(false);

@@ -23,22 +23,23 @@ public class GameTests
 		return GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>();
 	}
 
-	// A path of adjacent selectable tiles, min to 6 long, that spells a dictionary word (or, with valid false, not one).
-	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null)
+	// A path of adjacent selectable tiles, min to max long, that spells a dictionary word (or, with valid false, not one);
+	// a double-letter tile (or the slot "twice") may be used twice.
+	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
 	{
 		var path = new List<sc_Slot>();
 		Func<sc_Slot, bool> search = null;
 		search = slot =>
 		{
-			if (slot == null || slot.Tile == null || !Rules.IsSelectable(slot.Tile) || path.Contains(slot)) return false;
+			if (slot == null || slot.Tile == null || !Rules.IsSelectable(slot.Tile) || path.Count(s => s == slot) >= (slot == twice || slot.Tile.tileType == sc_Tile.TileType.DoubleLetter ? 2 : 1)) return false;
 			path.Add(slot);
 			string word = string.Concat(path.Select(s => s.Tile.Character));
 			if (path.Count >= min && WordValidator.IsValid(word) == valid && (want == null || want(path))) return true;
-			if (path.Count < 6 && Enumerable.Range(0, 8).Any(d => search(slot.GetNeighbour((sc_Slot.NeighbourDir)d)))) return true;
+			if (path.Count < max && Enumerable.Range(0, 8).Any(d => search(slot.GetNeighbour((sc_Slot.NeighbourDir)d)))) return true;
 			path.RemoveAt(path.Count - 1);
 			return false;
 		};
-		Assert.Contains(grid.slots.Cast<sc_Slot>(), new Predicate<sc_Slot>(search));
+		if (!grid.slots.Cast<sc_Slot>().Any(search)) { Assert.False(sure, "no such path"); return null; }
 		return path.Select(s => ((int)s.gridCoords.x, (int)s.gridCoords.y)).ToArray();
 	}
 
@@ -88,8 +89,10 @@ public class GameTests
 		Assert.Equal(0, MatchManager.Instance.Scores.totalMoves);
 		Assert.Equal(0, MatchManager.Instance.Scores.score);
 
-		(int, int)[] path = FindPath(grid, true);
-		Assert.True(Player.Drag(path));
+		Func<List<sc_Slot>, sc_Slot> free = p => Enumerable.Range(0, 8).Select(d => p[p.Count - 1].GetNeighbour((sc_Slot.NeighbourDir)d)).FirstOrDefault(n => n != null && !p.Contains(n));
+		(int, int)[] path = FindPath(grid, true, 3, p => free(p) != null);
+		sc_Slot detour = free(path.Select(c => grid.slots[c.Item1, c.Item2]).ToList());
+		Assert.True(Player.Drag(path.Concat(new[] { ((int)detour.gridCoords.x, (int)detour.gridCoords.y), path[path.Length - 1] }).ToArray())); // backing onto the previous tile drops the detour
 		Engine.RunSeconds(3f);
 		Assert.Equal(1, MatchManager.Instance.Scores.totalMoves);
 		Assert.Equal(path.Length, MatchManager.Instance.Scores.tilesDestroyed);
@@ -162,6 +165,8 @@ public class GameTests
 		Assert.All(slots.Where(s => !s.IsPlayable), s => Assert.Null(s.Tile));
 	}
 
+	static IEnumerable<sc_Slot> Walk(sc_Slot from, sc_Slot.NeighbourDir d) { for (sc_Slot s = from.GetNeighbour(d); s != null; s = s.GetNeighbour(d)) yield return s; }
+
 	[Fact]
 	public void LineExploderAfterTenLetters()
 	{
@@ -177,12 +182,18 @@ public class GameTests
 		}
 		Assert.Equal(0f, m.Scores.XploderPercentage);
 		Assert.Equal(sc_Tile.TileType.LineXploder, grid.slots[last.x, last.y].Tile.tileType);
-		(int, int)[] word = FindPath(grid, true, 2, p => p.Any(s => s.Tile.tileType == sc_Tile.TileType.LineXploder));
-		int destroyed = m.Scores.tilesDestroyed;
+		sc_Tile xploder = grid.slots[last.x, last.y].Tile;
+		(int, int)[] word = null;
+		for (int i = 0; i < 5 && (word = FindPath(grid, true, 2, p => p.Contains(xploder.Slot), 6, null, false)) == null; i++)
+		{
+			Assert.True(Player.Drag(FindPath(grid, true, 3, p => !p.Contains(xploder.Slot), 3)));
+			Engine.RunSeconds(2f);
+		}
+		List<sc_Tile> line = new[] { xploder.xploderDir, sc_Slot.GetOppositeDirection(xploder.xploderDir) }.SelectMany(d => Walk(xploder.Slot, d)).Select(n => n.Tile).ToList();
 		Assert.True(Player.Drag(word));
 		Engine.RunSeconds(3f);
-		Assert.True(m.Scores.tilesDestroyed - destroyed >= word.Length + Math.Min(grid.width, grid.height) - 2);
-		Assert.DoesNotContain(grid.slots.Cast<sc_Slot>(), s => s.Tile == null || s.Tile.tileType == sc_Tile.TileType.LineXploder);
+		Assert.All(line.Append(xploder), t => Assert.False(t.alive));
+		Assert.DoesNotContain(grid.slots.Cast<sc_Slot>(), s => s.Tile == null);
 	}
 
 	[Fact]
@@ -198,11 +209,16 @@ public class GameTests
 		Assert.True(Player.Drag((2, 2)));
 		Engine.RunSeconds(2f);
 		Assert.Equal((2, 10), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
+		sc_Slot twice = grid.slots.Cast<sc_Slot>().First(d => FindPath(grid, true, 3, p => p.Count(s => s == d) == 2, 4, d, false) != null);
 		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_X2;
-		Assert.True(Player.Drag((2, 2)));
+		Assert.True(Player.Drag(((int)twice.gridCoords.x, (int)twice.gridCoords.y)));
 		Engine.RunSeconds(1f);
-		Assert.Equal(sc_Tile.TileType.DoubleLetter, grid.slots[2, 2].Tile.tileType);
+		Assert.Equal(sc_Tile.TileType.DoubleLetter, twice.Tile.tileType);
 		Assert.Equal((2, sc_SlotInput.PressMode.Normal), (m.Scores.totalMoves, sc_SlotInput.currentPressMode));
+		(int, int)[] word = FindPath(grid, true, 3, p => p.Count(s => s == twice) == 2, 4);
+		Assert.True(Player.Drag(word));
+		Engine.RunSeconds(2f);
+		Assert.Equal((3, 10 + word.Length - 1), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
 	}
 
 	[Theory]
@@ -214,12 +230,24 @@ public class GameTests
 		MatchManager m = MatchManager.Instance;
 		for (int i = 0; i < 20 && !sc_GameReferee.Instance.gameHasEnded; i++)
 		{
-			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType == sc_Tile.TileType.Normal))));
+			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType != sc_Tile.TileType.Bomb && s.Tile.tileType != sc_Tile.TileType.LineXploder))));
 			Engine.RunSeconds(1.5f);
 		}
 		Assert.Equal(n == 53 ? (8, 1) : (m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
 		Assert.False(sc_GameReferee.Instance.enabled);
 		Assert.False(grid.slots[0, 0].GetComponent<sc_SlotInput>().enabled);
 		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HintAndReshuffle()
+	{
+		sc_Grid grid = Play(5);
+		Engine.RunSeconds(7f);
+		List<sc_Tile> hinted = grid.slots.Cast<sc_Slot>().Select(s => s.Tile).Where(t => t.GetComponent<BouncyScale>().speed == 11f).ToList();
+		Assert.True(hinted.Count >= 2);
+		foreach (sc_Slot s in grid.slots) s.Tile.Character = 'z'; // no word left on the grid
+		Engine.RunSeconds(10f);
+		Assert.Contains(grid.slots.Cast<sc_Slot>(), s => s.Tile.Character != 'z');
 	}
 }
