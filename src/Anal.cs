@@ -102,7 +102,7 @@ public class Anal : MonoBehaviour
 		}
 	}
 
-	public static void LogFBAppEvent(FB_EVENTS eventID, float? value, Dictionary<string, object> parameters=null)
+	public static void LogFBAppEvent(FB_EVENTS eventID, float? value = null, Dictionary<string, object> parameters=null)
 	{
 		if (FB.IsInitialized)
 		{
@@ -120,7 +120,7 @@ public class Anal : MonoBehaviour
 	/// <summary>
 	/// Registra eventi su un database mysql.
 	/// </summary>
-	public static void RegisterCustomEvent(CustomAnalyticsEvent e, Action<bool, string> callback)
+	public static void RegisterCustomEvent(CustomAnalyticsEvent e, Action<bool, string> callback = null)
 	{
 		if (Manager.Instance != null)
 		{

@@ -262,7 +262,7 @@ public class GameEndUI : MonoBehaviour {
 		
 		Manager.Instance.Coins += coinsV;
 		if(coinsV > 0 && GooglePlayGames.IsLoggedIn) {
-			GooglePlayGames.SubmitEvent(GooglePlayGames.COINS_IN, (long) coinsV);
+			GooglePlayGames.SubmitEvent(GooglePlayGames.COINS_IN, coinsV);
 		}
 		
 		int min = (int)MatchManager.Instance.levelRules.stars_thresholds[0];

@@ -354,6 +354,18 @@ public class IAPManager
 	#endregion
 
 	#region ConsumeRequest
+	public static void Purchase(string sku, Action<bool> callback)
+	{
+		Action<GooglePurchase> bought = null;
+		Action<string> failed = null;
+		Action<bool> end = ok => { GoogleIABManager.purchaseSucceededEvent -= bought; GoogleIABManager.purchaseFailedEvent -= failed; if (ok) new ConsumeRequest(sku, callback); else callback(false); };
+		bought = p => end(p.productId.Equals(sku));
+		failed = error => end(false);
+		GoogleIABManager.purchaseSucceededEvent += bought;
+		GoogleIABManager.purchaseFailedEvent += failed;
+		GoogleIAB.purchaseProduct(sku);
+	}
+
     /// <summary>
     /// Consumes one purchased SKU through the Google billing plugin and retries on failure. It
     /// calls back with true on success, or with false once the attempts run out.

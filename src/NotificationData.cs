@@ -11,6 +11,7 @@ public class NotificationData
 	public const int TYPE_LINK 		= 1;
 	public const int TYPE_PRIZE 	= 2;
 	public const int TYPE_OFFER 	= 3;
+	public enum Type { OpenFriend = 1 }
 	
 	public string title;
 	public string message;
@@ -53,7 +54,7 @@ public class NotificationData
 		}
 	}
 	
-	public NotificationData(string title, string message, string data, int type)
+	public NotificationData(string title, string message, string data, int type = TYPE_NORMAL)
 	{
 		this.title = title;
 		this.message = message;

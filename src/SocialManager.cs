@@ -36,6 +36,24 @@ public class SocialManager
     private static bool HaveDocID { get { return !BetterPrefs.GetString(AppDocIDKey, "-").Equals("-"); } }
     public static NotificationData notificationData;
 
+    public static void Init()
+    {
+        myScores.Clear();
+        for (int i = 0; i < 135; i++)
+            myScores.Add(BetterPrefs.GetInt("S_" + i, -1));
+        for (int p = 0; p < 9; p++)
+        {
+            levelsLock[p] = new List<string>();
+            for (int i = 0; i < 3; i++)
+                levelsLock[p].Add(BetterPrefs.GetString("l" + p + "_" + i, string.Empty));
+        }
+        App42API.Initialize(APP42_KEY, APP42_SECRET);
+        userService = App42API.BuildUserService();
+        storageService = App42API.BuildStorageService();
+        App42ApiInited = true;
+        FB.Init(OnFBInitComplete);
+    }
+
     public static bool IsInArray(string message, string[] pool)
     {
         for (int i = 0; i < pool.Length; i++)

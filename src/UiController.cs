@@ -2,13 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.Cloud.Analytics;
 using UnityEngine.EventSystems;
-using Gamelogic;
 using UnityEngine.UI;
-using GooglePlayGames;
 using SimpleJSON;
 
 public class UiController : MonoBehaviour

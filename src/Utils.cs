@@ -67,7 +67,7 @@ public static class Utils
 		}
 	}
 
-	public static void GetFacebookImage(RawImage image, string friendID, Texture fallback, MonoBehaviour mono)
+	public static void GetFacebookImage(this RawImage image, string friendID, Texture fallback, MonoBehaviour mono)
 	{
 		if (image == null)
 		{

@@ -42,7 +42,7 @@ public class sc_GameReferee : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		if (gameHasEnded == false && gameGrid.currentStatus == sc_Grid.Status.Neutral && gameGrid.tilesWaitingToBeDestroyed <= 0)
+		if (gameHasEnded == false && gameGrid.currentStatus == sc_Grid.Status.Active && gameGrid.tilesWaitingToBeDestroyed <= 0)
 		{
 			if (Rules.CheckWinCondition_tilesDetroyed(MatchManager.Instance))
 			{

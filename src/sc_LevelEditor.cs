@@ -160,7 +160,7 @@ public class sc_LevelEditor : MonoBehaviour
 			s.GetComponent<sc_SlotInput> ().editor = this;
 		}
 		foreach (sc_Slot s in grid.SlotList()) {
-			if (s.spawningType != sc_Slot.SpawningType.NoSpawn) {
+			if (s.spawningType != sc_Tile.TileType.Normal) {
 				GameObject t = GameObject.Instantiate (s.parentGrid.prefab_Tile.gameObject) as GameObject;
 				sc_Tile tile=t.GetComponent<sc_Tile>();
 				tile.Character='a';

@@ -987,7 +987,7 @@ public class sc_Slot : MonoBehaviour
 			break;
 		}
 	}
-	public void ChangeSideSprite( sc_Grid.GridOrientation direction, Sprite sprite, float rotation )
+	public void ChangeSideSprite( sc_Grid.GridOrientation direction, Sprite sprite = null, float rotation = 0 )
 	{
 		if( sprite != null )
 		{

@@ -27,7 +27,7 @@ public class sc_SlotInput : MonoBehaviour {
 
 	void OnMouseOver(){
 		if(!editMode){
-			if(slot != null && slot.parentGrid != null && slot.parentGrid.currentStatus == sc_Grid.GridStatus.Normal && this.enabled){
+			if(slot != null && slot.parentGrid != null && slot.parentGrid.currentStatus == sc_Grid.Status.Active && this.enabled){
 				if(Input.GetMouseButton(0) && slot != null){
 					slot.parentGrid.timer_hint = 0;
 

@@ -24,6 +24,7 @@ public class sc_Tile : MonoBehaviour {
         Bomb,                   //si esplode in 5 turni
         DoubleLetter,
     }
+    public static class ExplodeType { public const int PowerUp = sc_Slot.XPLODE_POWERUP; }
     #endregion
     
     #region SPRITES

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class AppVersion
+{
+	public static string GetCurrentVersion()
+	{
+		return Application.version;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class DisplayMetricsAndroid
+{
+	public static int DensityDPI { get { return (int)Screen.dpi; } }
+}

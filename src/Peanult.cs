@@ -1,0 +1,4 @@
+public static class Peanult
+{
+	public const int Lives = 5;
+}
