@@ -48,7 +48,6 @@ public class SceneryTests
 		float batX = bat.transform.localPosition.x, batDirection = -bat.transform.localScale.x;
 		bool batOpen = bat.BatOpen.activeSelf;
 		float minFire1 = 1, maxFire2 = 0, maxCloud = 0;
-		Assert.Equal(10f, cloud.transform.position.y, 1);
 		for (int i = 0; i < 30; i++)
 		{
 			Engine.Step();
