@@ -19,8 +19,8 @@ public class TutorialUI : MonoBehaviour
 		new string[] { "Ecco il martello!", "Il primo è in regalo.", ">Tocca il martello in basso.", ">Tocca Utilizza.", "*Tocca una lettera per romperla." },
 		new string[] { "Ecco il raddoppio!", "Il primo è in regalo.", ">Tocca il raddoppio in basso.", ">Tocca Utilizza.", "La prossima parola vale il doppio.", "*Forma una parola." },
 		new string[] { "Ecco la bomba!", "La prima è in regalo.", ">Tocca la bomba in basso.", ">Tocca Utilizza.", "*Tocca una lettera per farla esplodere." },
-		new string[] { "Le lettere col lucchetto si sbloccano usandole.", "*Forma una parola con una lettera col lucchetto." },
-		new string[] { "Le pietre si rompono con le parole vicine.", "*Forma una parola accanto a una pietra.", "Ogni pietra va colpita più volte.", "*Rompi un'altra pietra." },
+		new string[] { "I sassi si rompono con le parole accanto.", "*Forma una parola accanto a un sasso." },
+		new string[] { "Le lettere col lucchetto non si possono usare.", "*Forma una parola: i lucchetti si aprono.", "Alla parola dopo si richiudono.", "*Usa una lettera aperta prima che si richiuda." },
 	};
 
 	public Text messageText;
