@@ -125,7 +125,7 @@ public class Player
 
 	// The grid a row a line: "#" hole, "." empty, a letter, "R3".."R1" rock, "T" token, "D" its door, "L" locked
 	// padlock; after a letter "*" line exploder, "2" double letter, "l" open padlock, "!n" bomb with its countdown;
-	// "~n" jelly layers. Then score, moves left and the objective.
+	// "~n" jelly layers. Then score, moves left, where tiles fall and the objective.
 	static IEnumerable<string> GridView()
 	{
 		sc_Grid g = Grid();
@@ -135,7 +135,7 @@ public class Player
 			yield return "grid row " + y + ": " + string.Concat(Enumerable.Range(0, g.width).Select(x => Cell(g.slots[x, y]).PadRight(6)));
 		MatchManager.LevelRules r = m.levelRules;
 		MatchManager.LevelScores s = m.Scores;
-		yield return "score " + s.score + ", moves left " + (r.timers_allowedMoves - s.totalMoves) + ", objective: " +
+		yield return "score " + s.score + ", moves left " + (r.timers_allowedMoves - s.totalMoves) + ", gravity " + g.currentOrientation + ", objective: " +
 			(!string.IsNullOrEmpty(r.objective_sentenceToFind) ? "sentence \"" + r.objective_sentenceToFind + "\", found \"" + new string(s.sentenceFound) + "\"" :
 			r.objective_jelliesToDestroy > 0 ? "jellies " + s.tilesDestroyed_jelly + "/" + r.objective_jelliesToDestroy :
 			r.objective_tilesToDestroy > 0 ? "letters " + s.tilesDestroyed + "/" + r.objective_tilesToDestroy :
