@@ -16,14 +16,28 @@ namespace UnityEngine
 		public virtual object GetStatic(string field) { throw new AndroidJavaException("no such field " + field); }
 	}
 
+	// Marks a JavaStandIn as the stand-in for that Java class; the registry finds it in the loaded assemblies.
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class JavaClassAttribute : Attribute { public readonly string Name; public JavaClassAttribute(string name) { Name = name; } }
+
 	public static class AndroidJavaRegistry
 	{
 		static readonly Dictionary<string, Func<object[], JavaStandIn>> classes = new Dictionary<string, Func<object[], JavaStandIn>>();
 		public static void Register(string className, Func<object[], JavaStandIn> create) { classes[className] = create; }
 		internal static JavaStandIn Create(string className, object[] args)
 		{
-			if (!classes.TryGetValue(className, out var create)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
+			if (!classes.TryGetValue(className, out var create)) create = Find(className);
+			if (create == null) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
 			return create(args);
+		}
+		static Func<object[], JavaStandIn> Find(string className)
+		{
+			try { System.Reflection.Assembly.Load("Plugins"); } catch (Exception) { }
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (Type t in assembly.GetTypes())
+					if (typeof(JavaStandIn).IsAssignableFrom(t) && !t.IsAbstract && ((JavaClassAttribute)Attribute.GetCustomAttribute(t, typeof(JavaClassAttribute)))?.Name == className)
+						return classes[className] = a => (JavaStandIn)Activator.CreateInstance(t, a == null ? new object[0] : new object[] { a });
+			return null;
 		}
 	}
 
