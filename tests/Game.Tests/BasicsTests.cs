@@ -9,8 +9,8 @@ public class BasicsTests
 	[Fact]
 	public void SavedPreferences_WrittenOnForceSavePauseAndQuit_ReadBackInANewRun()
 	{
-		string dir = Runs.Fresh();
-		BetterPrefs prefs = Runs.Prefs();
+		string dir = TestGame.Fresh();
+		BetterPrefs prefs = TestGame.Prefs();
 		DateTime when = new DateTime(2021, 3, 4, 5, 6, 7);
 		BetterPrefs.SetString("name", "Anna");
 		BetterPrefs.SetInt("coins", 1);
@@ -30,8 +30,8 @@ public class BasicsTests
 		Application.Quit();
 		Assert.Equal("Bea", PlayerPrefs.GetString("name"));
 
-		Runs.Fresh(dir);
-		Runs.Prefs();
+		TestGame.Fresh(dir);
+		TestGame.Prefs();
 		Assert.Equal("Bea", BetterPrefs.GetString("name"));
 		Assert.Equal(42, BetterPrefs.GetInt("coins"));
 		Assert.False(BetterPrefs.GetBool("music"));
@@ -41,7 +41,7 @@ public class BasicsTests
 	[Fact]
 	public void Logging_GoesThroughDebug_WithTimestampAndCaller()
 	{
-		Runs.Fresh();
+		TestGame.Fresh();
 		var logged = new List<KeyValuePair<string, LogType>>();
 		Application.LogCallback listen = (text, stack, type) => logged.Add(new KeyValuePair<string, LogType>(text, type));
 		Application.logMessageReceived += listen;
@@ -66,7 +66,7 @@ public class BasicsTests
 	[Fact]
 	public void MainThreadQueue_RunsAnotherThreadsActionInTheNextUpdate()
 	{
-		Runs.Fresh();
+		TestGame.Fresh();
 		Threader.Init();
 		int ranOn = -1;
 		Thread other = new Thread(() => Threader.RunOnUIThread(() => ranOn = Environment.CurrentManagedThreadId));
@@ -80,7 +80,7 @@ public class BasicsTests
 	[Fact]
 	public void DownloadWithFallback_GivesTheFirstServedUrl_OrNull()
 	{
-		Runs.Fresh();
+		TestGame.Fresh();
 		WWW served = null, none = new WWW("http://nowhere.test/");
 		new MultiWWW(w => served = w, "http://fallback.test/missing.txt", "http://nowhere.test/hello.txt", "http://fallback.test/hello.txt");
 		new MultiWWW(w => none = w, "http://fallback.test/missing.txt", "http://nowhere.test/hello.txt");

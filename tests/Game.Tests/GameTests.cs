@@ -7,22 +7,6 @@ using Xunit;
 
 public class GameTests
 {
-	// The Game scene at level n, built by the player's own builder, in a new run with its own saved data
-	// (where the level was played before, its tutorial stays away).
-	static sc_Grid Play(int level, bool played = false)
-	{
-		Engine.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Input.SetDeviceOrientation(DeviceOrientation.Portrait);
-		if (played) PlayerPrefs.SetString("S_" + (level - 1), "1");
-		Scenes.Register();
-		Scenes.Persistent();
-		MatchManager.Instance.levelNumber = level - 1;
-		Engine.LoadSceneNow("Game");
-		Engine.RunSeconds(1f);
-		return GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>();
-	}
-
 	// A path of adjacent selectable tiles, min to max long, that spells a dictionary word (or, with valid false, not one);
 	// a double-letter tile (or the slot "twice") may be used twice.
 	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
@@ -51,7 +35,7 @@ public class GameTests
 	[InlineData(20)]
 	public void LoadLevelN(int n)
 	{
-		sc_Grid grid = Play(n);
+		sc_Grid grid = TestGame.Level(n);
 		var level = new GridSaveStruct();
 		level.FromJson(Resources.Load<TextAsset>("Level Data/level_" + n).text);
 		Assert.Equal((level.width, level.height), (grid.width, grid.height));
@@ -81,7 +65,7 @@ public class GameTests
 	[Fact]
 	public void MakeAWord()
 	{
-		sc_Grid grid = Play(5);
+		sc_Grid grid = TestGame.Level(5);
 		string before = Letters(grid);
 		Assert.True(Player.Drag(FindPath(grid, false)));
 		Engine.RunSeconds(2f);
@@ -106,7 +90,7 @@ public class GameTests
 	[Fact]
 	public void TiltTurnsGravity()
 	{
-		sc_Grid grid = Play(1, true);
+		sc_Grid grid = TestGame.Level(1, true);
 		Input.SetDeviceOrientation(DeviceOrientation.LandscapeRight);
 		Assert.True(Player.Drag(Enumerable.Range(0, 6).Select(x => (x, 0)).ToArray()));
 		Engine.RunSeconds(3f);
@@ -123,7 +107,7 @@ public class GameTests
 	[Fact]
 	public void WinRunsTheEndBonus()
 	{
-		sc_Grid grid = Play(3);
+		sc_Grid grid = TestGame.Level(3);
 		MatchManager m = MatchManager.Instance;
 		while (m.Scores.tilesDestroyed < m.levelRules.objective_tilesToDestroy)
 		{
@@ -144,7 +128,7 @@ public class GameTests
 	[Fact]
 	public void SpecialTiles()
 	{
-		sc_Grid grid = Play(53);
+		sc_Grid grid = TestGame.Level(53);
 		List<sc_Slot> slots = grid.slots.Cast<sc_Slot>().ToList(), word = null;
 		Func<List<sc_Slot>, IEnumerable<sc_Slot>> rocksBeside = p => p.SelectMany(s => Sides.Select(d => s.GetNeighbour(d))).Where(n => n != null && n.Tile != null && n.Tile.isRock).Distinct();
 		(int, int)[] path = FindPath(grid, true, 3, p => p.Any(s => s.slotType >= sc_Slot.SlotType.Jelly_3) && rocksBeside(p).Any() && !p.Any(s => s.Tile.tileType == sc_Tile.TileType.Bomb));
@@ -170,7 +154,7 @@ public class GameTests
 	[Fact]
 	public void LineExploderAfterTenLetters()
 	{
-		sc_Grid grid = Play(5);
+		sc_Grid grid = TestGame.Level(5);
 		MatchManager m = MatchManager.Instance;
 		(int x, int y) last = (0, 0);
 		while (m.Scores.tilesDestroyed < 10)
@@ -199,7 +183,7 @@ public class GameTests
 	[Fact]
 	public void PowerUps()
 	{
-		sc_Grid grid = Play(5);
+		sc_Grid grid = TestGame.Level(5);
 		MatchManager m = MatchManager.Instance;
 		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.Powerup_Hammer; // as the power-up popup leaves it once bought
 		Assert.True(Player.Drag((2, 2)));
@@ -226,7 +210,7 @@ public class GameTests
 	[InlineData(53)] // the bomb reaches 0
 	public void LostLevel(int n)
 	{
-		sc_Grid grid = Play(n);
+		sc_Grid grid = TestGame.Level(n);
 		MatchManager m = MatchManager.Instance;
 		for (int i = 0; i < 20 && !sc_GameReferee.Instance.gameHasEnded; i++)
 		{
@@ -242,7 +226,7 @@ public class GameTests
 	[Fact]
 	public void HintAndReshuffle()
 	{
-		sc_Grid grid = Play(5);
+		sc_Grid grid = TestGame.Level(5);
 		Engine.RunSeconds(7f);
 		List<sc_Tile> hinted = grid.slots.Cast<sc_Slot>().Select(s => s.Tile).Where(t => t.GetComponent<BouncyScale>().speed == 11f).ToList();
 		Assert.True(hinted.Count >= 2);

@@ -6,7 +6,7 @@ public class ManagerTests
 	[Fact]
 	public void CoinsAndLives_SurviveRestart_AndASpentLifeComesBack()
 	{
-		string dir = TestGame.NewDataDir();
+		string dir = TestGame.Fresh();
 		Manager manager = TestGame.Start(dir);
 		Assert.Equal(5, manager.Lifes);
 		manager.Coins += 40;

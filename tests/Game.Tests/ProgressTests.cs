@@ -6,7 +6,7 @@ public class ProgressTests
 	[Fact]
 	public void BestScoreStarsAndNextLevel_AreReadBackAfterRestart()
 	{
-		string dir = TestGame.NewDataDir();
+		string dir = TestGame.Fresh();
 		TestGame.Start(dir);
 		int twoStars = Mathf.CeilToInt(Rules.GetLevelRules(0).Value.stars_thresholds[1]);
 		Assert.Equal(-1, SocialManager.GetScore(0));

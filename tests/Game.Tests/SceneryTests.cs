@@ -15,7 +15,7 @@ public class SceneryTests
 	[Fact]
 	public void Scenery_MovesScalesAndFadesItsObjects()
 	{
-		Runs.Fresh();
+		TestGame.Fresh();
 		AnimationCurve ease = AnimationCurve.EaseInOut(0, 0, 1, 1);
 
 		BatAnimation bat = Ui<BatAnimation>("Bat");

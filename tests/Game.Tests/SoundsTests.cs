@@ -7,8 +7,8 @@ public class SoundsTests
 	[Fact]
 	public void Sounds_PlayByNameIgnoringCase_ControlledById_SilentWithEffectsOff()
 	{
-		Runs.Fresh();
-		Runs.Prefs();
+		TestGame.Fresh();
+		TestGame.Prefs();
 		Manager manager = new GameObject("Manager").AddComponent<Manager>();
 		GameObject audio = new GameObject("Audio");
 		audio.SetActive(false);

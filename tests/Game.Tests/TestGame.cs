@@ -1,36 +1,54 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
-// A run of the game as the player starts it: a persistent object with BetterPrefs (Encrypted off) and Manager.
+// A new run of the game as the player starts it: its own data folder, the engine's objects forgotten, the scenes
+// registered and built by the player's own builders.
 static class TestGame
 {
-	public static string NewDataDir()
+	public static string Fresh(string dir = null)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		dir = dir ?? Directory.CreateTempSubdirectory("game-test-").FullName;
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		Engine.Reset();
+		Input.SetDeviceOrientation(DeviceOrientation.Portrait);
+		Scenes.Register();
 		return dir;
 	}
 
-	public static Manager Start(string dataDir)
+	// BetterPrefs alone, as the scenes hold it: Encrypted off.
+	public static BetterPrefs Prefs()
 	{
-		Engine.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-		GameObject go = new GameObject("Manager");
-		go.SetActive(false);
-		BetterPrefs prefs = go.AddComponent<BetterPrefs>();
-		typeof(BetterPrefs).GetField("Encrypted", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefs, false);
-		Manager manager = go.AddComponent<Manager>();
-		go.SetActive(true);
+		BetterPrefs prefs = new GameObject("BetterPrefs").AddComponent<BetterPrefs>();
+		Scenes.Set(prefs, "Encrypted", false);
+		return prefs;
+	}
+
+	// The persistent objects (Manager with BetterPrefs, MatchManager) on the data in dir, after their first frame.
+	public static Manager Start(string dir = null)
+	{
+		Fresh(dir);
+		Scenes.Persistent();
 		Engine.Step();
-		return manager;
+		return Manager.Instance;
 	}
 
 	// Quits (prefs saved to the PlayerPrefs file) and starts a new run on the same data.
-	public static Manager Restart(string dataDir)
+	public static Manager Restart(string dir)
 	{
 		Application.Quit();
-		return Start(dataDir);
+		return Start(dir);
+	}
+
+	// The Game scene at level n in a new run (where the level was played before, its tutorial stays away).
+	public static sc_Grid Level(int level, bool played = false)
+	{
+		Fresh();
+		if (played) PlayerPrefs.SetString("S_" + (level - 1), "1");
+		Scenes.Persistent();
+		MatchManager.Instance.levelNumber = level - 1;
+		Engine.LoadSceneNow("Game");
+		Engine.RunSeconds(1f);
+		return GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>();
 	}
 }
