@@ -94,6 +94,7 @@ public static class GameScene
 		ui.wordLetterColorNormal = Color.white;
 		ui.wordLetterColorOK = Color.green;
 
+		CoinsPanel.Build(t);
 		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }) root.SetActive(true);
 	}
 

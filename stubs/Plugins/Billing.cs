@@ -14,23 +14,27 @@ public static class GoogleIABManager
 	public static event Action<GooglePurchase> purchaseSucceededEvent, consumePurchaseSucceededEvent;
 	public static event Action<string> purchaseFailedEvent, consumePurchaseFailedEvent;
 	internal static void BillingSupported() { billingSupportedEvent?.Invoke(); }
-	internal static void Purchased(GooglePurchase p, string error) { if (p != null) purchaseSucceededEvent?.Invoke(p); else purchaseFailedEvent?.Invoke(error); }
+	internal static void Purchased(GooglePurchase p, string error)
+	{
+		Debug.Log("billing: " + (p != null ? "purchased " + p.productId : "purchase failed: " + error));
+		if (p != null) purchaseSucceededEvent?.Invoke(p); else purchaseFailedEvent?.Invoke(error);
+	}
 	internal static void Consumed(GooglePurchase p, string error) { if (p != null) consumePurchaseSucceededEvent?.Invoke(p); else consumePurchaseFailedEvent?.Invoke(error); }
 }
 
 public static class GoogleIAB
 {
-	// Only a test may set this, to have purchases answered paid.
-	public static bool TestPaid;
+	// Purchases answered paid: internal, so only the tests' code (Game.Tests, see Plugins.csproj) can set it.
+	internal static bool TestPaid;
 	static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
 
 	// The store's products: SKU, title, price.
 	internal static readonly string[][] Products =
 	{
-		new[] { "coins_1", "50 monete", "€ 0,99" }, new[] { "coins_2", "300 monete", "€ 4,99" },
-		new[] { "coins_3", "750 monete", "€ 9,99" }, new[] { "coins_4", "1250 monete", "€ 14,99" },
-		new[] { "special_1", "Offerta 1", "€ 0,79" }, new[] { "special_2", "Offerta 2", "€ 3,99" },
-		new[] { "special_3", "Offerta 3", "€ 7,99" }, new[] { "special_4", "Offerta 4", "€ 11,99" },
+		new[] { "coins_1", "50 monete", "€0,99" }, new[] { "coins_2", "300 monete", "€4,99" },
+		new[] { "coins_3", "750 monete", "€9,99" }, new[] { "coins_4", "1250 monete", "€14,99" },
+		new[] { "special_1", "Offerta 1", "€0,79" }, new[] { "special_2", "Offerta 2", "€3,99" },
+		new[] { "special_3", "Offerta 3", "€7,99" }, new[] { "special_4", "Offerta 4", "€11,99" },
 	};
 
 	public static void purchaseProduct(string sku)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // A new run of the game as the player starts it: its own data folder, the engine's objects forgotten, the scenes
@@ -11,6 +12,9 @@ static class TestGame
 		dir = dir ?? Directory.CreateTempSubdirectory("game-test-").FullName;
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Engine.Reset();
+		// The billing plugin and IAPManager as a new program finds them (their statics outlive a run in the test process).
+		typeof(IAPManager).TypeInitializer.Invoke(null, null);
+		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) f.SetValue(null, null);
 		Input.SetDeviceOrientation(DeviceOrientation.Portrait);
 		Scenes.Register();
 		return dir;
@@ -40,10 +44,12 @@ static class TestGame
 		return Start(dir);
 	}
 
-	// The Game scene at level n in a new run (where the level was played before, its tutorial stays away).
-	public static sc_Grid Level(int level, bool played = false)
+	// The Game scene at level n in a new run (where the level was played before, its tutorial stays away; saved is
+	// what the run finds saved).
+	public static sc_Grid Level(int level, bool played = false, Action saved = null)
 	{
 		Fresh();
+		if (saved != null) saved();
 		if (played) PlayerPrefs.SetString("S_" + (level - 1), "1");
 		Scenes.Persistent();
 		MatchManager.Instance.levelNumber = level - 1;
