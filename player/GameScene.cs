@@ -93,6 +93,7 @@ public static class GameScene
 		ui.boomFallCurve = ui.boolScaleCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		ui.wordLetterColorNormal = Color.white;
 		ui.wordLetterColorOK = Color.green;
+		GameScreens.Build(ui, t, grid);
 
 		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }) root.SetActive(true);
 	}

@@ -731,7 +731,7 @@ public class GameUI : MonoBehaviour
 		parameters.Add("points",
 			MatchManager.Instance.Scores.score.ToString());
 		parameters.Add("stars",
-			SocialManager.GetStars(MatchManager.Instance.Scores.score));
+			System.Linq.Enumerable.Count(MatchManager.Instance.levelRules.stars_thresholds, t => MatchManager.Instance.Scores.score >= t));
 		parameters.Add("letters",
 			new string(MatchManager.Instance.Scores.sentenceFound));
 		parameters.Add("tiles",

@@ -40,7 +40,7 @@ public class Rock_destroy_fx : MonoBehaviour {
 			{
 
 				TL.WakeUp();
-				TL.WakeUp();
+				TR.WakeUp();
 				BL.WakeUp();
 				BR.WakeUp();
 

@@ -9,18 +9,18 @@ public class TutorialUI : MonoBehaviour
 	public const int LEVEL_HELP = 6;
 	static readonly string[][] MESSAGES = new string[][]
 	{
-		new string[] { "Benvenuto! Forma parole con le lettere della griglia.", "*Trascina il dito su lettere vicine per formare una parola.", "Bravo! Le lettere usate spariscono.", "In alto vedi quante lettere devi ancora usare.", "Ogni parola costa una mossa.", "*Ora forma un'altra parola." },
+		new string[] { "Forma parole con le lettere della griglia.", "*Trascina il dito su lettere vicine per formare una parola.", "Le lettere usate spariscono.", "In alto vedi quante lettere devi ancora usare.", "Ogni parola costa una mossa.", "*Ora forma un'altra parola." },
 		new string[] { "*Usa le lettere sulla gelatina per farla scoppiare.", "Scoppia tutte le gelatine per vincere." },
-		new string[] { "In questo livello devi completare la frase.", "*Forma una parola con una lettera della frase.", "Bene! La lettera appare nella frase.", "*Continua fino a completare la frase." },
-		new string[] { "Porta il personaggio fino in fondo.", "*Usa le lettere sotto il personaggio per farlo scendere.", "Il personaggio scende dove sparisce una lettera.", "*Fallo scendere ancora.", "*Portalo fino in fondo per vincere." },
-		new string[] { "Le parole lunghe riempiono la barra del bonus.", "*Forma una parola lunga.", "*Forma un'altra parola.", "La barra è piena: è apparsa una lettera speciale.", "*Usa la lettera speciale per farla esplodere." },
-		new string[] { "Attento alle bombe!", "Ogni parola fa scendere il loro contatore.", "*Usa la bomba in una parola prima che esploda." },
+		new string[] { "In questo livello devi completare la frase.", "*Forma una parola con una lettera della frase.", "La lettera trovata appare nella frase.", "*Continua fino a completare la frase." },
+		new string[] { "Porta il personaggio fino in fondo.", "*Usa le lettere sotto il personaggio per farlo scendere.", "Puoi anche inclinare il telefono.", "*Fallo scendere ancora.", "*Portalo fino in fondo per vincere." },
+		new string[] { "Le parole lunghe riempiono la barra del bonus.", "*Forma una parola lunga.", "*Forma un'altra parola.", "Con la barra piena appare una lettera speciale.", "*Usa la lettera speciale per farla esplodere." },
+		new string[] { "Attento alle bombe!", "Ogni parola fa scendere il contatore delle bombe.", "*Usa la bomba in una parola prima che esploda." },
 		new string[0],
 		new string[] { "Ecco il martello!", "Il primo è in regalo.", ">Tocca il martello in basso.", ">Tocca Utilizza.", "*Tocca una lettera per romperla." },
-		new string[] { "Ecco il raddoppio!", "Il primo è in regalo.", ">Tocca il raddoppio in basso.", ">Tocca Utilizza.", "La prossima parola vale il doppio.", "*Forma una parola." },
+		new string[] { "Ecco il raddoppio!", "Il primo è in regalo.", ">Tocca il raddoppio in basso.", ">Tocca Utilizza.", "Il raddoppio ti fa usare una lettera due volte.", "*Tocca una lettera e usala due volte in una parola." },
 		new string[] { "Ecco la bomba!", "La prima è in regalo.", ">Tocca la bomba in basso.", ">Tocca Utilizza.", "*Tocca una lettera per farla esplodere." },
 		new string[] { "I sassi si rompono con le parole accanto.", "*Forma una parola accanto a un sasso." },
-		new string[] { "Le lettere col lucchetto non si possono usare.", "*Forma una parola: i lucchetti si aprono.", "Alla parola dopo si richiudono.", "*Usa una lettera aperta prima che si richiuda." },
+		new string[] { "Le lettere col lucchetto non si possono usare.", "*Forma una parola per aprire i lucchetti.", "Alla parola dopo si richiudono.", "*Usa una lettera aperta prima che si richiuda." },
 	};
 
 	public Text messageText;
