@@ -46,7 +46,7 @@ public static class GameScene
 
 		GameObject uiGo = Root("GameUI", typeof(RectTransform), typeof(Canvas));
 		GameUI ui = uiGo.AddComponent<GameUI>();
-		Transform t = uiGo.transform, header = Child(t, "Header"), footer = Child(t, "Footer");
+		Transform t = uiGo.transform, header = Child(t, "Header");
 		ui.gameReferee = referee;
 		ui.moves = Child(header, "Moves", typeof(Image));
 		Child(ui.moves, "Dark/Light/Text", typeof(Text));
@@ -69,7 +69,6 @@ public static class GameScene
 		Child(ui.objectives, "3/Arrow/Char", typeof(Image));
 		Transform word = Child(t, "Word");
 		for (int i = 0; i < 12; i++) Child(word, i + "/Letter", typeof(Image));
-		Child(t, "Bottom");
 		foreach (string n in new[] { "B", "O1", "O2", "M", "Flare1", "Flare2" }) Child(t, "Boom/" + n, typeof(Image));
 		Button(t, "Share", ui.Share);
 		Button(t, "Help", ui.OpenLevelHelpPopup);
@@ -82,21 +81,15 @@ public static class GameScene
 		Anim(ui.finalAvatarAnimation.gameObject, null, 2f);
 		ui.finalAvatarAnimation.gameObject.SetActive(false);
 
-		Transform line2 = Child(footer, "FooterLine");
-		Child(line2, "PowerUp Helper/Icon Container/Icon/Image", typeof(Image));
-		Child(line2, "Home/Button", typeof(Image), typeof(Button));
-		for (int i = 0; i < 3; i++) Child(line2, "Buy/" + i + "/Button/Icon", typeof(Image), typeof(Outline)).parent.gameObject.AddComponent<Button>();
-		ui.footerLineUI = line2.gameObject.AddComponent<FooterLineUI>();
-
 		ui.letterSprites = "abcdefghijklmnopqrstuvwxyz".Select(c => Resources.Load<Sprite>("letter_" + c)).ToArray();
 		ui.tokenSprites = Enumerable.Range(0, 9).Select(i => Resources.Load<Sprite>("token_" + i)).ToArray();
 		ui.boomFallCurve = ui.boolScaleCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		ui.wordLetterColorNormal = Color.white;
 		ui.wordLetterColorOK = Color.green;
-		GameScreens.Build(ui, t, grid);
+		GameObject[] screens = GameScreens.Build(ui, t, grid, referee);
 
 		CoinsPanel.Build(t);
-		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }) root.SetActive(true);
+		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }.Concat(screens)) root.SetActive(true);
 	}
 
 	static void RegisterPrefabs()

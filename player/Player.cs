@@ -75,7 +75,7 @@ public class Player
 	// An active object by name or by the end of its path.
 	public static GameObject FindActive(string name)
 	{
-		return Engine.AllObjects().Where(g => g.activeInHierarchy).FirstOrDefault(g => g.name == name || PathOf(g).EndsWith("/" + name));
+		return Engine.AllObjects().Where(g => g.activeInHierarchy).FirstOrDefault(g => g.name == name || ("/" + PathOf(g)).EndsWith("/" + name));
 	}
 
 	static string PathOf(GameObject go)
@@ -165,7 +165,7 @@ public class Player
 		return c + jelly;
 	}
 
-	// The scene as text: the scene name, then each active panel's texts and buttons.
+	// The scene as text: the scene name, then each active panel's texts and buttons; coins, lives and the sound settings.
 	public static List<string> Screen()
 	{
 		var lines = new List<string> { "scene: " + Engine.LoadedScene };
@@ -176,6 +176,8 @@ public class Player
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add(PathOf(go) + ": \"" + text.text.Replace("\n", " ") + "\"");
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");
 		}
+		Manager m = Manager.Instance;
+		if (m != null) lines.Add("coins " + m.Coins + ", lives " + m.Lifes + ", music " + (m.Music ? "on" : "off") + ", effects " + (m.Effects ? "on" : "off"));
 		lines.AddRange(GridView());
 		return lines;
 	}

@@ -50,6 +50,7 @@ public class QuitConfirmUI : MonoBehaviour
 
         settingsOverlay.gameObject.SetActive(false);
         settingsOverlay.GetComponent<UnityEngine.UI.Button>().interactable = true;
+        GameUI.Instance.grid.EnableInput(true);
     }
 
     public void ReturnToMenu()

@@ -156,6 +156,7 @@ public class SettingsManager : MonoBehaviour {
 
 		animating = false;
 		open = false;
+		if (inGame && hideOverlay) GameUI.Instance.grid.EnableInput(true);
 		Background.SetActive (!hideOverlay);
 		gameObject.SetActive(false);
 		if (UiController.Instance != null) {

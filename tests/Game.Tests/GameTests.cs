@@ -219,7 +219,7 @@ public class GameTests
 		}
 		Assert.Equal(n == 53 ? (8, 1) : (m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
 		Assert.False(sc_GameReferee.Instance.enabled);
-		Assert.False(grid.slots[0, 0].GetComponent<sc_SlotInput>().enabled);
+		Assert.Equal(sc_Grid.Status.Frozen, grid.currentStatus); // the moves-over popup gives the slots their input back
 		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
 	}
 

@@ -53,4 +53,81 @@ public class InGameTests
 		Assert.Null(Find("GameStart"));
 		Assert.True(InputOn(grid));
 	}
+
+	// A word on the grid (waiting for the grid to take input), then time for it to settle.
+	static void Word(sc_Grid grid, float wait = 2f)
+	{
+		Assert.True(Player.Drag(GameTests.FindPath(grid, true, 3)));
+		Engine.RunSeconds(wait);
+	}
+
+	[Fact]
+	public void Tutorial()
+	{
+		sc_Grid grid = TestGame.Level(1);
+		TutorialUI tutorial = GameUI.Instance.tutorialUI;
+		Engine.RunSeconds(3f);
+		Assert.Equal((0, 0, false), (tutorial.currentIndex, tutorial.currentMessage, InputOn(grid)));
+		Assert.Equal("Forma parole con le lettere della griglia.", Text("Tutorial/Text"));
+		Click("Tutorial/Continue");
+		Assert.Null(Find("Tutorial/Continue")); // waits for a move
+		Word(grid);
+		Assert.Equal(2, tutorial.currentMessage);
+		for (int i = 0; i < 3; i++) Click("Tutorial/Continue");
+		Assert.Equal("Ora forma un'altra parola.", Text("Tutorial/Text"));
+		Word(grid);
+		Assert.Equal(-1, tutorial.currentIndex);
+		Assert.Null(Find("Tutorial"));
+		Assert.True(InputOn(grid));
+		Assert.True(BetterPrefs.GetBool("T_0", false));
+		Engine.LoadSceneNow("Game");
+		Engine.RunSeconds(1f);
+		Assert.True(MatchManager.Instance.levelRules.powerup_xploder);
+		Assert.Equal(-1, GameUI.Instance.tutorialUI.currentIndex);
+	}
+
+	[Fact]
+	public void LevelHelp()
+	{
+		TestGame.Level(2, true);
+		Assert.Null(Find("GameUI/Help"));
+		TestGame.Level(12, true);
+		Engine.RunSeconds(3f);
+		Click("GameUI/Help");
+		Assert.Equal((TutorialUI.LEVEL_HELP, "https://video.example/help/level_12.html"), (GameUI.Instance.tutorialUI.currentIndex, GameUI.Instance.tutorialUI.helpVideoURL));
+		Assert.StartsWith("Fai cadere il segnalino", Text("Tutorial/Text"));
+		Assert.NotNull(Find("Tutorial/Video"));
+		Click("Tutorial/Continue");
+		Assert.Null(Find("Tutorial"));
+	}
+
+	[Fact]
+	public void EndScreenWon()
+	{
+		var logs = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, stack, type) => logs.Add(text);
+		sc_Grid grid = TestGame.Level(3);
+		MatchManager m = MatchManager.Instance;
+		int coins = Manager.Instance.Coins;
+		Application.logMessageReceived += log;
+		try
+		{
+			while (!sc_GameReferee.Instance.gameHasEnded) Word(grid, 1f);
+			Engine.RunSeconds(20f);
+		}
+		finally { Application.logMessageReceived -= log; }
+		int stars = m.levelRules.stars_thresholds.Count(t => m.Scores.score >= t);
+		Assert.True(stars > 0);
+		Assert.Contains(logs, l => l.StartsWith("Analytics GameWon") && l.Contains("stars=" + stars + ","));
+		Assert.Equal("LIVELLO 3", Text("Game End/Top/Level"));
+		Assert.Equal(m.Scores.score.ToString(), Text("Center/Back/Scores/Score/Value"));
+		Assert.Equal(m.Scores.score.ToString(), Text("Center/Back/Scores/Best/Value"));
+		Assert.Equal("+" + 3 * stars + "!", Text("Coins/Back/Value/Text"));
+		Assert.Equal(coins + 3 * stars, Manager.Instance.Coins);
+		Assert.Equal(stars, Enumerable.Range(1, 3).Count(i => Find("Stars/Star" + i + "/Unlocked").transform.localScale == Vector3.one));
+		Assert.Equal((m.Scores.score, 0), (SocialManager.GetScore(2), SocialManager.GetScore(3)));
+		Assert.Equal("AVANTI", Text("Center/Continue Button/Text"));
+		Click("Center/Continue Button");
+		Assert.Equal(("Home", 2), (Engine.LoadedScene, Manager.FinishedLevel));
+	}
 }
