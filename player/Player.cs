@@ -177,6 +177,7 @@ public class Player
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");
 		}
 		lines.AddRange(GridView());
+		lines.AddRange(HomeScene.MapView());
 		return lines;
 	}
 

@@ -6,8 +6,8 @@ public static class Scenes
 {
 	public static void Register()
 	{
-		Engine.RegisterScene("Splash", Common);
-		Engine.RegisterScene("Home", Common);
+		Engine.RegisterScene("Splash", SplashScene.Build);
+		Engine.RegisterScene("Home", HomeScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
 	}
 

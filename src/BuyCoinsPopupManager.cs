@@ -35,9 +35,9 @@ public class BuyCoinsPopupManager : MonoBehaviour
 
 	void Awake()
 	{
-		if(Application.loadedLevelName == "Home" || Application.loadedLevelName == "Splash") return;
 		r = GetComponent<RectTransform>();
 		bgImage = Background.GetComponent<Image>();
+		if(Application.loadedLevelName == "Home" || Application.loadedLevelName == "Splash") return;
 		gameObject.SetActive(false);
 
 		if (transform.Find("Top/Container_left/Box/Text"))

@@ -359,7 +359,7 @@ public class LevelPopupUI : MonoBehaviour
             UiController.Instance.SetPopupOpen(-1);
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         Manager.OnFacebookLogin -= FacebookLoginDone;
     }

@@ -102,7 +102,7 @@ public class SettingsManager : MonoBehaviour {
 
 		Destroy (CloseButton.GetComponent<Bouncy> ());
 		CloseButton.gameObject.SetActive (true);
-		CloseButton.transform.position = GameUI.Instance.footerLineUI.transform.Find ("Home").transform.position;
+		if (GameUI.Instance != null) CloseButton.transform.position = GameUI.Instance.footerLineUI.transform.Find ("Home").transform.position;
 		CloseButton.AddComponent<Bouncy> ();
 		open = true;
 		if (UiController.Instance != null) {
