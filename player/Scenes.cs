@@ -22,6 +22,7 @@ public static class Scenes
 	// Manager with BetterPrefs (Encrypted off), and MatchManager.
 	public static void Persistent()
 	{
+		DeviceServices.Persistent();
 		if (Manager.Instance == null)
 		{
 			var go = new GameObject("Manager");

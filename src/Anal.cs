@@ -12,7 +12,7 @@ public class Anal : MonoBehaviour
 	static GoogleAnalyticsV3 Instance;
 	static bool instantiated = false;
 
-	static readonly string CUSTOM_EVENT_BASEURL = "http://203.0.113.10/";
+	public static string CUSTOM_EVENT_BASEURL = "http://203.0.113.10/";
 
 	public static bool IsReady()
 	{

@@ -92,10 +92,11 @@ public class AndroidPush : MonoBehaviour, PushInterface
 		if(_pushService == null)
 			_pushService = App42API.BuildPushNotificationService();
 		
+		myUserID = myUserID ?? userID;
 		if(receiver != null && _pushService != null && myUserID != null)
 		{
 			// The new subscription starts only from Unsubscribe's callback, after the token delete
-			// finishes; if no token is recorded, Unsubscribe returns without calling back.
+			// finishes, or at once if no token is recorded.
 			Unsubscribe((s)=>{
 				Subscribe(userID, channels);
 			});
@@ -120,6 +121,8 @@ public class AndroidPush : MonoBehaviour, PushInterface
 			BetterPrefs.SetBool("Push_Stored_Token", false, false);
 			_pushService.DeleteDeviceToken(myUserID, BetterPrefs.GetString("Push_Dev_ID", "-"), new VoidCallback(callback));
 		}
+		else if(callback != null)
+			callback(true);
 	}
 	
 	private void RegisterPush(string deviceID)

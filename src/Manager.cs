@@ -70,6 +70,7 @@ public class Manager : MonoBehaviour
 		WordValidator.Init(this, "dictionary");
 		IAPManager.Init(null);
 		GooglePlayGames.Init();
+		SocialManager.notificationData = SocialManager.GetNotificationData();
 	}
 
 	void Tick()

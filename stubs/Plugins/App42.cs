@@ -90,6 +90,9 @@ namespace com.shephertz.app42.paas.sdk.csharp.pushNotification
 	// Keeps what it is given (tokens, channels, sent messages); delivery to the device is not made here.
 	public class PushNotificationService
 	{
+		// A message for a user goes to each of that user's device tokens (the device push plugin's stand-in listens).
+		public static event Action<string, string> Delivered;
+
 		public void StoreDeviceToken(string userName, string deviceToken, string deviceType, App42CallBack callback)
 		{
 			Server.Call(callback, data => { Server.Obj(Server.Obj(data, "devices"), userName)[deviceToken] = deviceType; return new PushNotification { userName = userName, deviceToken = deviceToken }; });
@@ -116,6 +119,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.pushNotification
 			Server.Call(callback, data =>
 			{
 				Server.Arr(data, "sent").Add(new JsonObject { ["user"] = userName, ["message"] = message, ["date"] = DateTime.UtcNow.ToString("o") });
+				if (data["devices"]?[userName] is JsonObject tokens) foreach (var t in tokens) Delivered?.Invoke(t.Key, message);
 				return new PushNotification { userName = userName, message = message };
 			});
 		}

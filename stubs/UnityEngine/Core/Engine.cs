@@ -43,8 +43,9 @@ namespace UnityEngine
 			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || uri.Host.Length == 0) return null;
 			string path = Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/');
 			if (path.Length == 0 || path.EndsWith("/")) path += "index.html";
-			if (uri.Query.Length > 1) path += uri.Query;
 			string file = System.IO.Path.Combine(ProjectRoot, "stubs", "web", uri.Host, path);
+			// A file for this exact query first, else the one for the path (a server script answering any query).
+			if (uri.Query.Length > 1 && System.IO.File.Exists(file + uri.Query)) return file + uri.Query;
 			return System.IO.File.Exists(file) ? file : null;
 		}
 

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class DeviceTests
+{
+	readonly List<string> log = new List<string>();
+
+	// A new process for the device services: their static handles (the Java bridge, the analytics object, the
+	// dictionary's state) as at the app's start; the log collected.
+	public DeviceTests()
+	{
+		Set(typeof(GooglePlayGames), "jc", null);
+		Set(typeof(SocialManager).GetNestedType("App42", BindingFlags.NonPublic), "push", null);
+		Set(typeof(Anal), "instantiated", false);
+		Set(typeof(WordValidator), "inited", false);
+		Set(typeof(WordValidator), "words", new Dictionary<string, bool>());
+		Application.logMessageReceived += (text, stack, type) => log.Add(text);
+	}
+
+	static void Set(Type t, string field, object value) { t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value); }
+
+	[Fact]
+	public void PlayGames_SignsIn_AndAchievementsAreAnsweredOnce()
+	{
+		TestGame.Start();
+		Assert.False(SocialManager.GPG.IsLoggedIn);
+		Manager.Instance.GooglePlusLogin(null);
+		Engine.Step();
+		Assert.True(SocialManager.GPG.IsLoggedIn);
+		Assert.Equal((PlayGamesStandIn.PlayerId, PlayGamesStandIn.PlayerName), (SocialManager.GPG.ID, SocialManager.GPG.Name));
+
+		MatchManager.Instance.levelNumber = 0;
+		Engine.LoadSceneNow("Game");
+		Engine.RunSeconds(1f);
+		Assert.All(Achievement.GIOCA_X_VOLTE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +1 = 1"));
+	}
+
+	[Fact]
+	public void Push_LoginRegistersTheDevice_AndAMessageArrives()
+	{
+		string dir = TestGame.Fresh();
+		TestGame.Start(dir);
+		Manager.Instance.FacebookLogin(null);
+		Engine.RunSeconds(2f);
+		Func<JsonNode> server = () => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "app42.json")));
+		string user = SocialManager.FBook.ID;
+		Assert.Equal("Android", (string)server()["devices"][user][App42PushServiceStandIn.Token]);
+		Assert.Contains(user, server()["channels"]["All"].AsArray().Select(u => (string)u));
+
+		Set(typeof(SocialManager).GetNestedType("App42", BindingFlags.NonPublic), "push", null);
+		TestGame.Restart(dir); // a returning user registers again: the token deleted, then stored anew
+		Engine.RunSeconds(2f);
+		Assert.Equal("Android", (string)server()["devices"][user][App42PushServiceStandIn.Token]);
+		Assert.True(BetterPrefs.GetBool("Push_Stored_Token"));
+
+		Manager.Log = true;
+		try
+		{
+			SocialManager.SendPushToUser(user, new NotificationData("Sfida", "Luca ti ha superato", "100002", 1));
+			Engine.RunFrames(2);
+		}
+		finally { Manager.Log = false; }
+		Assert.Contains(log, l => l.StartsWith("NOTIFICATION") && l.Contains("Title: Sfida") && l.Contains("Message: Luca ti ha superato"));
+	}
+
+	[Fact]
+	public void Notifications_ThemeReminderScheduledAndCleared_LaunchPayloadParsed()
+	{
+		Environment.SetEnvironmentVariable("LAUNCH_NOTIFICATION", "{\"title\":\"VerBoom\",\"alert\":\"Premio!\",\"link\":\"-\",\"type\":2}");
+		try { TestGame.Start(); }
+		finally { Environment.SetEnvironmentVariable("LAUNCH_NOTIFICATION", null); }
+		NotificationData launch = SocialManager.notificationData;
+		Assert.Equal(("VerBoom", "Premio!", "-", NotificationData.TYPE_PRIZE), (launch.title, launch.message, launch.data, launch.type));
+
+		SocialManager.SetScore(14, 500); // the last level of the first theme won
+		var reminder = NotificationActivityStandIn.Pending()[(int)NotificationData.Type.OpenFriend];
+		Assert.Equal("Il livello è stato sbloccato! Gioca ora", new NotificationData(reminder.payload).message);
+		Assert.InRange(reminder.at, DateTime.Now.AddDays(3).AddMinutes(-1), DateTime.Now.AddDays(3));
+
+		Manager.Instance.UnlockedSeconds = 1;
+		Engine.RunSeconds(2f);
+		Assert.False(SocialManager.IsPanelLocked(1)); // the unlock timer ran out: the theme unlocks
+		Assert.Empty(NotificationActivityStandIn.Pending());
+	}
+
+	[Fact]
+	public void Analytics_ScreensAndEventsLogged_CustomEventsGoToTheSetting()
+	{
+		TestGame.Level(1);
+		Assert.Contains("GA screen Game", log);
+		Assert.Contains(log, l => l.StartsWith("FB app event ViewedContent") && l.Contains("screenTitle=Game"));
+
+		bool? sent = null;
+		Anal.RegisterCustomEvent(new Anal_Share("casa", "Game"), (ok, error) => sent = ok);
+		Engine.RunFrames(2);
+		Assert.True(sent);
+		Assert.Contains(log, l => l.StartsWith("URL: http://events.test/add_social?"));
+		Assert.DoesNotContain(log, l => l.Contains("203.0.113.10"));
+	}
+
+	[Fact]
+	public void Dictionary_NewerServedVersionAddsWords_FailedFetchKeepsBuiltIns()
+	{
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try
+		{
+			TestGame.Start();
+			Engine.RunSeconds(1f);
+		}
+		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		Assert.True(WordValidator.IsValid("casa"));
+		Assert.False(WordValidator.IsValid("selfie"));
+
+		Set(typeof(WordValidator), "inited", false);
+		TestGame.Start();
+		Engine.RunSeconds(1f);
+		Assert.True(WordValidator.IsValid("casa"));
+		Assert.True(WordValidator.IsValid("selfie"));
+		Assert.Equal(2, BetterPrefs.GetInt("last_ab_version"));
+	}
+
+	[Fact]
+	public void ScreenHelper_BannerHeightAndTablet_FromTheScreenSize()
+	{
+		TestGame.Level(1);
+		Assert.False(ScreenHelper.IsTablet());
+		Assert.Equal(101f, ScreenHelper.GetBannerHeight()); // 50 dp at 320 dpi, on a 1280-high screen
+	}
+}
