@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -43,5 +44,41 @@ public class ShopTests
 		Assert.Equal("4,99 €", shop.prices[1].text);
 		Assert.Equal("300", Pack(shop, 1, "CoinsCounter").GetComponent<Text>().text);
 		Assert.False(Pack(shop, 1, "DiscountMarker").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void BuyCoins_UnpaidAddsNothing_PaidAddsThePackAfterTheConsume()
+	{
+		BuyCoinsPopupManager shop = OpenShop();
+		int coins = Manager.Instance.Coins;
+		Assert.True(EventSystem.Click(Pack(shop, 2, "Price").gameObject));
+		Assert.False(Pack(shop, 2, "Price").GetComponent<Button>().interactable);
+		Engine.RunFrames(3);
+		Assert.Equal(coins, Manager.Instance.Coins);
+		Assert.True(Pack(shop, 2, "Price").GetComponent<Button>().interactable);
+
+		GoogleIAB.TestPaid = true;
+		try
+		{
+			Assert.True(EventSystem.Click(Pack(shop, 2, "Price").gameObject));
+			Engine.RunFrames(1);
+			Assert.Equal(coins, Manager.Instance.Coins);
+			Engine.RunFrames(2);
+			Assert.Equal(coins + 750, Manager.Instance.Coins);
+			Assert.Equal((coins + 750).ToString(), shop.playerCoins.text);
+			Assert.True(Pack(shop, 2, "Price").GetComponent<Button>().interactable);
+		}
+		finally { GoogleIAB.TestPaid = false; }
+	}
+
+	[Fact]
+	public void RewardedVideo_NoneToShow_NoCoins()
+	{
+		BuyCoinsPopupManager shop = OpenShop();
+		int coins = Manager.Instance.Coins, asked = AdNetwork.RewardedVideosAsked;
+		Assert.True(EventSystem.Click(shop.transform.Find("Video").gameObject));
+		Engine.RunSeconds(1f);
+		Assert.Equal(asked + 1, AdNetwork.RewardedVideosAsked);
+		Assert.Equal(coins, Manager.Instance.Coins);
 	}
 }

@@ -6,10 +6,11 @@ public static class AdNetwork
 	public static bool BannerShown { get; private set; }
 	public static bool InterstitialLoaded { get; private set; }
 	public static int InterstitialsShown { get; private set; }
+	public static int RewardedVideosAsked { get; private set; }
 
 	public static void ShowBanner() { BannerShown = true; }
 	public static void HideBanner() { BannerShown = false; }
 	public static void LoadInterstitial() { InterstitialLoaded = true; }
 	public static void ShowInterstitial() { if (InterstitialLoaded) { InterstitialLoaded = false; InterstitialsShown++; } }
-	public static void ShowRewardedVideo(Action<bool> done) { done(false); }
+	public static void ShowRewardedVideo(Action<bool> done) { RewardedVideosAsked++; done(false); }
 }
