@@ -93,7 +93,9 @@ public static class GameScene
 		ui.boomFallCurve = ui.boolScaleCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 		ui.wordLetterColorNormal = Color.white;
 		ui.wordLetterColorOK = Color.green;
+		GameScreens.Build(ui, t, grid);
 
+		CoinsPanel.Build(t);
 		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }) root.SetActive(true);
 	}
 
