@@ -13,7 +13,7 @@ public static class CoinsPanel
 {
 	public static BuyCoinsPopupManager Build(Transform parent)
 	{
-		bool home = Application.loadedLevelName == "Home";
+		bool home = Application.loadedLevelName != "Game"; // Home, or Home loaded under the Splash
 		GameObject background = Child(parent, "PopupBackground", typeof(Image)).gameObject;
 		background.SetActive(false);
 		// The video entry's handler: PopupManager.WatchVideo, on a popup that stays closed.
@@ -81,7 +81,7 @@ public static class CoinsPanel
 		m.animationDuration = 0.5f;
 		m.disabledIfOpen = new Button[0];
 		m.playerCoins = Label(t, "Top/Coins/Text", "");
-		Button(t, "Close", () => { if (Application.loadedLevelName == "Home") UiController.Instance.GraphicsAnimator.SetTrigger("BackPressed"); else m.ClosePauseMenu(); });
+		Button(t, "Close", () => { if (UiController.Instance != null) UiController.Instance.GraphicsAnimator.SetTrigger("BackPressed"); else m.ClosePauseMenu(); });
 		return m;
 	}
 

@@ -116,6 +116,9 @@ public static class HomeScene
 		c.LifeText = Label(ui, "LivesPanel/AskFriend/Text", "");
 		c.LifeCount = Label(ui, "LivesPanel/AskFriend/Count", "");
 
+		CoinsPanel.Build(ui);
+		Show(c.BuyCoinsManager, false);
+		Show(c.LifeManager, false);
 		LevelPopup(ui, c, Trigger("BackPressed"));
 		LevelLocked(ui, c, path, animator);
 
