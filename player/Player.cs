@@ -179,6 +179,7 @@ public class Player
 		Manager m = Manager.Instance;
 		if (m != null) lines.Add("coins " + m.Coins + ", lives " + m.Lifes + ", music " + (m.Music ? "on" : "off") + ", effects " + (m.Effects ? "on" : "off"));
 		lines.AddRange(GridView());
+		lines.AddRange(HomeScene.MapView());
 		return lines;
 	}
 
