@@ -130,4 +130,185 @@ public class InGameTests
 		Click("Center/Continue Button");
 		Assert.Equal(("Home", 2), (Engine.LoadedScene, Manager.FinishedLevel));
 	}
+
+	// Plays words that clear no jelly, bomb or exploder until the level is over (out of moves or a bomb at 0).
+	static void PlayOut(sc_Grid grid)
+	{
+		for (int i = 0; i < 30 && !sc_GameReferee.Instance.gameHasEnded; i++)
+		{
+			Assert.True(Player.Drag(GameTests.FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType != sc_Tile.TileType.Bomb && s.Tile.tileType != sc_Tile.TileType.LineXploder))));
+			Engine.RunSeconds(1.5f);
+		}
+		Engine.RunSeconds(2f);
+	}
+
+	static string Sprite(string path) { return Find(path).GetComponent<Image>().sprite.name; }
+
+	[Fact]
+	public void OutOfMoves()
+	{
+		sc_Grid grid = TestGame.Level(21, true);
+		MatchManager m = MatchManager.Instance;
+		PlayOut(grid);
+		Assert.Equal("TI SERVONO ALTRE MOSSE?", Text("Game Over/Back/Title"));
+		Assert.Equal("50", Text("Buy Moves Button/Text_Cost"));
+		Manager.Instance.Coins = 49;
+		Click("Buy Moves Button");
+		Engine.RunSeconds(1f);
+		Assert.NotNull(Find("CoinsPanel"));
+		Click("CoinsPanel/Close");
+		Manager.Instance.Coins = 60;
+		Click("Buy Moves Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal((10, m.Scores.totalMoves + 5), (Manager.Instance.Coins, m.levelRules.timers_allowedMoves));
+		Assert.Null(Find("Game Over"));
+		PlayOut(grid);
+		Assert.Equal("100", Text("Buy Moves Button/Text_Cost"));
+		Click("Game Over/Retry Button");
+		Engine.Step();
+		Assert.Equal((4, 0, 0), (Manager.Instance.Lifes, m.Scores.totalMoves, sc_GameReferee.Instance.retryCount));
+	}
+
+	// Level 53 with its bomb one move from 0, played until it explodes.
+	static void BombAtOne()
+	{
+		sc_Grid grid = TestGame.Level(53, true);
+		foreach (sc_Slot s in grid.slots) if (s.Tile != null && s.Tile.tileType == sc_Tile.TileType.Bomb) s.Tile.bombCountDown = 1;
+		PlayOut(grid);
+	}
+
+	[Fact]
+	public void GiveUp()
+	{
+		BombAtOne();
+		Assert.Equal("BOMBA ESPLOSA!", Text("Game Over/Back/Title"));
+		Assert.Null(Find("Buy Moves Button"));
+		Assert.Equal("icona_uscita", Sprite("Home Button/Icon"));
+		Click("Home Button");
+		Engine.RunSeconds(1.5f);
+		Assert.Equal(4, Manager.Instance.Lifes);
+		MatchManager m = MatchManager.Instance;
+		Assert.Equal("PUNTI NECESSARI: " + m.Scores.score + "/" + m.levelRules.stars_thresholds[0], Text("ObjectivesDisplay/0/Text"));
+		Assert.Equal("SCOPPIA LE GELATINE", Text("ObjectivesDisplay/1/Text"));
+		Assert.Equal("obiettivo_fallito", Sprite("ObjectivesDisplay/1/Check/Mark"));
+		Assert.Null(Find("ObjectivesDisplay/2"));
+		Assert.Equal("icona_mappa", Sprite("Home Button/Icon"));
+		Click("Game Over_2/Back/Retry Button");
+		Engine.Step();
+		Assert.Equal((4, 0), (Manager.Instance.Lifes, MatchManager.Instance.Scores.totalMoves));
+
+		BombAtOne();
+		Manager.Instance.Lifes = 1;
+		Click("Game Over/Back"); // after a bomb the panel itself goes on
+		Engine.RunSeconds(1.5f);
+		Click("Game Over_2/Back/Retry Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0, Manager.Instance.Lifes);
+		Assert.NotNull(Find("LivesPanel"));
+		Click("Game Over_2/Back/Map Button");
+		Assert.Equal("Home", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void PowerUpPopup()
+	{
+		sc_Grid grid = TestGame.Level(7, true);
+		Engine.RunSeconds(3f);
+		Assert.Equal(("lucchetto", "lucchetto"), (Sprite("Buy/1/Button/Icon"), Sprite("Buy/2/Button/Icon")));
+		Click("Buy/1/Button");
+		Assert.Null(Find("Buy Popup"));
+		Click("Buy/0/Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal(("IL MARTELLO PERMETTE DI ELIMINARE UNA CASELLA A SCELTA.", "50"), (Text("Buy Popup/Back/Text"), Text("Buy Button/Text_Cost")));
+		Assert.False(InputOn(grid));
+		Manager.Instance.Coins = 40;
+		Click("Buy Button");
+		Engine.RunSeconds(1f);
+		Assert.NotNull(Find("CoinsPanel"));
+		Click("CoinsPanel/Close");
+		Click("Buy Popup/Back/CloseButton");
+		Engine.RunSeconds(1f);
+		Assert.Null(Find("Buy Popup"));
+		Assert.True(InputOn(grid));
+
+		Manager.Instance.Coins = 60;
+		Click("Buy/0/Button");
+		Engine.RunSeconds(1f);
+		Click("Buy Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal((10, sc_SlotInput.PressMode.Powerup_Hammer), (Manager.Instance.Coins, sc_SlotInput.currentPressMode));
+		Assert.True(Player.Drag((2, 2)));
+		Engine.RunSeconds(2f);
+		Assert.Equal((1, 1), (MatchManager.Instance.Scores.totalMoves, MatchManager.Instance.Scores.tilesDestroyed));
+
+		grid = TestGame.Level(7);
+		TutorialUI tutorial = GameUI.Instance.tutorialUI;
+		Engine.RunSeconds(3f);
+		Click("Tutorial/Continue");
+		Click("Tutorial/Continue");
+		Click("Buy/0/Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal(("GRATIS!", 3), (Text("Buy Button/Text_Cost"), tutorial.currentMessage));
+		Click("Buy Button");
+		Engine.RunSeconds(1f);
+		Assert.Equal((100, 4), (Manager.Instance.Coins, tutorial.currentMessage));
+		Assert.True(Player.Drag((2, 2)));
+		Engine.RunSeconds(2f);
+		Assert.Equal(-1, tutorial.currentIndex);
+	}
+
+	[Fact]
+	public void PauseAndSettings()
+	{
+		sc_Grid grid = TestGame.Level(5);
+		Engine.RunSeconds(3f);
+		Click("Home Button");
+		Engine.RunSeconds(1f);
+		Assert.False(InputOn(grid));
+		Click("Settings/Music");
+		Click("Settings/Effects");
+		Assert.False(Manager.Instance.Music || Manager.Instance.Effects);
+		Click("Settings/Close");
+		Engine.RunSeconds(1.5f);
+		Assert.Null(Find("Settings"));
+		Assert.True(InputOn(grid));
+
+		Click("Home Button");
+		Engine.RunSeconds(1f);
+		Click("Settings/Quit");
+		Engine.RunSeconds(1.5f);
+		Assert.Equal("VUOI USCIRE? PERDERAI UNA VITA.", Text("QuitConfirm/Text"));
+		Click("QuitConfirm/No");
+		Engine.RunSeconds(1f);
+		Assert.True(InputOn(grid));
+		Click("Home Button");
+		Engine.RunSeconds(1f);
+		Click("Settings/Quit");
+		Engine.RunSeconds(1.5f);
+		Click("QuitConfirm/Yes");
+		Assert.Equal(("Home", 4), (Engine.LoadedScene, Manager.Instance.Lifes));
+	}
+
+	[Fact]
+	public void BackKey()
+	{
+		sc_Grid grid = TestGame.Level(8, true);
+		Engine.RunSeconds(3f);
+		Action escape = () => { Input.PressKey(KeyCode.Escape); Engine.Step(); Engine.RunSeconds(1.5f); };
+		escape();
+		Assert.NotNull(Find("Settings"));
+		escape();
+		Assert.Null(Find("Settings"));
+		Assert.True(InputOn(grid));
+		Manager.Instance.Coins = 0;
+		Click("Buy/0/Button");
+		Engine.RunSeconds(1f);
+		Click("Buy Button");
+		escape();
+		Assert.Null(Find("Buy Popup"));
+		Assert.NotNull(Find("CoinsPanel"));
+		escape();
+		Assert.Null(Find("CoinsPanel"));
+		Assert.True(InputOn(grid));
+	}
 }
