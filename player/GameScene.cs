@@ -18,6 +18,7 @@ public static class GameScene
 		Camera.main.orthographicSize = 8f;
 		Scenes.Persistent();
 		new GameObject("SceneInitializer").AddComponent<sc_SceneInitializer>();
+		new GameObject("Background", typeof(SpriteRenderer)).AddComponent<sc_BackgroundColorInitializer>();
 
 		// Roots are filled while inactive, then woken in the order their Awakes need.
 		GameObject effects = Root("EffectCanvas", typeof(RectTransform), typeof(Canvas));

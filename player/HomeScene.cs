@@ -229,7 +229,7 @@ public static class HomeScene
 		Transform pop = Child(ui, "LevelPopup");
 		LevelPopupUI lp = pop.gameObject.AddComponent<LevelPopupUI>();
 		Label(pop, "Top/Level", "");
-		for (int s = 1; s <= 3; s++) Child(pop, "Center/Stars/Star" + s + "/Unlocked", typeof(Image));
+		for (int s = 1; s <= 3; s++) Label(pop, "Center/Stars/Star" + s + "/Unlocked", "*");
 		Transform linear = Child(pop, "Center/Back/Linear", typeof(VerticalLayoutGroup));
 		Label(linear, "Score/Value", "");
 		Label(linear, "Best/Value", "");

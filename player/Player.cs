@@ -50,6 +50,9 @@ public class Player
 				if (!Drag(cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
 					output.WriteLine("no grid slot at: " + arg);
 				break;
+			case "scroll":
+				Scroll(float.Parse(arg, CultureInfo.InvariantCulture));
+				break;
 			case "tilt":
 				int o = Array.IndexOf(new[] { "portrait", "upsidedown", "left", "right" }, arg);
 				if (o < 0) { output.WriteLine("unknown orientation: " + arg); return true; }
@@ -119,6 +122,23 @@ public class Player
 		Send(over, "OnMouseExit");
 		Engine.Step();
 		return true;
+	}
+
+	// A finger on the screen's middle moved down by the pixels given (up when negative) over a third of a second,
+	// then lifted: on the map this scrolls up to later levels.
+	public static void Scroll(float pixels)
+	{
+		var from = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f + pixels / 2f, 0f);
+		Input.SetMousePosition(from);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.SetMousePosition(from - new Vector3(0f, pixels * i / 10f, 0f));
+			Engine.Step();
+		}
+		Input.SetMouseButton(0, false);
+		Engine.Step();
 	}
 
 	static void Send(GameObject go, string message) { if (go != null) go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver); }
