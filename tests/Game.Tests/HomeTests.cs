@@ -117,4 +117,36 @@ public class HomeTests
 		Engine.RunSeconds(0.5f);
 		Assert.Equal(("Game", 18), (Engine.LoadedScene, MatchManager.Instance.levelNumber));
 	}
+
+	// Lives: the header shows the lives and the refill timer; 1, 3 or 5 lives cost 25, 50 or 100 coins; with too few
+	// coins a toast, then the coins shop.
+	[Fact]
+	public void Lives_HeaderAndTimer_BuyOneThreeOrFive_TooFewCoinsOpensTheShop()
+	{
+		Home(18);
+		var player = new Player(TextWriter.Null);
+		Manager m = Manager.Instance;
+		m.Lifes = 0;
+		m.Coins = 175;
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("UI/Header/Lives/LifeCounter: \"0\"") && Shown("UI/Header/Lives/Timer: \"" + m.Seconds / 60 + ":" + (m.Seconds % 60).ToString("00") + "\""));
+		player.Run("click Header/Lives");
+		Engine.RunSeconds(1f);
+		player.Run("click LivesPanel/Lifes/2/Price");
+		Assert.Equal((5, 75), (m.Lifes, m.Coins));
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("UI/Header/Lives/Timer: \"PIENO\""));
+		m.Lifes = 1;
+		player.Run("click LivesPanel/Lifes/0/Price");
+		player.Run("click LivesPanel/Lifes/1/Price");
+		Assert.Equal((5, 0), (m.Lifes, m.Coins));
+
+		m.Lifes = 0;
+		player.Run("click LivesPanel/Lifes/0/Price");
+		Assert.True(Shown("Toast: \"Non hai abbastanza monete\""));
+		Engine.RunSeconds(1f);
+		Assert.Equal(0, m.Lifes);
+		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
+		Assert.True(UiController.Instance.BuyCoinsManager.gameObject.activeSelf && !UiController.Instance.LifeManager.gameObject.activeSelf);
+	}
 }
