@@ -276,7 +276,8 @@ public static class HomeScene
 		for (int i = 0; i < 3; i++)
 		{
 			Transform slot = Child(friends, i.ToString());
-			Child(slot, "Frame", typeof(Image));
+			Label(slot, "Frame", "+");
+			Label(slot, "Mask", "OK");
 			Inactive(Child(slot, "Mask/FriendPic", typeof(RawImage)).parent);
 			Inactive(Child(slot, "Toggle/ToggleOn", typeof(Image)));
 			c.LevelRequests[i] = slot.gameObject;

@@ -321,6 +321,7 @@ public class PathManager : MonoBehaviour {
               // Locked theme-start levels show the unlock wheel while LastWheelPrizeWon is -1 and
               // the plain lock panel once a prize is recorded.
               if(IsCurrentLevelLocked(Level)){
+                  UiController.Instance.UpdateLockInterface(Level);
                   UIAnimator.SetTrigger("LevelLocked");
                   if(BetterPrefs.GetInt("LastWheelPrizeWon",-1) == -1)
                   {

@@ -149,4 +149,55 @@ public class HomeTests
 		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
 		Assert.True(UiController.Instance.BuyCoinsManager.gameObject.activeSelf && !UiController.Instance.LifeManager.gameObject.activeSelf);
 	}
+
+	static bool Slot(int i) { return UiController.Instance.LevelRequests[i].transform.Find("Mask").gameObject.activeSelf; }
+
+	// Locked themes: level 16 shows the lock panel with its empty slots, the unlock timer and the price; too few coins
+	// open the coins shop; coins unlock it at the wheel's discounted price; the timer unlocks a theme by itself when it
+	// runs out; a positive score on a theme's first level fills its slots.
+	[Fact]
+	public void LockedTheme_LockPanel_CoinsUnlock_TimerRunsOut_FirstLevelScoreFillsSlots()
+	{
+		Home(15);
+		var player = new Player(TextWriter.Null);
+		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		Manager.Instance.Coins = 60;
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelLocked/LockPanel/Time/Background/TimerText: \"" + TimeSpan.FromSeconds(Manager.Instance.UnlockedSeconds).ToString(@"hh\:mm\:ss") + "\"") && Shown("UI/LevelLocked/LockPanel/Coins/InviteText: \"70\""));
+		Assert.False(Slot(0) || Slot(1) || Slot(2));
+		player.Run("click LockPanel/Coins");
+		Engine.RunSeconds(1.5f);
+		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
+		BetterPrefs.SetInt("LastWheelPrizeWon", 4);
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		player.Run("click LockPanel/Coins");
+		Assert.Equal(10, Manager.Instance.Coins);
+		Assert.True(Slot(0) && Slot(1) && Slot(2));
+		Engine.RunSeconds(1f);
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelPopup/Top/Level: \"LIVELLO 16\""));
+
+		Home(30);
+		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		player.Run("click 2/Level1");
+		Engine.RunSeconds(1.5f);
+		Manager.Instance.UnlockedSeconds = 2;
+		Assert.True(UiController.Instance.LockedManager.LockPanel.activeInHierarchy);
+		Engine.RunSeconds(3f);
+		Assert.False(UiController.Instance.LockedManager.gameObject.activeSelf);
+		player.Run("click 2/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelPopup/Top/Level: \"LIVELLO 31\""));
+
+		Manager.Instance.UnlockedSeconds = 100;
+		Assert.True(SocialManager.IsPanelLocked(3));
+		SocialManager.SetScore(45, 10);
+		Assert.False(SocialManager.IsPanelLocked(3));
+		Assert.True(Slot(0) && Slot(1) && Slot(2));
+	}
 }
