@@ -56,6 +56,9 @@ public class Player
 				Input.SetDeviceOrientation(DeviceOrientation.Portrait + o);
 				Engine.Step();
 				break;
+			case "network":
+				Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+				break;
 			case "show":
 				foreach (string l in Screen()) output.WriteLine(l);
 				lastScreen = Screen();

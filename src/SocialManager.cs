@@ -850,7 +850,7 @@ public class SocialManager
             if (_Birthday.Year > 1920)
                 UnityAnalytics.SetUserBirthYear(_Birthday.Year);
 
-            if (!BetterPrefs.GetBool("APP42_User"))
+            if (!BetterPrefs.GetBool("APP42_User", false))
             {
                 App42.InitApp42User(_ID, _Email);
             } else {
@@ -1016,17 +1016,18 @@ public class SocialManager
 
         private static void AppRequestCall(FBResult response)
         {
+            Action<bool, string> callback = AppRequestCallBack;
+            AppRequestCallBack = null;
             if (response.Error == null)
             {
                 if (Manager.Log) Debug.Log("FB: AppRequestCall Error = null " + response.Text);
-                if (AppRequestCallBack != null) AppRequestCallBack(true, response.Text);
+                if (callback != null) callback(true, response.Text);
             }
             else
             {
                 if (Manager.Log) Debug.Log("FB: AppRequestCall Error != null " + response.Text + " error: " + response.Error);
-                if (AppRequestCallBack != null) AppRequestCallBack(false, response.Error);
+                if (callback != null) callback(false, response.Error);
             }
-            AppRequestCallBack = null;
         }
 
         public static void DeleteRequest(string request_id, Action<bool> Callback)
