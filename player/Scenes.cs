@@ -6,8 +6,8 @@ public static class Scenes
 {
 	public static void Register()
 	{
-		Engine.RegisterScene("Splash", Common);
-		Engine.RegisterScene("Home", Common);
+		Engine.RegisterScene("Splash", SplashScene.Build);
+		Engine.RegisterScene("Home", HomeScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
 	}
 
@@ -22,6 +22,7 @@ public static class Scenes
 	// Manager with BetterPrefs (Encrypted off), and MatchManager.
 	public static void Persistent()
 	{
+		DeviceServices.Persistent();
 		if (Manager.Instance == null)
 		{
 			var go = new GameObject("Manager");

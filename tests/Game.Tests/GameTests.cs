@@ -9,7 +9,7 @@ public class GameTests
 {
 	// A path of adjacent selectable tiles, min to max long, that spells a dictionary word (or, with valid false, not one);
 	// a double-letter tile (or the slot "twice") may be used twice.
-	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
+	internal static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
 	{
 		var path = new List<sc_Slot>();
 		Func<sc_Slot, bool> search = null;
@@ -219,7 +219,7 @@ public class GameTests
 		}
 		Assert.Equal(n == 53 ? (8, 1) : (m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
 		Assert.False(sc_GameReferee.Instance.enabled);
-		Assert.False(grid.slots[0, 0].GetComponent<sc_SlotInput>().enabled);
+		Assert.Equal(sc_Grid.Status.Frozen, grid.currentStatus); // the moves-over popup gives the slots their input back
 		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
 	}
 
