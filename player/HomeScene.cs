@@ -269,6 +269,7 @@ public static class HomeScene
 		lm.Timer = Label(time, "Background/TimerText", "");
 		lm.PlayButton = Inactive(Button(lockPanel, "Play", () => c.GraphicsAnimator.SetTrigger("BackPressed")));
 		lm.OrText = Label(lockPanel, "Or", "OPPURE").gameObject;
+		Button(lockPanel, "Close", () => c.GraphicsAnimator.SetTrigger("BackPressed"));
 		lm.InviteFB = Button(lockPanel, "InviteFB", c.AskLevelToFriend).gameObject;
 		Transform friends = Child(lockPanel, "Friends");
 		lm.InviteFB_list = friends.gameObject;

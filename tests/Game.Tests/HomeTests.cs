@@ -200,4 +200,67 @@ public class HomeTests
 		Assert.False(SocialManager.IsPanelLocked(3));
 		Assert.True(Slot(0) && Slot(1) && Slot(2));
 	}
+
+	// Presses a locked theme's first level, lets the wheel turn, stops it (on the prize given, when one is) and takes
+	// the prize it shows.
+	static string Spin(Player player, string level, int prize = -1)
+	{
+		if (level != null) player.Run("click " + level);
+		Engine.RunSeconds(1.5f);
+		if (prize >= 0) UnityEngine.Object.FindObjectOfType<RuotaAnimation>().fixedTarget = prize;
+		Engine.RunSeconds(2f);
+		player.Run("click Wheel/Button");
+		Engine.RunSeconds(10f);
+		string shown = Player.Screen().Single(l => System.Text.RegularExpressions.Regex.IsMatch(l, "^UI/LevelLocked/Prize/Prizes/[0-9]+/Text"));
+		player.Run("click Prize/Button");
+		Engine.RunSeconds(1.5f);
+		return shown;
+	}
+
+	// Wheel: a locked theme's wheel turns, stops and its prize is applied when taken: while level 16 is unscored a full
+	// unlock; then the unlock timer (30 min), the 30 coins price, one then two free friend slots (three unlock the
+	// theme). The daily coins wheel opens from the coins shop, then again 6 hours later by the
+	// served date, and its prize adds coins.
+	[Fact]
+	public void Wheel_UnlockPrizes_DailyCoinsWheelFromTheShop()
+	{
+		Home(15);
+		var player = new Player(TextWriter.Null);
+		Assert.Contains("TEMA SBLOCCATO", Spin(player, "1/Level1"));
+		Assert.False(SocialManager.IsPanelLocked(1));
+
+		Home(30);
+		Manager m = Manager.Instance;
+		foreach ((int prize, Func<bool> applied) in new (int, Func<bool>)[] {
+			(7, () => m.UnlockedSeconds > 1790 && m.UnlockedSeconds <= 1800),
+			(1, () => Manager.CoinsToUnlockLevel() == 30 && Shown("UI/LevelLocked/LockPanel/Coins/InviteText: \"30\"")),
+			(0, () => Slot(0) && !Slot(1) && SocialManager.IsPanelLocked(2)),
+			(6, () => Slot(0) && Slot(1) && Slot(2) && !SocialManager.IsPanelLocked(2)) })
+		{
+			BetterPrefs.SetInt("LastWheelPrizeWon", -1);
+			Spin(player, "2/Level1", prize);
+			Assert.True(applied(), "prize " + prize);
+			Assert.Equal(prize, BetterPrefs.GetInt("LastWheelPrizeWon"));
+			player.Run("click LockPanel/Close");
+			Engine.RunSeconds(1f);
+		}
+
+		int coins = m.Coins;
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		player.Run("click CoinsPanel/Wheel");
+		Assert.Equal("UI/LevelLocked/Prize/Prizes/15/Text: \"20 MONETE\"", Spin(player, null));
+		Assert.Equal(coins + 20, m.Coins);
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		Assert.False(UiController.Instance.BuyCoinsManager.prices[4].transform.parent.GetComponent<Button>().interactable);
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
+		BetterPrefs.SetDateTime("dailyWheel", DateTime.Now.AddHours(-6));
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("UI/CoinsPanel/Wheel/Text: \"Gioca!\""));
+		player.Run("click CoinsPanel/Wheel");
+		Assert.Matches("Prizes/(9|11|13|15|8|10|12|14)/", Spin(player, null));
+	}
 }
