@@ -25,18 +25,28 @@ public class DeviceTests
 
 	static void Set(Type t, string field, object value) { t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value); }
 
-	[Fact]
-	public void PlayGames_SignsIn_AndAchievementsAreAnsweredOnce()
+	// The player's start on saved progress (levels 1 and 2 scored, so the map shows): Splash, then Home.
+	static void StartAtSplash(string dir = null)
 	{
-		TestGame.Start();
+		TestGame.Fresh(dir);
+		PlayerPrefs.SetString("S_0", "900");
+		PlayerPrefs.SetString("S_1", "900");
+		Engine.LoadSceneNow("Splash");
+		Engine.RunSeconds(5f);
+	}
+
+	[Fact]
+	public void PlayGames_SignsInFromTheMap_AndAchievementsAreAnsweredOnce()
+	{
+		StartAtSplash();
 		Assert.False(SocialManager.GPG.IsLoggedIn);
-		Manager.Instance.GooglePlusLogin(null);
-		Engine.Step();
+		Assert.True(UnityEngine.EventSystems.EventSystem.Click(Player.FindActive("GooglePlus")));
+		Engine.RunFrames(2);
 		Assert.True(SocialManager.GPG.IsLoggedIn);
 		Assert.Equal((PlayGamesStandIn.PlayerId, PlayGamesStandIn.PlayerName), (SocialManager.GPG.ID, SocialManager.GPG.Name));
+		Assert.Contains("GPG achievements screen shown", log);
 
-		MatchManager.Instance.levelNumber = 0;
-		Engine.LoadSceneNow("Game");
+		LevelLoader.LoadLevel(2);
 		Engine.RunSeconds(1f);
 		Assert.All(Achievement.GIOCA_X_VOLTE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +1 = 1"));
 	}
@@ -45,17 +55,18 @@ public class DeviceTests
 	public void Push_LoginRegistersTheDevice_AndAMessageArrives()
 	{
 		string dir = TestGame.Fresh();
-		TestGame.Start(dir);
-		Manager.Instance.FacebookLogin(null);
+		StartAtSplash(dir);
+		Assert.True(UnityEngine.EventSystems.EventSystem.Click(Player.FindActive("Facebook")));
 		Engine.RunSeconds(2f);
 		Func<JsonNode> server = () => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "app42.json")));
 		string user = SocialManager.FBook.ID;
 		Assert.Equal("Android", (string)server()["devices"][user][App42PushServiceStandIn.Token]);
 		Assert.Contains(user, server()["channels"]["All"].AsArray().Select(u => (string)u));
 
+		Application.Quit();
 		Set(typeof(SocialManager).GetNestedType("App42", BindingFlags.NonPublic), "push", null);
-		TestGame.Restart(dir); // a returning user registers again: the token deleted, then stored anew
-		Engine.RunSeconds(2f);
+		StartAtSplash(dir); // a returning user registers again: the token deleted, then stored anew
+		Assert.Equal(2, log.Count(l => l.StartsWith("push: registered")));
 		Assert.Equal("Android", (string)server()["devices"][user][App42PushServiceStandIn.Token]);
 		Assert.True(BetterPrefs.GetBool("Push_Stored_Token"));
 
@@ -104,25 +115,29 @@ public class DeviceTests
 		Assert.DoesNotContain(log, l => l.Contains("203.0.113.10"));
 	}
 
+	// Offline, the dictionary keeps its built-in words; online, Splash tries the level bundle (its cache needs the
+	// placeholder key, so it is not kept and the start goes on to the built-in level 1) and a newer dictionary adds its words.
 	[Fact]
-	public void Dictionary_NewerServedVersionAddsWords_FailedFetchKeepsBuiltIns()
+	public void Downloads_NewerDictionaryAddsWords_FailedFetchKeepsBuiltIns_LevelBundleEndsTheStart()
 	{
 		Application.internetReachability = NetworkReachability.NotReachable;
-		try
-		{
-			TestGame.Start();
-			Engine.RunSeconds(1f);
-		}
+		try { StartAtSplash(); }
 		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
 		Assert.True(WordValidator.IsValid("casa"));
 		Assert.False(WordValidator.IsValid("selfie"));
 
 		Set(typeof(WordValidator), "inited", false);
-		TestGame.Start();
-		Engine.RunSeconds(1f);
+		TestGame.Fresh();
+		Engine.LoadSceneNow("Splash");
+		Engine.RunSeconds(5f);
 		Assert.True(WordValidator.IsValid("casa"));
 		Assert.True(WordValidator.IsValid("selfie"));
 		Assert.Equal(2, BetterPrefs.GetInt("last_ab_version"));
+		Assert.Contains("Levels received: 1", log);
+		Assert.Equal(-1, PlayerPrefs.GetInt("ab_levelsVersion", -1));
+		Assert.Equal("Game", Engine.LoadedScene);
+		Assert.True(string.IsNullOrEmpty(LevelLoader.CheckDownloadedLevel(0)));
+		Assert.Equal(13, MatchManager.Instance.levelRules.timers_allowedMoves); // the served level has 15
 	}
 
 	[Fact]
