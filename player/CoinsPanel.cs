@@ -66,6 +66,12 @@ public static class CoinsPanel
 				u.Prices = coins.prices.Take(4).ToArray();
 			}
 		}
+		// In game each panel hides itself on Awake; on the map the Animator's states show them.
+		if (home)
+		{
+			coins.gameObject.SetActive(false);
+			lives.gameObject.SetActive(false);
+		}
 		return coins;
 	}
 
