@@ -44,12 +44,10 @@ static class TestGame
 		return Start(dir);
 	}
 
-	// The Game scene at level n in a new run (where the level was played before, its tutorial stays away; saved is
-	// what the run finds saved).
-	public static sc_Grid Level(int level, bool played = false, Action saved = null)
+	// The Game scene at level n in a new run (where the level was played before, its tutorial stays away).
+	public static sc_Grid Level(int level, bool played = false)
 	{
 		Fresh();
-		if (saved != null) saved();
 		if (played) PlayerPrefs.SetString("S_" + (level - 1), "1");
 		Scenes.Persistent();
 		MatchManager.Instance.levelNumber = level - 1;
