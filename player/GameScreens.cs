@@ -296,7 +296,7 @@ public static class GameScreens
 		for (int s = 0; s < 3; s++)
 		{
 			for (int c = 0; c < 3; c++) Child(center, "Coins/Back/" + s + "/" + c, typeof(Image)).gameObject.SetActive(false);
-			Child(center, "Stars/Star" + (s + 1) + "/Unlocked", typeof(Image)).localScale = Vector3.zero;
+			Label(Child(center, "Stars/Star" + (s + 1) + "/Unlocked", typeof(Image)), "Text", "STELLA").transform.parent.localScale = Vector3.zero;
 		}
 		Label(center, "Coins/Back/Value/Text").gameObject.AddComponent<Shadow>(); // after the three coin rows
 		Transform bottom = Child(g, "Bottom");

@@ -188,13 +188,20 @@ public class Player
 		return c + jelly;
 	}
 
+	// Scaled to nothing (as popups are before they open, and stars before they are won): not on screen.
+	static bool Shrunk(Transform t)
+	{
+		for (; t != null; t = t.parent) if (t.localScale.x == 0f || t.localScale.y == 0f) return true;
+		return false;
+	}
+
 	// The scene as text: the scene name, then each active panel's texts and buttons; coins, lives and the sound settings.
 	public static List<string> Screen()
 	{
 		var lines = new List<string> { "scene: " + Engine.LoadedScene };
 		foreach (GameObject go in Engine.AllObjects())
 		{
-			if (!go.activeInHierarchy) continue;
+			if (!go.activeInHierarchy || Shrunk(go.transform)) continue;
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add(PathOf(go) + ": \"" + text.text.Replace("\n", " ") + "\"");
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");

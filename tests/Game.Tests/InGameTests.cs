@@ -310,5 +310,14 @@ public class InGameTests
 		escape();
 		Assert.Null(Find("CoinsPanel"));
 		Assert.True(InputOn(grid));
+
+		PlayOut(TestGame.Level(21, true));
+		escape();
+		Assert.NotNull(Find("Game Over")); // the moves-over popup stays
+		Click("Home Button");
+		Engine.RunSeconds(1.5f);
+		Input.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Assert.Equal("Home", Engine.LoadedScene); // from the objectives screen to the map
 	}
 }
