@@ -263,4 +263,39 @@ public class HomeTests
 		player.Run("click CoinsPanel/Wheel");
 		Assert.Matches("Prizes/(9|11|13|15|8|10|12|14)/", Spin(player, null));
 	}
+
+	// Opens the daily prizes and collects today's; the coins it gave.
+	static int Collect(Player player)
+	{
+		int coins = Manager.Instance.Coins;
+		player.Run("click PrizesButton");
+		Engine.RunSeconds(0.6f);
+		player.Run("click Prizes/Collect");
+		player.Run("click Prizes/Close");
+		Engine.RunSeconds(0.6f);
+		return Manager.Instance.Coins - coins;
+	}
+
+	// Daily prizes (once level 16 is scored): day 1 gives 8 coins, once; the next day the streak goes on (day 2: 16
+	// coins) and tomorrow's reminder is scheduled; after a day missed the streak starts over.
+	[Fact]
+	public void DailyPrizes_StreakFromTheLastCheck_CollectAddsCoinsAndSchedulesTheReminder()
+	{
+		Home(16);
+		string dir = Application.persistentDataPath;
+		var player = new Player(TextWriter.Null);
+		Assert.Equal(8, Collect(player));
+		Assert.Equal(0, Collect(player));
+		foreach ((int daysAgo, int coins) in new[] { (1, 16), (2, 8) })
+		{
+			BetterPrefs.SetDateTime("last_prize_check", DateTime.Now.AddDays(-daysAgo), true);
+			Application.Quit();
+			TestGame.Fresh(dir);
+			Engine.LoadSceneNow("Home");
+			Engine.RunSeconds(2f);
+			Assert.Equal(coins, Collect(player));
+		}
+		DateTime reminder = NotificationActivityStandIn.Pending()[7].at;
+		Assert.InRange(reminder, DateTime.Now.AddDays(1).AddMinutes(-21), DateTime.Now.AddDays(1).AddMinutes(-19));
+	}
 }
