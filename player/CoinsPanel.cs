@@ -11,7 +11,7 @@ using static GameScene;
 
 public static class CoinsPanel
 {
-	public static BuyCoinsPopupManager Build(Transform parent)
+	public static void Build(Transform parent)
 	{
 		bool home = Application.loadedLevelName != "Game"; // Home, or Home loaded under the Splash
 		GameObject background = Child(parent, "PopupBackground", typeof(Image)).gameObject;
@@ -72,7 +72,6 @@ public static class CoinsPanel
 			coins.gameObject.SetActive(false);
 			lives.gameObject.SetActive(false);
 		}
-		return coins;
 	}
 
 	// A panel waiting above the screen, with the player's coins at the top and a close button: in game it slides
