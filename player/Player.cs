@@ -203,6 +203,7 @@ public class Player
 		if (m != null) lines.Add("coins " + m.Coins + ", lives " + m.Lifes + ", music " + (m.Music ? "on" : "off") + ", effects " + (m.Effects ? "on" : "off"));
 		lines.AddRange(GridView());
 		lines.AddRange(HomeScene.MapView());
+		lines.AddRange(SocialParts.View());
 		return lines;
 	}
 

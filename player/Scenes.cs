@@ -9,6 +9,7 @@ public static class Scenes
 		Engine.RegisterScene("Splash", SplashScene.Build);
 		Engine.RegisterScene("Home", HomeScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
+		SocialParts.Register();
 	}
 
 	// What every scene holds: the camera and the EventSystem that lets clicks through.
