@@ -525,6 +525,7 @@ public class UiController : MonoBehaviour
 					Utils.FillImage(PuntatoreManager.Instance.image, SocialManager.FBook.Pic, Manager.Instance.DefaultImage, Manager.Instance);
 
 				Dictionary<int,List<RectTransform>> m_ScoreTransform = new Dictionary<int, List<RectTransform>>();
+				RemoveFriendsPin();
 				
 				if (Manager.Log) Debug.Log("Friends count: " + SocialManager.FBook.Friends.Count);
 				for (int i = 0; i < SocialManager.FBook.Friends.Count; i++) {

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The social side as a player meets it: Facebook login, the App42 cloud save, friends' scores, requests and the story.
@@ -15,6 +17,74 @@ public class SocialTests
 		Engine.RunSeconds(2f);
 		Assert.True(SocialManager.FBook.IsConnected);
 		return m;
+	}
+
+	// A run on saved progress (levels 1..n scored, the next one open) at the Home scene.
+	static UiController Home(int scored, string dir = null)
+	{
+		TestGame.Start(dir);
+		for (int i = 0; i < scored; i++)
+			SocialManager.SetScore(i, 1000);
+		SocialManager.SetScore(scored, 0);
+		Engine.LoadSceneNow("Home");
+		Engine.RunSeconds(2f);
+		return UiController.Instance;
+	}
+
+	static void Click(string path) { Assert.True(EventSystem.Click(Player.FindActive(path)), "click " + path); Engine.Step(); }
+
+	static string Pins() { return SocialParts.View().Last(); }
+
+	// Login from the map's Facebook button (offline first: the toast), profile, first-connection life, picture, pins
+	// and the login event; the pins once each when the next run logs in again under the map; logout from settings.
+	[Fact]
+	public void Login_FromTheMap_AndLogoutFromSettings()
+	{
+		string dir = TestGame.Fresh();
+		UiController ui = Home(2, dir);
+		Manager.Instance.Lifes = 3;
+		bool? login = null;
+		bool logout = false;
+		Action<bool> onLogin = s => login = s;
+		Action onLogout = () => logout = true;
+		Manager.OnFacebookLogin += onLogin;
+		Manager.OnFacebookLogout += onLogout;
+		try
+		{
+			Application.internetReachability = NetworkReachability.NotReachable;
+			Click("UI/Facebook");
+			Assert.Equal("Nessuna connessione", GameObject.Find("Toast").GetComponent<Text>().text);
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Click("UI/Facebook");
+			Engine.RunSeconds(1f);
+			Assert.True(login);
+			Assert.Equal(("100001", "Luca", "Bianchi", "luca.bianchi@example.com"), (BetterPrefs.GetString("FB_ID"), BetterPrefs.GetString("FB_FNAME"), BetterPrefs.GetString("FB_LNAME"), BetterPrefs.GetString("FB_EMAIL")));
+			Assert.Equal(4, Manager.Instance.Lifes);
+			Assert.Equal("pointer picture: http://graph.facebook.test/picture.png", SocialParts.View().First());
+			Assert.Equal("friends on the map: Giulia at level 6, Marco at level 3, Sara at level 9", Pins());
+			Assert.False(ui.Facebook.gameObject.activeSelf);
+
+			Application.Quit();
+			TestGame.Fresh(dir);
+			new Player(TextWriter.Null).Start("Splash");
+			Engine.RunSeconds(4f);
+			Assert.Equal("friends on the map: Giulia at level 6, Marco at level 3, Sara at level 9", Pins());
+			Assert.Equal(4, Manager.Instance.Lifes);
+
+			UiController.Instance.SettingsManager.Button_FacebookConnectDisconnect(); // the settings' Facebook button
+			Engine.Step();
+			Assert.True(logout);
+			Assert.Equal("-", BetterPrefs.GetString("FB_ID"));
+			Assert.Equal("CONNETTI", UiController.Instance.SettingsManager.FacebookButton.transform.Find("Text").GetComponent<Text>().text);
+			Assert.Equal(new[] { "pointer picture: DefaultImage" }, SocialParts.View());
+			Assert.True(UiController.Instance.Facebook.gameObject.activeSelf);
+		}
+		finally
+		{
+			Manager.OnFacebookLogin -= onLogin;
+			Manager.OnFacebookLogout -= onLogout;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		}
 	}
 
 	static string Doc(string file, string user) { return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))["storage"]["TheDB"]["WordsData"].AsObject().Single(d => (string)d.Value["i"] == user).Value.ToJsonString(); }
