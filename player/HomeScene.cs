@@ -269,6 +269,7 @@ public static class HomeScene
 		lm.Timer = Label(time, "Background/TimerText", "");
 		lm.PlayButton = Inactive(Button(lockPanel, "Play", () => c.GraphicsAnimator.SetTrigger("BackPressed")));
 		lm.OrText = Label(lockPanel, "Or", "OPPURE").gameObject;
+		Button(lockPanel, "Close", () => c.GraphicsAnimator.SetTrigger("BackPressed"));
 		lm.InviteFB = Button(lockPanel, "InviteFB", c.AskLevelToFriend).gameObject;
 		Transform friends = Child(lockPanel, "Friends");
 		lm.InviteFB_list = friends.gameObject;
@@ -276,7 +277,8 @@ public static class HomeScene
 		for (int i = 0; i < 3; i++)
 		{
 			Transform slot = Child(friends, i.ToString());
-			Child(slot, "Frame", typeof(Image));
+			Label(slot, "Frame", "+");
+			Label(slot, "Mask", "OK");
 			Inactive(Child(slot, "Mask/FriendPic", typeof(RawImage)).parent);
 			Inactive(Child(slot, "Toggle/ToggleOn", typeof(Image)));
 			c.LevelRequests[i] = slot.gameObject;

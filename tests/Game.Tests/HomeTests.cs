@@ -149,4 +149,153 @@ public class HomeTests
 		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
 		Assert.True(UiController.Instance.BuyCoinsManager.gameObject.activeSelf && !UiController.Instance.LifeManager.gameObject.activeSelf);
 	}
+
+	static bool Slot(int i) { return UiController.Instance.LevelRequests[i].transform.Find("Mask").gameObject.activeSelf; }
+
+	// Locked themes: level 16 shows the lock panel with its empty slots, the unlock timer and the price; too few coins
+	// open the coins shop; coins unlock it at the wheel's discounted price; the timer unlocks a theme by itself when it
+	// runs out; a positive score on a theme's first level fills its slots.
+	[Fact]
+	public void LockedTheme_LockPanel_CoinsUnlock_TimerRunsOut_FirstLevelScoreFillsSlots()
+	{
+		Home(15);
+		var player = new Player(TextWriter.Null);
+		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		Manager.Instance.Coins = 60;
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelLocked/LockPanel/Time/Background/TimerText: \"" + TimeSpan.FromSeconds(Manager.Instance.UnlockedSeconds).ToString(@"hh\:mm\:ss") + "\"") && Shown("UI/LevelLocked/LockPanel/Coins/InviteText: \"70\""));
+		Assert.False(Slot(0) || Slot(1) || Slot(2));
+		player.Run("click LockPanel/Coins");
+		Engine.RunSeconds(1.5f);
+		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
+		BetterPrefs.SetInt("LastWheelPrizeWon", 4);
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		player.Run("click LockPanel/Coins");
+		Assert.Equal(10, Manager.Instance.Coins);
+		Assert.True(Slot(0) && Slot(1) && Slot(2));
+		Engine.RunSeconds(1f);
+		player.Run("click 1/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelPopup/Top/Level: \"LIVELLO 16\""));
+
+		Home(30);
+		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		player.Run("click 2/Level1");
+		Engine.RunSeconds(1.5f);
+		Manager.Instance.UnlockedSeconds = 2;
+		Assert.True(UiController.Instance.LockedManager.LockPanel.activeInHierarchy);
+		Engine.RunSeconds(3f);
+		Assert.False(UiController.Instance.LockedManager.gameObject.activeSelf);
+		player.Run("click 2/Level1");
+		Engine.RunSeconds(1.5f);
+		Assert.True(Shown("UI/LevelPopup/Top/Level: \"LIVELLO 31\""));
+
+		Manager.Instance.UnlockedSeconds = 100;
+		Assert.True(SocialManager.IsPanelLocked(3));
+		SocialManager.SetScore(45, 10);
+		Assert.False(SocialManager.IsPanelLocked(3));
+		Assert.True(Slot(0) && Slot(1) && Slot(2));
+	}
+
+	// Presses a locked theme's first level, lets the wheel turn, stops it (on the prize given, when one is) and takes
+	// the prize it shows.
+	static string Spin(Player player, string level, int prize = -1)
+	{
+		if (level != null) player.Run("click " + level);
+		Engine.RunSeconds(1.5f);
+		if (prize >= 0) UnityEngine.Object.FindObjectOfType<RuotaAnimation>().fixedTarget = prize;
+		Engine.RunSeconds(2f);
+		player.Run("click Wheel/Button");
+		Engine.RunSeconds(10f);
+		string shown = Player.Screen().Single(l => System.Text.RegularExpressions.Regex.IsMatch(l, "^UI/LevelLocked/Prize/Prizes/[0-9]+/Text"));
+		player.Run("click Prize/Button");
+		Engine.RunSeconds(1.5f);
+		return shown;
+	}
+
+	// Wheel: a locked theme's wheel turns, stops and its prize is applied when taken: while level 16 is unscored a full
+	// unlock; then the unlock timer (30 min), the 30 coins price, one then two free friend slots (three unlock the
+	// theme). The daily coins wheel opens from the coins shop, then again 6 hours later by the
+	// served date, and its prize adds coins.
+	[Fact]
+	public void Wheel_UnlockPrizes_DailyCoinsWheelFromTheShop()
+	{
+		Home(15);
+		var player = new Player(TextWriter.Null);
+		Assert.Contains("TEMA SBLOCCATO", Spin(player, "1/Level1"));
+		Assert.False(SocialManager.IsPanelLocked(1));
+
+		Home(30);
+		Manager m = Manager.Instance;
+		foreach ((int prize, Func<bool> applied) in new (int, Func<bool>)[] {
+			(7, () => m.UnlockedSeconds > 1790 && m.UnlockedSeconds <= 1800),
+			(1, () => Manager.CoinsToUnlockLevel() == 30 && Shown("UI/LevelLocked/LockPanel/Coins/InviteText: \"30\"")),
+			(0, () => Slot(0) && !Slot(1) && SocialManager.IsPanelLocked(2)),
+			(6, () => Slot(0) && Slot(1) && Slot(2) && !SocialManager.IsPanelLocked(2)) })
+		{
+			BetterPrefs.SetInt("LastWheelPrizeWon", -1);
+			Spin(player, "2/Level1", prize);
+			Assert.True(applied(), "prize " + prize);
+			Assert.Equal(prize, BetterPrefs.GetInt("LastWheelPrizeWon"));
+			player.Run("click LockPanel/Close");
+			Engine.RunSeconds(1f);
+		}
+
+		int coins = m.Coins;
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		player.Run("click CoinsPanel/Wheel");
+		Assert.Equal("UI/LevelLocked/Prize/Prizes/15/Text: \"20 MONETE\"", Spin(player, null));
+		Assert.Equal(coins + 20, m.Coins);
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		Assert.False(UiController.Instance.BuyCoinsManager.prices[4].transform.parent.GetComponent<Button>().interactable);
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
+		BetterPrefs.SetDateTime("dailyWheel", DateTime.Now.AddHours(-6));
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("UI/CoinsPanel/Wheel/Text: \"Gioca!\""));
+		player.Run("click CoinsPanel/Wheel");
+		Assert.Matches("Prizes/(9|11|13|15|8|10|12|14)/", Spin(player, null));
+	}
+
+	// Opens the daily prizes and collects today's; the coins it gave.
+	static int Collect(Player player)
+	{
+		int coins = Manager.Instance.Coins;
+		player.Run("click PrizesButton");
+		Engine.RunSeconds(0.6f);
+		player.Run("click Prizes/Collect");
+		player.Run("click Prizes/Close");
+		Engine.RunSeconds(0.6f);
+		return Manager.Instance.Coins - coins;
+	}
+
+	// Daily prizes (once level 16 is scored): day 1 gives 8 coins, once; the next day the streak goes on (day 2: 16
+	// coins) and tomorrow's reminder is scheduled; after a day missed the streak starts over.
+	[Fact]
+	public void DailyPrizes_StreakFromTheLastCheck_CollectAddsCoinsAndSchedulesTheReminder()
+	{
+		Home(16);
+		string dir = Application.persistentDataPath;
+		var player = new Player(TextWriter.Null);
+		Assert.Equal(8, Collect(player));
+		Assert.Equal(0, Collect(player));
+		foreach ((int daysAgo, int coins) in new[] { (1, 16), (2, 8) })
+		{
+			BetterPrefs.SetDateTime("last_prize_check", DateTime.Now.AddDays(-daysAgo), true);
+			Application.Quit();
+			TestGame.Fresh(dir);
+			Engine.LoadSceneNow("Home");
+			Engine.RunSeconds(2f);
+			Assert.Equal(coins, Collect(player));
+		}
+		DateTime reminder = NotificationActivityStandIn.Pending()[7].at;
+		Assert.InRange(reminder, DateTime.Now.AddDays(1).AddMinutes(-21), DateTime.Now.AddDays(1).AddMinutes(-19));
+	}
 }
