@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public class DeviceTests
+public class DeviceTests : IDisposable
 {
 	readonly List<string> log = new List<string>();
 
@@ -20,8 +20,11 @@ public class DeviceTests
 		Set(typeof(Anal), "instantiated", false);
 		Set(typeof(WordValidator), "inited", false);
 		Set(typeof(WordValidator), "words", new Dictionary<string, bool>());
-		Application.logMessageReceived += (text, stack, type) => log.Add(text);
+		Application.logMessageReceived += Collect;
 	}
+
+	void Collect(string text, string stack, LogType type) { log.Add(text); }
+	public void Dispose() { Application.logMessageReceived -= Collect; }
 
 	static void Set(Type t, string field, object value) { t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value); }
 
