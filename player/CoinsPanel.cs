@@ -11,7 +11,7 @@ using static GameScene;
 
 public static class CoinsPanel
 {
-	public static BuyCoinsPopupManager Build(Transform parent)
+	public static void Build(Transform parent)
 	{
 		bool home = Application.loadedLevelName != "Game"; // Home, or Home loaded under the Splash
 		GameObject background = Child(parent, "PopupBackground", typeof(Image)).gameObject;
@@ -66,7 +66,12 @@ public static class CoinsPanel
 				u.Prices = coins.prices.Take(4).ToArray();
 			}
 		}
-		return coins;
+		// In game each panel hides itself on Awake; on the map the Animator's states show them.
+		if (home)
+		{
+			coins.gameObject.SetActive(false);
+			lives.gameObject.SetActive(false);
+		}
 	}
 
 	// A panel waiting above the screen, with the player's coins at the top and a close button: in game it slides
