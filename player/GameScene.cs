@@ -105,7 +105,7 @@ public static class GameScene
 			s.AddComponent<sc_SlotInput>().slot = slot;
 			Child(s.transform, "Particle System", typeof(ParticleSystem));
 			Child(s.transform, "Particle_TileDestroy", typeof(ParticleSystem));
-			foreach (string n in new[] { "OverlayEffect", "BackgroundEffect", "LinkRenderer/Sprite", "SideRenderer_North", "SideRenderer_East", "SideRenderer_South", "SideRenderer_West" })
+			foreach (string n in new[] { "OverlayEffect", "BackgroundEffect", "AnglesRenderer", "LinkRenderer/Sprite", "SideRenderer_North", "SideRenderer_East", "SideRenderer_South", "SideRenderer_West" })
 				Child(s.transform, n, typeof(SpriteRenderer));
 			return s;
 		});
