@@ -211,7 +211,7 @@ public static class HomeScene
 
 		// The Animator graph: the popups' states, each showing its panel while in it (what its clip does).
 		Graph(animator,
-			("Settings", () => settings.OpenPauseMenu(), () => settings.ClosePauseMenu(true)),
+			("Settings", () => settings.OpenPauseMenu(), () => { c.BackButton.SetActive(false); settings.ClosePauseMenu(true); }),
 			("CoinsPanelAnim", () => Show(c.BuyCoinsManager, true), () => Show(c.BuyCoinsManager, false)),
 			("LivesPressed", () => Show(c.LifeManager, true), () => Show(c.LifeManager, false)),
 			("LevelLockedPanel", () => c.LockedManager.gameObject.SetActive(true), null),
@@ -219,7 +219,7 @@ public static class HomeScene
 			("RatePressed", () => rate.gameObject.SetActive(true), () => rate.gameObject.SetActive(false)),
 			("RequestsPressed", () => requestsPanel.gameObject.SetActive(true), () => requestsPanel.gameObject.SetActive(false)),
 			("QuitConfirm", () => quit.gameObject.SetActive(true), () => quit.gameObject.SetActive(false)),
-			("Prizes", null, () => { if (prizes.gameObject.activeSelf) prizesPopup.ClosePauseMenu(); }));
+			("Prizes", null, () => { c.BackButton.SetActive(false); if (prizes.gameObject.activeSelf) prizesPopup.ClosePauseMenu(); }));
 
 		foreach (GameObject root in new[] { uiGo, map, camGo }) root.SetActive(true);
 	}

@@ -50,6 +50,11 @@ public class Player
 				if (!Drag(cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
 					output.WriteLine("no grid slot at: " + arg);
 				break;
+			case "type":
+				InputField field = Engine.AllObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+				if (field == null) { output.WriteLine("no text field"); return true; }
+				field.text = arg;
+				break;
 			case "scroll":
 				Scroll(float.Parse(arg, CultureInfo.InvariantCulture));
 				break;

@@ -298,4 +298,59 @@ public class HomeTests
 		DateTime reminder = NotificationActivityStandIn.Pending()[7].at;
 		Assert.InRange(reminder, DateTime.Now.AddDays(1).AddMinutes(-21), DateTime.Now.AddDays(1).AddMinutes(-19));
 	}
+
+	// Home settings and buttons: escape opens settings on the map and closes the open popup; the music, effects and
+	// notifications toggles are kept in Manager; contact writes a mail; a suggested word goes to its server and a toast
+	// tells the outcome; rate opens the store at 5 stars and a mail at 2; quit asks first.
+	[Fact]
+	public void Settings_EscapeToggles_ContactSuggestRateQuit()
+	{
+		Home(18);
+		var player = new Player(TextWriter.Null);
+		var urls = new System.Collections.Generic.List<string>();
+		Action<string> opened = urls.Add;
+		Application.urlOpened += opened;
+		try
+		{
+			player.Run("key escape");
+			Engine.RunSeconds(1f);
+			Assert.True(UiController.Instance.SettingsManager.CloseButton.activeInHierarchy);
+			foreach (string toggle in new[] { "Music", "Effects", "Notifications" }) player.Run("click Settings/" + toggle);
+			Assert.False(Manager.Instance.Music || Manager.Instance.Effects || Manager.Instance.NotificationsEnabled);
+			player.Run("click Settings/Contact");
+			Assert.StartsWith("mailto:", urls.Last());
+			player.Run("click Settings/Suggest");
+			player.Run("type parola");
+			player.Run("click Suggest/Send");
+			Assert.True(Shown("Toast: \"Suggerimento inviato con successo\""));
+			player.Run("key escape");
+			Engine.RunSeconds(1f);
+			Assert.False(UiController.Instance.SettingsManager.gameObject.activeSelf);
+
+			player.Run("click 1/Level4");
+			Engine.RunSeconds(1.5f);
+			player.Run("key escape");
+			Engine.RunSeconds(1.5f);
+			Assert.False(UiController.Instance.LevelPopup.gameObject.activeSelf);
+
+			foreach ((int stars, string url) in new[] { (5, "https://play.google.com/"), (2, "mailto:") })
+			{
+				player.Run("key escape");
+				Engine.RunSeconds(1f);
+				player.Run("click Settings/Rate");
+				Engine.RunSeconds(1f);
+				player.Run("click Rate/Star" + stars);
+				Engine.RunSeconds(1.5f);
+				Assert.StartsWith(url, urls.Last());
+			}
+			player.Run("key escape");
+			Engine.RunSeconds(1f);
+			player.Run("click Settings/Quit");
+			Engine.RunSeconds(1f);
+			Assert.False(Application.isQuitting);
+			player.Run("click QuitConfirm/Yes");
+			Assert.True(Application.isQuitting);
+		}
+		finally { Application.urlOpened -= opened; }
+	}
 }
