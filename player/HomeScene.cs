@@ -62,6 +62,7 @@ public static class HomeScene
 				b.GetComponent<Button>().onClick.AddListener(level.OnLevelPressed);
 			}
 		}
+		Scenery(path.LevelsPanel.Select(g => g.transform).ToArray(), ease);
 		Transform pointer = Child(content, "Puntatore");
 		pointer.gameObject.tag = MARKER;
 		PuntatoreManager p = path.Puntatore = pointer.gameObject.AddComponent<PuntatoreManager>();
@@ -222,6 +223,53 @@ public static class HomeScene
 			("Prizes", null, () => { c.BackButton.SetActive(false); if (prizes.gameObject.activeSelf) prizesPopup.ClosePauseMenu(); }));
 
 		foreach (GameObject root in new[] { uiGo, map, camGo }) root.SetActive(true);
+	}
+
+	// The themes' scenery, each piece on the panel of the theme it draws: trees and a cloud on the hills, a campfire in
+	// the desert, a helicopter in the sky, a lit hut and marmots in the mountains, city lights, pumpkins and a bat at
+	// Halloween, an octopus in the sea, a turning starry sky at night.
+	static void Scenery(Transform[] panels, AnimationCurve ease)
+	{
+		TreeGroupManager trees = panels[0].gameObject.AddComponent<TreeGroupManager>();
+		trees.Trees = Enumerable.Range(0, 3).Select(i =>
+		{
+			TreeAnimation tree = Child(panels[0], "Tree" + i, typeof(Image)).gameObject.AddComponent<TreeAnimation>();
+			tree.moveCurve = tree.moveCurveBack = ease;
+			return tree;
+		}).ToArray();
+		BouncyTranslation cloud = Child(panels[0], "Cloud", typeof(Image)).gameObject.AddComponent<BouncyTranslation>();
+		cloud.translationAmount = new Vector3(60f, 0f, 0f);
+		cloud.loop = BouncyTranslation.Loop.Loop;
+		FireAnimation fire = Child(panels[1], "Fire").gameObject.AddComponent<FireAnimation>();
+		fire.moveCurve = fire.moveCurveBack = ease;
+		fire.Fire1 = Child(fire.transform, "Fire1", typeof(Image)).GetComponent<Image>();
+		fire.Fire2 = Child(fire.transform, "Fire2", typeof(Image)).GetComponent<Image>();
+		HelicopterAnimation helicopter = Child(panels[2], "Helicopter", typeof(Image)).gameObject.AddComponent<HelicopterAnimation>();
+		helicopter.moveCurve = ease;
+		Child(helicopter.transform, "Helix", typeof(Image), typeof(RotateHelix));
+		BaitaController hut = Child(panels[3], "Hut", typeof(Image)).gameObject.AddComponent<BaitaController>();
+		hut.Window = Child(hut.transform, "Window", typeof(Image)).GetComponent<Image>();
+		hut.LightOn = Color.yellow;
+		hut.LightOff = Color.black;
+		Child(panels[3], "Marmots").gameObject.AddComponent<MarmotsAnimator>().marmots = new[] { Child(panels[3], "Marmots/0", typeof(Image)).GetComponent<Image>() };
+		Child(panels[4], "Lights").gameObject.AddComponent<LightsController>().Lights = new[] { Child(panels[4], "Lights/0", typeof(Image)).GetComponent<Image>() };
+		PumpkinManager pumpkins = panels[5].gameObject.AddComponent<PumpkinManager>();
+		pumpkins.Pumpkins = Enumerable.Range(0, 2).Select(i =>
+		{
+			PumpkinAnimator pumpkin = Child(panels[5], "Pumpkin" + i, typeof(Image)).gameObject.AddComponent<PumpkinAnimator>();
+			pumpkin.moveCurve = pumpkin.moveCurveBack = ease;
+			pumpkin.LightOn = Color.yellow;
+			pumpkin.LightOff = Color.black;
+			pumpkin.PumpkinLight = Child(pumpkin.transform, "Light", typeof(Image)).GetComponent<Image>();
+			return pumpkin;
+		}).ToArray();
+		BatAnimation bat = Child(panels[5], "Bat").gameObject.AddComponent<BatAnimation>();
+		bat.moveCurve = ease;
+		bat.BatOpen = Child(bat.transform, "Open", typeof(Image)).gameObject;
+		bat.BatClosed = Child(bat.transform, "Closed", typeof(Image)).gameObject;
+		OctopusAnimation octopus = Child(panels[6], "Octopus", typeof(Image)).gameObject.AddComponent<OctopusAnimation>();
+		octopus.Tentacles = Enumerable.Range(0, 2).Select(i => Child(octopus.transform, "Tentacle" + i, typeof(Image)).gameObject.AddComponent<TentacleAnimation>()).ToArray();
+		Child(panels[8], "Stars", typeof(Image), typeof(BGRotator));
 	}
 
 	static void LevelPopup(Transform ui, UiController c, UnityAction close)
