@@ -94,6 +94,7 @@ public static class GameScene
 		ui.wordLetterColorNormal = Color.white;
 		ui.wordLetterColorOK = Color.green;
 
+		ShareParts.Build(grid);
 		foreach (GameObject root in new[] { effects, gridGo, refGo, uiGo }) root.SetActive(true);
 	}
 
@@ -109,7 +110,7 @@ public static class GameScene
 			s.AddComponent<sc_SlotInput>().slot = slot;
 			Child(s.transform, "Particle System", typeof(ParticleSystem));
 			Child(s.transform, "Particle_TileDestroy", typeof(ParticleSystem));
-			foreach (string n in new[] { "OverlayEffect", "BackgroundEffect", "LinkRenderer/Sprite", "SideRenderer_North", "SideRenderer_East", "SideRenderer_South", "SideRenderer_West" })
+			foreach (string n in new[] { "OverlayEffect", "BackgroundEffect", "AnglesRenderer", "SideRenderer_North", "SideRenderer_East", "SideRenderer_South", "LinkRenderer/Sprite", "SideRenderer_West" }) // the link renderer is child 8 (VerboomScreenshot)
 				Child(s.transform, n, typeof(SpriteRenderer));
 			return s;
 		});

@@ -56,6 +56,9 @@ public class Player
 				Input.SetDeviceOrientation(DeviceOrientation.Portrait + o);
 				Engine.Step();
 				break;
+			case "editor":
+				output.WriteLine(EditorScene.Call(arg));
+				break;
 			case "show":
 				foreach (string l in Screen()) output.WriteLine(l);
 				lastScreen = Screen();
@@ -93,12 +96,13 @@ public class Player
 
 	// A finger on the grid: presses on the slot at column x, row y of the first cell, moves over each next one and
 	// releases, through Input, with OnMouseDown/Enter/Over/Exit/Up sent to the slot under the pointer. First waits
-	// (up to 10 s) for the grid to settle and take input. False when there is no such slot.
+	// (up to 10 s) for the grid to settle and take input, unless the slot is in the level editor's edit mode. False
+	// when there is no such slot.
 	public static bool Drag(params (int x, int y)[] path)
 	{
 		sc_Grid grid = Grid();
 		if (grid == null || path.Length == 0 || path.Any(p => p.x < 0 || p.y < 0 || p.x >= grid.width || p.y >= grid.height)) return false;
-		for (int i = 0; i < 300 && (grid.currentStatus != sc_Grid.Status.Active || grid.tilesWaitingToBeDestroyed + grid.movingTilesCount > 0 || !grid.slots[path[0].x, path[0].y].GetComponent<sc_SlotInput>().enabled); i++)
+		for (int i = 0; i < 300 && !grid.slots[path[0].x, path[0].y].GetComponent<sc_SlotInput>().editMode && (grid.currentStatus != sc_Grid.Status.Active || grid.tilesWaitingToBeDestroyed + grid.movingTilesCount > 0 || !grid.slots[path[0].x, path[0].y].GetComponent<sc_SlotInput>().enabled); i++)
 			Engine.Step();
 		GameObject pressed = null, over = null;
 		foreach ((int x, int y) in path)
@@ -176,6 +180,7 @@ public class Player
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) lines.Add(PathOf(go) + ": \"" + text.text.Replace("\n", " ") + "\"");
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");
 		}
+		if (GUI.lastLabel != null) lines.Add("label: \"" + GUI.lastLabel + "\"");
 		lines.AddRange(GridView());
 		return lines;
 	}

@@ -9,6 +9,7 @@ public static class Scenes
 		Engine.RegisterScene("Splash", Common);
 		Engine.RegisterScene("Home", Common);
 		Engine.RegisterScene("Game", GameScene.Build);
+		Engine.RegisterScene("Editor", EditorScene.Build);
 	}
 
 	// What every scene holds: the camera and the EventSystem that lets clicks through.

@@ -137,8 +137,8 @@ public class sc_LevelEditor : MonoBehaviour
 		saveStruct.forbiddenLetters=letters_forbiddenLetters;
 		JSONClass container = saveStruct.ToJSON ();
 		
-		if (! System.IO.Directory.Exists ("Assets\\Resources\\Level Data")) {
-			System.IO.Directory.CreateDirectory ("Assets\\Resources\\Level Data");
+		if (! System.IO.Directory.Exists ("Assets/Resources/Level Data")) {
+			System.IO.Directory.CreateDirectory ("Assets/Resources/Level Data");
 		}
 		
 		StreamWriter saveWriter = new System.IO.StreamWriter ("Assets/Resources/Level Data/" + filename + ".txt", false);

@@ -9,7 +9,7 @@ public class GameTests
 {
 	// A path of adjacent selectable tiles, min to max long, that spells a dictionary word (or, with valid false, not one);
 	// a double-letter tile (or the slot "twice") may be used twice.
-	static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
+	internal static (int, int)[] FindPath(sc_Grid grid, bool valid, int min = 3, Func<List<sc_Slot>, bool> want = null, int max = 6, sc_Slot twice = null, bool sure = true)
 	{
 		var path = new List<sc_Slot>();
 		Func<sc_Slot, bool> search = null;

@@ -75,6 +75,7 @@ namespace UnityEngine
 					if (f.IsInitOnly || f.IsLiteral) continue;
 					if (!engineType && !(f.IsPublic || f.IsDefined(typeof(SerializeField))) ) continue;
 					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) && !engineType) continue;
+					if (!engineType && f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1) continue; // Unity doesn't serialize these
 					f.SetValue(to, CopyValue(f.GetValue(from), map, engineType));
 				}
 			}

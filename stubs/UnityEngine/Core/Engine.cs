@@ -123,6 +123,7 @@ namespace UnityEngine
 				Messages.Call(inv.target, inv.method);
 			}
 			foreach (MonoBehaviour mb in Live()) if (mb.started) Messages.Call(mb, "LateUpdate");
+			GUI.lastLabel = null;
 			foreach (MonoBehaviour mb in Live()) if (mb.started) Messages.Call(mb, "OnGUI");
 			foreach (MonoBehaviour mb in Behaviours(true)) foreach (Coroutine c in mb.routines.ToArray()) if (c.endOfFrame && !c.Done) { c.endOfFrame = false; c.Step(); }
 			FlushDestroys();
