@@ -50,6 +50,9 @@ public class Player
 				if (!Drag(cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
 					output.WriteLine("no grid slot at: " + arg);
 				break;
+			case "scroll":
+				Scroll(float.Parse(arg, CultureInfo.InvariantCulture));
+				break;
 			case "tilt":
 				int o = Array.IndexOf(new[] { "portrait", "upsidedown", "left", "right" }, arg);
 				if (o < 0) { output.WriteLine("unknown orientation: " + arg); return true; }
@@ -58,6 +61,9 @@ public class Player
 				break;
 			case "editor":
 				output.WriteLine(EditorScene.Call(arg));
+				break;
+			case "network":
+				Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 				break;
 			case "show":
 				foreach (string l in Screen()) output.WriteLine(l);
@@ -78,7 +84,7 @@ public class Player
 	// An active object by name or by the end of its path.
 	public static GameObject FindActive(string name)
 	{
-		return Engine.AllObjects().Where(g => g.activeInHierarchy).FirstOrDefault(g => g.name == name || PathOf(g).EndsWith("/" + name));
+		return Engine.AllObjects().Where(g => g.activeInHierarchy).FirstOrDefault(g => g.name == name || ("/" + PathOf(g)).EndsWith("/" + name));
 	}
 
 	static string PathOf(GameObject go)
@@ -125,6 +131,23 @@ public class Player
 		return true;
 	}
 
+	// A finger on the screen's middle moved down by the pixels given (up when negative) over a third of a second,
+	// then lifted: on the map this scrolls up to later levels.
+	public static void Scroll(float pixels)
+	{
+		var from = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f + pixels / 2f, 0f);
+		Input.SetMousePosition(from);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.SetMousePosition(from - new Vector3(0f, pixels * i / 10f, 0f));
+			Engine.Step();
+		}
+		Input.SetMouseButton(0, false);
+		Engine.Step();
+	}
+
 	static void Send(GameObject go, string message) { if (go != null) go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver); }
 
 	// The grid a row a line: "#" hole, "." empty, a letter, "R3".."R1" rock, "T" token, "D" its door, "L" locked
@@ -169,7 +192,7 @@ public class Player
 		return c + jelly;
 	}
 
-	// The scene as text: the scene name, then each active panel's texts and buttons.
+	// The scene as text: the scene name, then each active panel's texts and buttons; coins, lives and the sound settings.
 	public static List<string> Screen()
 	{
 		var lines = new List<string> { "scene: " + Engine.LoadedScene };
@@ -181,7 +204,10 @@ public class Player
 			if (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null) lines.Add("[" + PathOf(go) + "]");
 		}
 		if (GUI.lastLabel != null) lines.Add("label: \"" + GUI.lastLabel + "\"");
+		Manager m = Manager.Instance;
+		if (m != null) lines.Add("coins " + m.Coins + ", lives " + m.Lifes + ", music " + (m.Music ? "on" : "off") + ", effects " + (m.Effects ? "on" : "off"));
 		lines.AddRange(GridView());
+		lines.AddRange(HomeScene.MapView());
 		return lines;
 	}
 
