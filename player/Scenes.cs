@@ -10,6 +10,7 @@ public static class Scenes
 		Engine.RegisterScene("Home", HomeScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
 		Engine.RegisterScene("Editor", EditorScene.Build);
+		SocialParts.Register();
 	}
 
 	// What every scene holds: the camera and the EventSystem that lets clicks through.
