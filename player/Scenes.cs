@@ -9,6 +9,7 @@ public static class Scenes
 		Engine.RegisterScene("Splash", SplashScene.Build);
 		Engine.RegisterScene("Home", HomeScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
+		Engine.RegisterScene("Editor", EditorScene.Build);
 		SocialParts.Register();
 	}
 
