@@ -20,7 +20,16 @@ public class DeviceTests : IDisposable
 		Set(typeof(Anal), "instantiated", false);
 		Set(typeof(WordValidator), "inited", false);
 		Set(typeof(WordValidator), "words", new Dictionary<string, bool>());
+		NewScreen();
 		Application.logMessageReceived += Collect;
+	}
+
+	static void NewScreen()
+	{
+		Set(typeof(ScreenHelper), "gotScreenSize", false);
+		Set(typeof(ScreenHelper), "deviceSize", string.Empty);
+		Set(typeof(ScreenHelper), "_ScreenRatio", -1f);
+		Set(typeof(ScreenHelper), "_ScreenWidth", -1f);
 	}
 
 	void Collect(string text, string stack, LogType type) { log.Add(text); }
@@ -149,5 +158,15 @@ public class DeviceTests : IDisposable
 		TestGame.Level(1);
 		Assert.False(ScreenHelper.IsTablet());
 		Assert.Equal(101f, ScreenHelper.GetBannerHeight()); // 50 dp at 320 dpi, on a 1280-high screen
+
+		NewScreen();
+		(Screen.width, Screen.height) = (1536, 2048); // 768 x 1024 dp: an xlarge screen
+		try
+		{
+			TestGame.Level(1);
+			Assert.True(ScreenHelper.IsTablet());
+			Assert.Equal(181 * 1280f / 2048, ScreenHelper.GetBannerHeight()); // 90 dp
+		}
+		finally { (Screen.width, Screen.height) = (720, 1280); NewScreen(); }
 	}
 }
