@@ -48,7 +48,7 @@ public class DeviceTests : IDisposable
 	}
 
 	[Fact]
-	public void PlayGames_SignsInFromTheMap_AndAchievementsAreAnsweredOnce()
+	public void PlayGames_SignInFromTheMap_AchievementsAnsweredOnce_LevelWonIncrementsThem()
 	{
 		StartAtSplash();
 		Assert.False(SocialManager.GPG.IsLoggedIn);
@@ -61,6 +61,19 @@ public class DeviceTests : IDisposable
 		LevelLoader.LoadLevel(2);
 		Engine.RunSeconds(1f);
 		Assert.All(Achievement.GIOCA_X_VOLTE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +1 = 1"));
+
+		sc_Grid grid = GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>(); // the level won
+		while (!sc_GameReferee.Instance.gameHasEnded)
+		{
+			Assert.True(Player.Drag(GameTests.FindPath(grid, true, 3)));
+			Engine.RunSeconds(1f);
+		}
+		Engine.RunSeconds(20f);
+		MatchManager m = MatchManager.Instance;
+		int stars = m.levelRules.stars_thresholds.Count(t => m.Scores.score >= t);
+		Assert.All(Achievement.RACCOGLI_X_STELLE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +" + stars + " = " + stars));
+		Assert.All(Achievement.COMPONI_X_PAROLE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +" + m.levelStats.words_correct + " = " + m.levelStats.words_correct));
+		Assert.Contains("GPG event " + GooglePlayGames.COINS_IN + " " + 3 * stars, log);
 	}
 
 	[Fact]
