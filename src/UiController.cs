@@ -637,9 +637,6 @@ public class UiController : MonoBehaviour
 		}
 		else{
 			Toast.ShowToast("Non hai abbastanza monete",1,0.25f );
-			BackCallback = ()=>{
-				MoneyPopupPressed ();
-			};
 			LifePopupPressed ();
 			GraphicsAnimator.SetTrigger("CoinsPressed");
 		}
@@ -941,9 +938,6 @@ public class UiController : MonoBehaviour
 
 	public void UnlockLevelWithCoins(){
 				if (Manager.Instance.Coins < Manager.CoinsToUnlockLevel ()) {
-					BackCallback = ()=>{
-						MoneyPopupPressed();
-					};
 		PathManager.UIAnimator.SetTrigger("LevelLocked");
 		PathManager.UIAnimator.SetTrigger("CoinsPressed");
 				} else {

@@ -119,7 +119,7 @@ public class HomeTests
 	}
 
 	// Lives: the header shows the lives and the refill timer; 1, 3 or 5 lives cost 25, 50 or 100 coins; with too few
-	// coins a toast, then the coins shop.
+	// coins a toast, then the coins shop (and no stale call to it left for the next popup that closes).
 	[Fact]
 	public void Lives_HeaderAndTimer_BuyOneThreeOrFive_TooFewCoinsOpensTheShop()
 	{
@@ -148,6 +148,13 @@ public class HomeTests
 		Assert.Equal(0, m.Lifes);
 		Assert.True(UiController.Instance.GraphicsAnimator.IsCurrentState("CoinsPanelAnim"));
 		Assert.True(UiController.Instance.BuyCoinsManager.gameObject.activeSelf && !UiController.Instance.LifeManager.gameObject.activeSelf);
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1.5f);
+		player.Run("key escape");
+		Engine.RunSeconds(1f);
+		player.Run("key escape");
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("[UI/Home/Settings]"));
 	}
 
 	static bool Slot(int i) { return UiController.Instance.LevelRequests[i].transform.Find("Mask").gameObject.activeSelf; }
