@@ -106,7 +106,7 @@ public class DeviceTests : IDisposable
 	}
 
 	[Fact]
-	public void Notifications_ThemeReminderScheduledAndCleared_LaunchPayloadParsed()
+	public void Notifications_ThemeReminderScheduledAndCleared_DailyPrizeReminder_LaunchPayloadParsed()
 	{
 		Environment.SetEnvironmentVariable("LAUNCH_NOTIFICATION", "{\"title\":\"VerBoom\",\"alert\":\"Premio!\",\"link\":\"-\",\"type\":2}");
 		try { TestGame.Start(); }
@@ -123,6 +123,16 @@ public class DeviceTests : IDisposable
 		Engine.RunSeconds(2f);
 		Assert.False(SocialManager.IsPanelLocked(1)); // the unlock timer ran out: the theme unlocks
 		Assert.Empty(NotificationActivityStandIn.Pending());
+
+		TestGame.Fresh(); // a start with levels 1-16 scored: the map, with the daily prizes
+		for (int level = 0; level < 16; level++) PlayerPrefs.SetString("S_" + level, "900");
+		Engine.LoadSceneNow("Splash");
+		Engine.RunSeconds(5f);
+		var player = new Player(TextWriter.Null);
+		player.Run("click PrizesButton");
+		Engine.RunSeconds(1f);
+		player.Run("click Prizes/Collect");
+		Assert.InRange(NotificationActivityStandIn.Pending()[7].at, DateTime.Now.AddDays(1).AddMinutes(-21), DateTime.Now.AddDays(1).AddMinutes(-20));
 	}
 
 	[Fact]
