@@ -2,6 +2,7 @@
 // the footer with its pause and settings, the out-of-moves and objectives popups, the power-up popup, the end
 // screen and the back key. Names and child paths are the ones the scripts look up; art is blank.
 using System;
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -270,10 +271,17 @@ public static class GameScreens
 		q.settingsOverlay = background;
 		Label(quit, "Text", "VUOI USCIRE? PERDERAI UNA VITA.");
 		Label(Button(quit, "Yes", q.ReturnToMenu), "Text", "ESCI");
-		Label(Button(quit, "No", q.Hide), "Text", "CONTINUA");
+		// Hide slides it off screen; the player takes it away once it is out of sight.
+		Label(Button(quit, "No", () => { q.Hide(); q.StartCoroutine(Deactivate(quit.gameObject, quit.GetComponent<sc_PopupLerper>().exitingDuration)); }), "Text", "CONTINUA");
 		s.GoToHomeButtom = Button(panel, "Quit", () => { s.ClosePauseMenu(false); q.Show(s.animationDuration); }).gameObject;
 		Label(s.GoToHomeButtom.transform, "Text", "ESCI DAL LIVELLO");
 		return s;
+	}
+
+	static IEnumerator Deactivate(GameObject go, float after)
+	{
+		yield return new WaitForSeconds(after);
+		go.SetActive(false);
 	}
 
 	// The won screen: stars one by one, coins for the new ones, score and best; AVANTI goes on, Home to the map.

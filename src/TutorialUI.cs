@@ -12,7 +12,7 @@ public class TutorialUI : MonoBehaviour
 		new string[] { "Forma parole con le lettere della griglia.", "*Trascina il dito su lettere vicine per formare una parola.", "Le lettere usate spariscono.", "In alto vedi quante lettere devi ancora usare.", "Ogni parola costa una mossa.", "*Ora forma un'altra parola." },
 		new string[] { "*Usa le lettere sulla gelatina per farla scoppiare.", "Scoppia tutte le gelatine per vincere." },
 		new string[] { "In questo livello devi completare la frase.", "*Forma una parola con una lettera della frase.", "La lettera trovata appare nella frase.", "*Continua fino a completare la frase." },
-		new string[] { "Porta il personaggio fino in fondo.", "*Usa le lettere sotto il personaggio per farlo scendere.", "Puoi anche inclinare il telefono.", "*Fallo scendere ancora.", "*Portalo fino in fondo per vincere." },
+		new string[] { "Fai arrivare il personaggio alla porta.", "*Usa le lettere sotto il personaggio per farlo scendere.", "Puoi anche inclinare il telefono.", "*Fallo scendere ancora.", "*Fallo arrivare alla porta per vincere." },
 		new string[] { "Le parole lunghe riempiono la barra del bonus.", "*Forma una parola lunga.", "*Forma un'altra parola.", "Con la barra piena appare una lettera speciale.", "*Usa la lettera speciale per farla esplodere." },
 		new string[] { "Attento alle bombe!", "Ogni parola fa scendere il contatore delle bombe.", "*Usa la bomba in una parola prima che esploda." },
 		new string[0],

@@ -281,6 +281,7 @@ public class InGameTests
 		Click("QuitConfirm/No");
 		Engine.RunSeconds(1f);
 		Assert.True(InputOn(grid));
+		Assert.Null(Find("QuitConfirm"));
 		Click("Home Button");
 		Engine.RunSeconds(1f);
 		Click("Settings/Quit");
