@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using UnityEngine;
 
@@ -37,7 +38,7 @@ public class NotificationActivityStandIn : JavaStandIn
 		}
 		else return base.CallStatic(method, args);
 		Directory.CreateDirectory(Application.persistentDataPath);
-		File.WriteAllText(FilePath, JsonSerializer.Serialize(pending));
+		File.WriteAllText(FilePath, JsonSerializer.Serialize(pending, new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 		return null;
 	}
 }
