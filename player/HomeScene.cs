@@ -51,7 +51,7 @@ public static class HomeScene
 			for (int n = 15; n >= 1; n--)
 			{
 				var b = (RectTransform)Child(panel, "Level" + n, typeof(Image), typeof(Button));
-				b.anchoredPosition = new Vector2((n % 4 == 1 ? 0f : n % 4 == 2 ? 180f : n % 4 == 3 ? 0f : -180f), n * 84f - 40f);
+				b.anchoredPosition = new Vector2(n % 2 == 1 ? 0f : n % 4 == 2 ? 180f : -180f, n * 84f - 40f);
 				LevelManager level = b.gameObject.AddComponent<LevelManager>();
 				level.PathManager = path;
 				level.Body = b.GetComponent<Image>();
