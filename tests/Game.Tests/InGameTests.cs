@@ -144,8 +144,16 @@ public class InGameTests
 
 	static string Sprite(string path) { return Find(path).GetComponent<Image>().sprite.name; }
 
+	// Level 53 with its bomb one move from 0, played until it explodes.
+	static void BombAtOne()
+	{
+		sc_Grid grid = TestGame.Level(53, true);
+		foreach (sc_Slot s in grid.slots) if (s.Tile != null && s.Tile.tileType == sc_Tile.TileType.Bomb) s.Tile.bombCountDown = 1;
+		PlayOut(grid);
+	}
+
 	[Fact]
-	public void OutOfMoves()
+	public void OutOfMovesOrBomb()
 	{
 		sc_Grid grid = TestGame.Level(21, true);
 		MatchManager m = MatchManager.Instance;
@@ -167,19 +175,8 @@ public class InGameTests
 		Click("Game Over/Retry Button");
 		Engine.Step();
 		Assert.Equal((4, 0, 0), (Manager.Instance.Lifes, m.Scores.totalMoves, sc_GameReferee.Instance.retryCount));
-	}
 
-	// Level 53 with its bomb one move from 0, played until it explodes.
-	static void BombAtOne()
-	{
-		sc_Grid grid = TestGame.Level(53, true);
-		foreach (sc_Slot s in grid.slots) if (s.Tile != null && s.Tile.tileType == sc_Tile.TileType.Bomb) s.Tile.bombCountDown = 1;
-		PlayOut(grid);
-	}
-
-	[Fact]
-	public void GiveUp()
-	{
+		// a bomb exploded: giving up shows the objectives (a life), retry, the lives shop when none are left, the map
 		BombAtOne();
 		Assert.Equal("BOMBA ESPLOSA!", Text("Game Over/Back/Title"));
 		Assert.Null(Find("Buy Moves Button"));
@@ -187,7 +184,7 @@ public class InGameTests
 		Click("Home Button");
 		Engine.RunSeconds(1.5f);
 		Assert.Equal(4, Manager.Instance.Lifes);
-		MatchManager m = MatchManager.Instance;
+		m = MatchManager.Instance;
 		Assert.Equal("PUNTI NECESSARI: " + m.Scores.score + "/" + m.levelRules.stars_thresholds[0], Text("ObjectivesDisplay/0/Text"));
 		Assert.Equal("SCOPPIA LE GELATINE", Text("ObjectivesDisplay/1/Text"));
 		Assert.Equal("obiettivo_fallito", Sprite("ObjectivesDisplay/1/Check/Mark"));
