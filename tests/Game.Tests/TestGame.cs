@@ -15,7 +15,9 @@ static class TestGame
 		// The billing plugin and IAPManager as a new program finds them (their statics outlive a run in the test process).
 		typeof(IAPManager).TypeInitializer.Invoke(null, null);
 		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) f.SetValue(null, null);
-		Manager.FinishedLevel = -1; // no level just finished, as a new program starts
+		Manager.FinishedLevel = -1; // no level just finished and no slot selected, as a new program starts
+		sc_SlotInput.selectedSlots.Clear();
+		WordBuffer.currentWord = string.Empty;
 		Input.SetDeviceOrientation(DeviceOrientation.Portrait);
 		Scenes.Register();
 		return dir;
