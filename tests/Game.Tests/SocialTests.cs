@@ -130,4 +130,73 @@ public class SocialTests
 		Assert.Equal(75, SocialManager.FBook.Friends.Count);
 		Assert.Equal(new[] { "F270 900", "F275 600", "Luca 400", "F201 300" }, SocialManager.GenerateLeaderboard(0).Select(f => f.firstName + " " + f.scores[0]));
 	}
+
+	static string[] Requests(string dir, string user)
+	{
+		var requests = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "facebook.json")))["users"][user]["apprequests"].AsArray();
+		return requests.Select(r => (string)r["from"]["name"] + " " + ((string)r["data"]).Split('"')[3]).ToArray();
+	}
+
+	// Requests: ask the friends for a life; the list of incoming requests (seeded); accepting one, then all: a life
+	// (max 5), the locked theme's slots filled by the friends, the friends' requests answered, every request deleted.
+	[Fact]
+	public void Requests_AskALife_AcceptOneThenAll()
+	{
+		string dir = TestGame.Fresh();
+		UiController ui = Home(15, dir);
+		Manager.Instance.Lifes = 3;
+		var log = new System.Collections.Generic.List<string>();
+		Application.LogCallback listen = (text, stack, type) => log.Add(text);
+		Application.logMessageReceived += listen;
+		try
+		{
+			Click("UI/Facebook");
+			Engine.RunSeconds(1f);
+			Click("UI/Header/Lives");
+			Engine.RunSeconds(1f);
+			Click("LivesPanel/AskFriend");
+			Engine.RunSeconds(0.5f);
+			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST" }, Requests(dir, "100003"));
+			Click("LivesPanel/Close");
+			Engine.RunSeconds(1f);
+
+			Click("UI/Home/Requests");
+			Engine.RunSeconds(1f);
+			Assert.Equal("6", ui.RequestsCounter.text);
+			Assert.Equal("MARCO VERDI TI HA INVIATO UNA VITA! TOCCA PER AGGIUNGERLA", Player.FindActive("Requests/ScrollView/Content/1/RequestText").GetComponent<Text>().text.Replace("\n", " "));
+			Click("Requests/ScrollView/Content/1");
+			Engine.RunSeconds(0.5f);
+			Assert.Equal(5, Manager.Instance.Lifes); // 3, one for the first connection, one from Marco
+			Assert.Equal("5", ui.RequestsCounter.text);
+			Click("Requests/AcceptAll");
+			Engine.RunSeconds(1f);
+			Assert.Equal(5, Manager.Instance.Lifes);
+			Assert.Equal(new[] { "100002", "100003", "100004" }, SocialManager.GetLock(1));
+			Assert.False(SocialManager.IsPanelLocked(1));
+			Assert.Empty(Requests(dir, "100001"));
+			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LIFE_ACCEPTED" }, Requests(dir, "100002"));
+			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
+			Assert.Contains(log, l => l.StartsWith("GA event Level/AcceptFriendRequest")); // the answer sent from the first answer's callback
+		}
+		finally { Application.logMessageReceived -= listen; }
+	}
+
+	// Story: the lives panel's purchase with too few coins goes back through UiController.LifePopupPressed, which posts
+	// the "Sbloccato" story (livello = Peanult.Lives) through FB.API.
+	[Fact]
+	public void Story_PostedThroughTheGraph()
+	{
+		string dir = TestGame.Fresh();
+		Home(15, dir);
+		Manager.Instance.Coins = 10;
+		Manager.Instance.Lifes = 2;
+		Click("UI/Facebook");
+		Engine.RunSeconds(1f);
+		Click("UI/Header/Lives");
+		Engine.RunSeconds(1f);
+		Click("LivesPanel/Lifes/0/Price");
+		Engine.RunSeconds(0.5f);
+		var stories = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "facebook.json")))["users"]["100001"]["stories"].AsArray();
+		Assert.Equal(new[] { FB.AppId + ":Sbloccato 5" }, stories.Select(st => (string)st["action"] + " " + (string)st["livello"]));
+	}
 }
