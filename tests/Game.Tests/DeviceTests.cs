@@ -7,7 +7,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public class DeviceTests
+public class DeviceTests : IDisposable
 {
 	readonly List<string> log = new List<string>();
 
@@ -20,8 +20,20 @@ public class DeviceTests
 		Set(typeof(Anal), "instantiated", false);
 		Set(typeof(WordValidator), "inited", false);
 		Set(typeof(WordValidator), "words", new Dictionary<string, bool>());
-		Application.logMessageReceived += (text, stack, type) => log.Add(text);
+		NewScreen();
+		Application.logMessageReceived += Collect;
 	}
+
+	static void NewScreen()
+	{
+		Set(typeof(ScreenHelper), "gotScreenSize", false);
+		Set(typeof(ScreenHelper), "deviceSize", string.Empty);
+		Set(typeof(ScreenHelper), "_ScreenRatio", -1f);
+		Set(typeof(ScreenHelper), "_ScreenWidth", -1f);
+	}
+
+	void Collect(string text, string stack, LogType type) { log.Add(text); }
+	public void Dispose() { Application.logMessageReceived -= Collect; }
 
 	static void Set(Type t, string field, object value) { t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value); }
 
@@ -36,7 +48,7 @@ public class DeviceTests
 	}
 
 	[Fact]
-	public void PlayGames_SignsInFromTheMap_AndAchievementsAreAnsweredOnce()
+	public void PlayGames_SignInFromTheMap_AchievementsAnsweredOnce_LevelWonIncrementsThem()
 	{
 		StartAtSplash();
 		Assert.False(SocialManager.GPG.IsLoggedIn);
@@ -49,6 +61,19 @@ public class DeviceTests
 		LevelLoader.LoadLevel(2);
 		Engine.RunSeconds(1f);
 		Assert.All(Achievement.GIOCA_X_VOLTE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +1 = 1"));
+
+		sc_Grid grid = GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>(); // the level won
+		while (!sc_GameReferee.Instance.gameHasEnded)
+		{
+			Assert.True(Player.Drag(GameTests.FindPath(grid, true, 3)));
+			Engine.RunSeconds(1f);
+		}
+		Engine.RunSeconds(20f);
+		MatchManager m = MatchManager.Instance;
+		int stars = m.levelRules.stars_thresholds.Count(t => m.Scores.score >= t);
+		Assert.All(Achievement.RACCOGLI_X_STELLE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +" + stars + " = " + stars));
+		Assert.All(Achievement.COMPONI_X_PAROLE, id => Assert.Single(log, l => l == "GPG achievement " + id + " +" + m.levelStats.words_correct + " = " + m.levelStats.words_correct));
+		Assert.Contains("GPG event " + GooglePlayGames.COINS_IN + " " + 3 * stars, log);
 	}
 
 	[Fact]
@@ -146,5 +171,15 @@ public class DeviceTests
 		TestGame.Level(1);
 		Assert.False(ScreenHelper.IsTablet());
 		Assert.Equal(101f, ScreenHelper.GetBannerHeight()); // 50 dp at 320 dpi, on a 1280-high screen
+
+		NewScreen();
+		(Screen.width, Screen.height) = (1536, 2048); // 768 x 1024 dp: an xlarge screen
+		try
+		{
+			TestGame.Level(1);
+			Assert.True(ScreenHelper.IsTablet());
+			Assert.Equal(181 * 1280f / 2048, ScreenHelper.GetBannerHeight()); // 90 dp
+		}
+		finally { (Screen.width, Screen.height) = (720, 1280); NewScreen(); }
 	}
 }
