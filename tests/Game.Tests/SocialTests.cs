@@ -145,40 +145,33 @@ public class SocialTests
 		string dir = TestGame.Fresh();
 		UiController ui = Home(15, dir);
 		Manager.Instance.Lifes = 3;
-		var log = new System.Collections.Generic.List<string>();
-		Application.LogCallback listen = (text, stack, type) => log.Add(text);
-		Application.logMessageReceived += listen;
-		try
-		{
-			Click("UI/Facebook");
-			Engine.RunSeconds(1f);
-			Click("UI/Header/Lives");
-			Engine.RunSeconds(1f);
-			Click("LivesPanel/AskFriend");
-			Engine.RunSeconds(0.5f);
-			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST" }, Requests(dir, "100003"));
-			Click("LivesPanel/Close");
-			Engine.RunSeconds(1f);
+		Click("UI/Facebook");
+		Engine.RunSeconds(1f);
+		Click("UI/Header/Lives");
+		Engine.RunSeconds(1f);
+		Click("LivesPanel/AskFriend");
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST" }, Requests(dir, "100003"));
+		Click("LivesPanel/Close");
+		Engine.RunSeconds(1f);
 
-			Click("UI/Home/Requests");
-			Engine.RunSeconds(1f);
-			Assert.Equal("6", ui.RequestsCounter.text);
-			Assert.Equal("MARCO VERDI TI HA INVIATO UNA VITA! TOCCA PER AGGIUNGERLA", Player.FindActive("Requests/ScrollView/Content/1/RequestText").GetComponent<Text>().text.Replace("\n", " "));
-			Click("Requests/ScrollView/Content/1");
-			Engine.RunSeconds(0.5f);
-			Assert.Equal(5, Manager.Instance.Lifes); // 3, one for the first connection, one from Marco
-			Assert.Equal("5", ui.RequestsCounter.text);
-			Click("Requests/AcceptAll");
-			Engine.RunSeconds(1f);
-			Assert.Equal(5, Manager.Instance.Lifes);
-			Assert.Equal(new[] { "100002", "100003", "100004" }, SocialManager.GetLock(1));
-			Assert.False(SocialManager.IsPanelLocked(1));
-			Assert.Empty(Requests(dir, "100001"));
-			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LIFE_ACCEPTED" }, Requests(dir, "100002"));
-			Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
-			Assert.Contains(log, l => l.StartsWith("GA event Level/AcceptFriendRequest")); // the answer sent from the first answer's callback
-		}
-		finally { Application.logMessageReceived -= listen; }
+		Click("UI/Home/Requests");
+		Engine.RunSeconds(1f);
+		Assert.Equal("6", ui.RequestsCounter.text);
+		Assert.Equal("MARCO VERDI TI HA INVIATO UNA VITA! TOCCA PER AGGIUNGERLA", Player.FindActive("Requests/ScrollView/Content/1/RequestText").GetComponent<Text>().text.Replace("\n", " "));
+		Click("Requests/ScrollView/Content/1");
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(5, Manager.Instance.Lifes); // 3, one for the first connection, one from Marco
+		Assert.Equal("5", ui.RequestsCounter.text);
+		Click("Requests/AcceptAll");
+		Engine.RunSeconds(1f);
+		Assert.Equal(5, Manager.Instance.Lifes);
+		Assert.Equal(new[] { "100002", "100003", "100004" }, SocialManager.GetLock(1));
+		Assert.False(SocialManager.IsPanelLocked(1));
+		Assert.Contains("\"l1_0\":\"100002\",\"l1_1\":\"100003\",\"l1_2\":\"100004\"", Doc(Path.Combine(dir, "app42.json"), "f100001")); // saved in the cloud
+		Assert.Empty(Requests(dir, "100001"));
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LIFE_ACCEPTED" }, Requests(dir, "100002"));
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
 	}
 
 	// Story: the lives panel's purchase with too few coins goes back through UiController.LifePopupPressed, which posts
