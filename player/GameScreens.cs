@@ -316,6 +316,7 @@ public static class GameScreens
 		Transform scroll = Child(bottom, "Leaderboard/ScrollRect");
 		LeaderboardScrollView board = scroll.gameObject.AddComponent<LeaderboardScrollView>();
 		board.content = Child(scroll, "Content");
+		SocialParts.LeaderboardRows(board.content);
 		Child(bottom, "Back", typeof(Image));
 		e.arrowImage = Child(bottom, "Arrow/Image", typeof(Image)).GetComponent<Image>();
 		Transform message = Child(bottom, "Arrow/Messages/0", typeof(Text), typeof(BouncyScale));

@@ -21,6 +21,17 @@ public static class SocialParts
 		});
 	}
 
+	// The friends' ranking rows of a leaderboard (LeaderboardScrollView reuses them as it scrolls): rank, name, score, picture.
+	public static void LeaderboardRows(Transform content)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			Transform row = Child(content, i.ToString());
+			foreach (string text in new[] { "Rank", "Name", "Score" }) Child(row, text, typeof(Text));
+			Child(row, "Picture", typeof(RawImage));
+		}
+	}
+
 	// For show: the picture on the player's pointer and each friend's pin with the level it stands at.
 	public static IEnumerable<string> View()
 	{

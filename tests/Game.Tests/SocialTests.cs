@@ -19,10 +19,11 @@ public class SocialTests
 		return m;
 	}
 
-	// A run on saved progress (levels 1..n scored, the next one open) at the Home scene.
+	// A run on saved progress (levels 1..n scored, the next one open, the free coins wheel seen) at the Home scene.
 	static UiController Home(int scored, string dir = null)
 	{
 		TestGame.Start(dir);
+		BetterPrefs.SetBool("free_wheel_showed", true);
 		for (int i = 0; i < scored; i++)
 			SocialManager.SetScore(i, 1000);
 		SocialManager.SetScore(scored, 0);
@@ -89,46 +90,77 @@ public class SocialTests
 
 	static string Doc(string file, string user) { return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))["storage"]["TheDB"]["WordsData"].AsObject().Single(d => (string)d.Value["i"] == user).Value.ToJsonString(); }
 
+	// Cloud save: a level won while logged in uploads the scores document; a fresh install sharing the App42 server logs
+	// in, finds its document by "i", keeps the higher score per level, refreshes the map and saves back to that document.
 	[Fact]
-	public void CloudSave_FinishedLevelsUpload_AndAFreshInstallRestoresThem()
+	public void CloudSave_AWonLevelUploads_AFreshInstallRestoresIt()
 	{
 		string server = Path.Combine(Directory.CreateTempSubdirectory("app42-").FullName, "app42.json");
 		Environment.SetEnvironmentVariable("APP42_DATA_FILE", server);
 		try
 		{
-			LoggedIn();
-			SocialManager.SetScore(0, 500);
-			SocialManager.SetScore(1, 300);
-			SocialManager.UploadScores();
-			Engine.RunSeconds(0.5f);
-			SocialManager.SetScore(1, 700);
-			SocialManager.UploadScores();
-			Engine.RunSeconds(0.5f);
-			Assert.Contains("\"0\":\"500\",\"1\":\"700\"", Doc(server, "f100001")); // one document, updated
+			Home(2);
+			Click("UI/Facebook");
+			Engine.RunSeconds(1f);
+			Click("0/Level3");
+			Engine.RunSeconds(1.5f);
+			Click("LevelPopup/Play");
+			Engine.RunSeconds(1f);
+			Win();
+			int score = SocialManager.GetScore(2);
+			Assert.Contains("\"0\":\"1000\",\"1\":\"1000\",\"2\":\"" + score + "\",\"3\":\"0\"", Doc(server, "f100001"));
 
-			Manager fresh = TestGame.Start();
-			SocialManager.SetScore(0, 900);
-			LoggedIn(fresh);
-			Assert.Equal((900, 700), (SocialManager.GetScore(0), SocialManager.GetScore(1)));
-			Assert.True(PathManager.refresh);
-			Assert.Contains("\"0\":\"900\"", Doc(server, "f100001"));
+			TestGame.Start();
+			SocialManager.SetScore(0, 5000);
+			BetterPrefs.SetBool("ToSkipMap", false);
+			Engine.LoadSceneNow("Home");
+			Engine.RunSeconds(2f);
+			Assert.StartsWith("map: 1 on*, 2 now", HomeScene.MapView().First());
+			Click("UI/Facebook");
+			Engine.RunSeconds(2f);
+			Assert.Equal((5000, 1000, score), (SocialManager.GetScore(0), SocialManager.GetScore(1), SocialManager.GetScore(2)));
+			Assert.Contains(", 4 now", HomeScene.MapView().First());
+			Assert.Contains("\"0\":\"5000\"", Doc(server, "f100001")); // the same document
 		}
 		finally { Environment.SetEnvironmentVariable("APP42_DATA_FILE", null); }
 	}
 
-	[Fact]
-	public void FriendsScores_OneQueryPer70Friends_AndTheLevelLeaderboard()
+	// The rows that a leaderboard shows: name and score.
+	static string[] Board(string path) { return Enumerable.Range(0, 4).Select(i => Player.FindActive(path + "/Leaderboard/ScrollRect/Content/" + i)).Where(r => r != null).Select(r => r.transform.Find("Name").GetComponent<Text>().text + " " + r.transform.Find("Score").GetComponent<Text>().text).ToArray(); }
+
+	static void Win(float wait = 20f)
 	{
-		// 75 friends, 2xx; those at 201, 270 and 275 have played level 1, so their documents come from two queries
+		sc_Grid grid = GameObject.FindGameObjectWithTag("Grid").GetComponent<sc_Grid>();
+		for (int i = 0; i < 40 && !sc_GameReferee.Instance.gameHasEnded; i++)
+		{
+			Assert.True(Player.Drag(GameTests.FindPath(grid, true, 3)));
+			Engine.RunSeconds(1f);
+		}
+		Engine.RunSeconds(wait);
+	}
+
+	// Friends' scores and leaderboards: 75 friends (2xx), whose documents come from two OR queries (70 + 5); login from
+	// the level popup, whose leaderboard lists the friends and the player for that level, sorted; so does the end screen.
+	[Fact]
+	public void FriendsScores_OneQueryPer70Friends_LevelPopupAndEndScreenLeaderboards()
+	{
 		string dir = TestGame.Fresh(), users = "\"100001\": { \"first_name\": \"Luca\", \"last_name\": \"B\", \"friends\": [" + string.Join(",", Enumerable.Range(201, 75).Select(i => "\"" + i + "\"")) + "] }";
 		for (int i = 201; i <= 275; i++) users += ", \"" + i + "\": { \"first_name\": \"F" + i + "\", \"last_name\": \"L\" }";
 		File.WriteAllText(Path.Combine(dir, "facebook.json"), "{ \"me\": \"100001\", \"users\": { " + users + " } }");
-		File.WriteAllText(Path.Combine(dir, "app42.json"), "{ \"storage\": { \"TheDB\": { \"WordsData\": { \"a\": { \"i\": \"f201\", \"0\": \"300\" }, \"b\": { \"i\": \"f270\", \"0\": \"900\" }, \"c\": { \"i\": \"f275\", \"0\": \"600\", \"1\": \"50\" } } } } }");
-		Manager m = TestGame.Start(dir);
-		SocialManager.SetScore(0, 400);
-		LoggedIn(m);
+		File.WriteAllText(Path.Combine(dir, "app42.json"), "{ \"storage\": { \"TheDB\": { \"WordsData\": { \"a\": { \"i\": \"f201\", \"2\": \"300\" }, \"b\": { \"i\": \"f270\", \"2\": \"1100\" }, \"c\": { \"i\": \"f275\", \"1\": \"50\", \"2\": \"5000\" } } } } }");
+		Home(15, dir);
+		Click("0/Level3");
+		Engine.RunSeconds(1.5f);
+		Click("LevelPopup/Bottom/Facebook Button");
+		Engine.RunSeconds(1f);
 		Assert.Equal(75, SocialManager.FBook.Friends.Count);
-		Assert.Equal(new[] { "F270 900", "F275 600", "Luca 400", "F201 300" }, SocialManager.GenerateLeaderboard(0).Select(f => f.firstName + " " + f.scores[0]));
+		Assert.Equal(new[] { "F275 5000", "F270 1100", "Luca 1000", "F201 300" }, Board("LevelPopup/Bottom"));
+
+		Click("LevelPopup/Play");
+		Engine.RunSeconds(1f);
+		Win();
+		int score = SocialManager.GetScore(2);
+		Assert.Equal(new[] { "F275 5000", "F270 1100", "Luca " + score, "F201 300" }.OrderByDescending(r => int.Parse(r.Split(' ')[1])), Board("Game End/Bottom"));
 	}
 
 	static string[] Requests(string dir, string user)
