@@ -37,7 +37,7 @@ public class SocialTests
 	static string Pins() { return SocialParts.View().Last(); }
 
 	// Login from the map's Facebook button (offline first: the toast), profile, first-connection life, picture, pins
-	// and the login event; the pins once each when the next run logs in again under the map; logout from settings.
+	// and the login event; the pins once each when the next run logs in again under the map; logout and login from settings.
 	[Fact]
 	public void Login_FromTheMap_AndLogoutFromSettings()
 	{
@@ -72,13 +72,20 @@ public class SocialTests
 			Assert.Equal("friends on the map: Giulia at level 6, Marco at level 3, Sara at level 9", Pins());
 			Assert.Equal(4, Manager.Instance.Lifes);
 
-			UiController.Instance.SettingsManager.Button_FacebookConnectDisconnect(); // the settings' Facebook button
-			Engine.Step();
+			Click("UI/Home/Settings");
+			Engine.RunSeconds(1f);
+			Click("Settings/Facebook");
 			Assert.True(logout);
 			Assert.Equal("-", BetterPrefs.GetString("FB_ID"));
 			Assert.Equal("CONNETTI", UiController.Instance.SettingsManager.FacebookButton.transform.Find("Text").GetComponent<Text>().text);
 			Assert.Equal(new[] { "pointer picture: DefaultImage" }, SocialParts.View());
 			Assert.True(UiController.Instance.Facebook.gameObject.activeSelf);
+
+			Click("Settings/Facebook"); // back in from settings: no second life
+			Engine.RunSeconds(1f);
+			Assert.Equal("DISCONNETTI", UiController.Instance.SettingsManager.FacebookButton.transform.Find("Text").GetComponent<Text>().text);
+			Assert.Equal("friends on the map: Giulia at level 6, Marco at level 3, Sara at level 9", Pins());
+			Assert.Equal(4, Manager.Instance.Lifes);
 		}
 		finally
 		{
@@ -169,10 +176,10 @@ public class SocialTests
 		return requests.Select(r => (string)r["from"]["name"] + " " + ((string)r["data"]).Split('"')[3]).ToArray();
 	}
 
-	// Requests: ask the friends for a life; the list of incoming requests (seeded); accepting one, then all: a life
+	// Requests: ask the friends for a life and for the locked theme; the list of incoming requests (seeded); accepting one, then all: a life
 	// (max 5), the locked theme's slots filled by the friends, the friends' requests answered, every request deleted.
 	[Fact]
-	public void Requests_AskALife_AcceptOneThenAll()
+	public void Requests_AskALifeAndATheme_AcceptOneThenAll()
 	{
 		string dir = TestGame.Fresh();
 		UiController ui = Home(15, dir);
@@ -183,8 +190,15 @@ public class SocialTests
 		Engine.RunSeconds(1f);
 		Click("LivesPanel/AskFriend");
 		Engine.RunSeconds(0.5f);
-		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST" }, Requests(dir, "100003"));
 		Click("LivesPanel/Close");
+		Engine.RunSeconds(1f);
+		BetterPrefs.SetInt("LastWheelPrizeWon", -2); // the theme's wheel spun already: the lock panel
+		Click("1/Level1");
+		Engine.RunSeconds(1.5f);
+		Click("LockPanel/InviteFB");
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_REQUEST" }, Requests(dir, "100003"));
+		Click("LockPanel/Close");
 		Engine.RunSeconds(1f);
 
 		Click("UI/Home/Requests");
@@ -202,8 +216,8 @@ public class SocialTests
 		Assert.False(SocialManager.IsPanelLocked(1));
 		Assert.Contains("\"l1_0\":\"100002\",\"l1_1\":\"100003\",\"l1_2\":\"100004\"", Doc(Path.Combine(dir, "app42.json"), "f100001")); // saved in the cloud
 		Assert.Empty(Requests(dir, "100001"));
-		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LIFE_ACCEPTED" }, Requests(dir, "100002"));
-		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_REQUEST", "Luca Bianchi LIFE_ACCEPTED" }, Requests(dir, "100002"));
+		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
 	}
 
 	// Story: the lives panel's purchase with too few coins goes back through UiController.LifePopupPressed, which posts
