@@ -205,19 +205,17 @@ public class GameTests
 		Assert.Equal((3, 10 + word.Length - 1), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
 	}
 
-	[Theory]
-	[InlineData(21)] // out of moves
-	[InlineData(53)] // the bomb reaches 0
-	public void LostLevel(int n)
+	[Fact]
+	public void LostLevel() // out of moves; a bomb reaching 0 is in InGameTests.OutOfMovesOrBomb
 	{
-		sc_Grid grid = TestGame.Level(n);
+		sc_Grid grid = TestGame.Level(21);
 		MatchManager m = MatchManager.Instance;
 		for (int i = 0; i < 20 && !sc_GameReferee.Instance.gameHasEnded; i++)
 		{
 			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType != sc_Tile.TileType.Bomb && s.Tile.tileType != sc_Tile.TileType.LineXploder))));
 			Engine.RunSeconds(1.5f);
 		}
-		Assert.Equal(n == 53 ? (8, 1) : (m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
+		Assert.Equal((m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
 		Assert.False(sc_GameReferee.Instance.enabled);
 		Assert.Equal(sc_Grid.Status.Frozen, grid.currentStatus); // the moves-over popup gives the slots their input back
 		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
