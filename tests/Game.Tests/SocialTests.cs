@@ -10,15 +10,6 @@ using Xunit;
 // Facebook's and App42's data files sit in the run's data folder unless a test shares one between installs.
 public class SocialTests
 {
-	static Manager LoggedIn(Manager m = null)
-	{
-		m = m ?? TestGame.Start();
-		m.FacebookLogin(null);
-		Engine.RunSeconds(2f);
-		Assert.True(SocialManager.FBook.IsConnected);
-		return m;
-	}
-
 	// A run on saved progress (levels 1..n scored, the next one open, the free coins wheel seen) at the Home scene.
 	static UiController Home(int scored, string dir = null)
 	{
