@@ -64,6 +64,7 @@ public class Manager : MonoBehaviour
 		if (BannerManager.Instance == null)
 			gameObject.AddComponent<BannerManager>();
 		InvokeRepeating("Tick", 1f, 1f);
+		OnApplicationPause(false);
 
 		Threader.Init();
 		SocialManager.Init();
@@ -73,8 +74,20 @@ public class Manager : MonoBehaviour
 		SocialManager.notificationData = SocialManager.GetNotificationData();
 	}
 
+	// At the start and back from pause, the time away since the last tick ("LastTick") is taken off both timers:
+	// they run on the clock. A Seconds below 0 is settled in lives, one per 30 minutes, by Tick and UpdateTime.
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+			return;
+		int away = (int)(DateTime.Now - BetterPrefs.GetDateTime("LastTick", DateTime.Now)).TotalSeconds;
+		Seconds -= away;
+		UnlockedSeconds = Mathf.Max(0, UnlockedSeconds - away);
+	}
+
 	void Tick()
 	{
+		BetterPrefs.SetDateTime("LastTick", DateTime.Now);
 		if (Lifes >= MAX_LIFES)
 			Seconds = LIFE_SECONDS;
 		else if (--Seconds <= 0)

@@ -160,8 +160,8 @@ public class HomeTests
 	static bool Slot(int i) { return UiController.Instance.LevelRequests[i].transform.Find("Mask").gameObject.activeSelf; }
 
 	// Locked themes: level 16 shows the lock panel with its empty slots, the unlock timer and the price; too few coins
-	// open the coins shop; coins unlock it at the wheel's discounted price; the timer unlocks a theme by itself when it
-	// runs out; a positive score on a theme's first level fills its slots.
+	// open the coins shop; coins unlock it at the wheel's discounted price; the timer, on the clock also while the game is
+	// paused, unlocks a theme by itself when it runs out; a positive score on a theme's first level fills its slots.
 	[Fact]
 	public void LockedTheme_LockPanel_CoinsUnlock_TimerRunsOut_FirstLevelScoreFillsSlots()
 	{
@@ -193,9 +193,14 @@ public class HomeTests
 		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
 		player.Run("click 2/Level1");
 		Engine.RunSeconds(1.5f);
-		Manager.Instance.UnlockedSeconds = 2;
+		int locked = Manager.Instance.UnlockedSeconds;
+		Action<int> away = minutes => { Engine.Broadcast("OnApplicationPause", true); BetterPrefs.SetDateTime("LastTick", DateTime.Now.AddMinutes(-minutes)); Engine.Broadcast("OnApplicationPause", false); };
+		away(31);
+		Assert.InRange(locked - Manager.Instance.UnlockedSeconds, 31 * 60, 31 * 60 + 1);
 		Assert.True(UiController.Instance.LockedManager.LockPanel.activeInHierarchy);
-		Engine.RunSeconds(3f);
+		away(3 * 24 * 60);
+		Assert.Equal(0, Manager.Instance.UnlockedSeconds);
+		Engine.RunSeconds(1f);
 		Assert.False(UiController.Instance.LockedManager.gameObject.activeSelf);
 		player.Run("click 2/Level1");
 		Engine.RunSeconds(1.5f);

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +27,17 @@ public class ManagerTests
 		Engine.RunSeconds(10);
 		Assert.Equal(5, manager.Lifes);
 		Assert.Equal(30 * 60, manager.Seconds);
+
+		// Away from the game: 31 minutes bring a life, two days the rest.
+		manager.Lifes = 2;
+		BetterPrefs.SetDateTime("LastTick", DateTime.Now.AddMinutes(-31));
+		manager = TestGame.Restart(dir);
+		Engine.RunSeconds(1);
+		Assert.Equal(3, manager.Lifes);
+		Assert.InRange(manager.Seconds, 30 * 60 - 63, 30 * 60 - 61);
+		BetterPrefs.SetDateTime("LastTick", DateTime.Now.AddDays(-2));
+		manager = TestGame.Restart(dir);
+		Engine.RunSeconds(3);
+		Assert.Equal(5, manager.Lifes);
 	}
 }
