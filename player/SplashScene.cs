@@ -1,5 +1,6 @@
 // The Splash scene, built in code: the splash image with its loading letters and the SplashScreen that bounces
-// them, tries the level download and loads Home additively under the splash; and the persistent objects, made once.
+// them, tries the level download and loads Home additively under the splash; the sounds; and the persistent objects,
+// made once.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,6 +11,7 @@ public static class SplashScene
 	public static void Build()
 	{
 		Scenes.Persistent();
+		Scenes.Sounds();
 		var splash = new GameObject("Splash", typeof(RectTransform), typeof(Canvas));
 		splash.SetActive(false);
 		Child(splash.transform, "Image", typeof(RawImage));

@@ -19,6 +19,8 @@ public class Manager : MonoBehaviour
 	const int MAX_LIFES = 5;
 	const int LIFE_SECONDS = 30 * 60;
 
+	AudioSource music;
+
 	public Texture DefaultImage;
 	public Sprite Life, LevelOn, LevelOff, LevelNow, StarOn, AddEnabled, AddDisabled, ButtonVerde, ButtonRosso;
 	public Color[] themesBackgrounds = new Color[]
@@ -33,7 +35,7 @@ public class Manager : MonoBehaviour
 	public int Seconds { get { return BetterPrefs.GetInt("Seconds", LIFE_SECONDS); } set { BetterPrefs.SetInt("Seconds", value); } }
 	public int UnlockedSeconds { get { return BetterPrefs.GetInt("UnlockedSeconds", 0); } set { BetterPrefs.SetInt("UnlockedSeconds", value); } }
 	public int InterstitialCounter { get { return BetterPrefs.GetInt("InterstitialCounter", 0); } set { BetterPrefs.SetInt("InterstitialCounter", value); } }
-	public bool Music { get { return BetterPrefs.GetBool("Music", true); } set { BetterPrefs.SetBool("Music", value); } }
+	public bool Music { get { return BetterPrefs.GetBool("Music", true); } set { BetterPrefs.SetBool("Music", value); if (value) music.Play(); else music.Stop(); } }
 	public bool Effects { get { return BetterPrefs.GetBool("Effects", true); } set { BetterPrefs.SetBool("Effects", value); } }
 	public bool NotificationsEnabled { get { return BetterPrefs.GetBool("NotificationsEnabled", true); } set { BetterPrefs.SetBool("NotificationsEnabled", value); } }
 	public bool HasEverConnectedFacebook { get { return BetterPrefs.GetBool("HasEverConnectedFacebook", false); } set { BetterPrefs.SetBool("HasEverConnectedFacebook", value); } }
@@ -60,6 +62,13 @@ public class Manager : MonoBehaviour
 		AddDisabled = Resources.Load<Sprite>("AddDisabled");
 		ButtonVerde = Resources.Load<Sprite>("ButtonVerde");
 		ButtonRosso = Resources.Load<Sprite>("ButtonRosso");
+
+		// The music loops on Manager's own source, kept across scenes, while Music is on
+		music = gameObject.AddComponent<AudioSource>();
+		music.clip = Resources.Load<AudioClip>("Music");
+		music.loop = true;
+		if (Music)
+			music.Play();
 
 		if (BannerManager.Instance == null)
 			gameObject.AddComponent<BannerManager>();

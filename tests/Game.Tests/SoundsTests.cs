@@ -1,41 +1,42 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class SoundsTests
 {
+	static void Click(string path) { Assert.True(EventSystem.Click(Player.FindActive(path)), "click " + path); Engine.RunSeconds(1f); }
+
+	// Level 1 in the player's Game scene: the music, the start popup and a valid and an invalid word are heard by
+	// the names the code plays; the music follows its toggle; with the effects off nothing more is heard.
 	[Fact]
-	public void Sounds_PlayByNameIgnoringCase_ControlledById_SilentWithEffectsOff()
+	public void HeardInLevel()
 	{
-		TestGame.Fresh();
-		TestGame.Prefs();
-		Manager manager = new GameObject("Manager").AddComponent<Manager>();
-		GameObject audio = new GameObject("Audio");
-		audio.SetActive(false);
-		sc_AudioDictionary sounds = audio.AddComponent<sc_AudioDictionary>();
-		sounds.sounds = new[] { AudioClip.Create("Word_Correct", 44100, 1, 44100, false), AudioClip.Create("wheel_spin", 44100, 1, 44100, false) };
-		sounds.Global = true;
-		audio.SetActive(true);
-		manager.Effects = true;
-
-		int spin = SoundsManager.PlayEffect("WHEEL_SPIN", 0, true);
-		int word = SoundsManager.PlayEffect(SoundsDictionary.WORD_CORRECT);
-		AudioSource[] playing = Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).ToArray();
-		AudioSource spinSource = playing.Single(s => s.clip.name == "wheel_spin");
-		Assert.Equal(2, playing.Length);
-		Assert.NotEqual(spin, word);
-		Assert.Equal(0f, spinSource.pitch);
-		SoundsManager.SetVolume(spin, 0.3f);
-		SoundsManager.SetPitch(spin, 1.5f);
-		Assert.Equal(0.3f, spinSource.volume);
-		Assert.Equal(1.5f, spinSource.pitch);
-		SoundsManager.Stop(spin);
-		Assert.False(spinSource.isPlaying);
-		Engine.RunSeconds(1.1f);
-		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
-
-		manager.Effects = false;
-		Assert.Equal(-1, SoundsManager.PlayEffect("word_correct"));
-		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
+		var heard = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("audio: ")) heard.Add(text.Substring(7)); };
+		Application.logMessageReceived += log;
+		try
+		{
+			sc_Grid grid = TestGame.Level(1, true);
+			Engine.RunSeconds(3f);
+			Assert.Equal(new[] { "plays Music", "plays popup_in", "plays popup_out" }, heard);
+			foreach (bool valid in new[] { true, false })
+			{
+				heard.Clear();
+				(int, int)[] path = GameTests.FindPath(grid, valid);
+				Assert.True(Player.Drag(path));
+				Engine.RunSeconds(2f);
+				Assert.Equal(path.Select((p, i) => "plays tile_pop_" + (i + 1)).Append(valid ? "plays word_correct" : "plays wrong_word"), heard);
+			}
+			heard.Clear();
+			foreach (string button in new[] { "Home Button", "Settings/Music", "Settings/Music", "Settings/Effects", "Settings/Close" }) Click(button);
+			Assert.Equal(new[] { "plays popup_in", "stops Music", "plays Music" }, heard);
+			heard.Clear();
+			Assert.True(Player.Drag(GameTests.FindPath(grid, true)));
+			Engine.RunSeconds(2f);
+			Assert.Empty(heard);
+		}
+		finally { Application.logMessageReceived -= log; }
 	}
 }

@@ -1,5 +1,6 @@
 // Engine stand-in: assets. Resources.Load reads text files under Assets/Resources, gives blank placeholder art for
-// sprites and textures (the art is missing), and prefabs from builders the player registers; the plainest AssetBundle.
+// sprites and textures and blank one-second audio clips (the art and audio are missing), and prefabs from builders
+// the player registers; the plainest AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +67,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(Sprite)) return Sprite.Blank(path);
 			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(64, 64) { name = path };
+			if (type == typeof(AudioClip)) return AudioClip.Create(path, 44100, 1, 44100, false);
 			if (prefabBuilders.ContainsKey(path) && (type == typeof(Object) || type == typeof(GameObject)))
 			{
 				if (!prefabs.TryGetValue(path, out GameObject p) || p == null) prefabs[path] = p = Engine.BuildPrefab(prefabBuilders[path]);
