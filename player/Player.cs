@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,13 +18,27 @@ public class Player
 
 	public void Start(string scene)
 	{
-		Engine.LoadSceneNow(scene);
-		Engine.Step();
-		PrintChanges();
+		Logged(() =>
+		{
+			Engine.LoadSceneNow(scene);
+			Engine.Step();
+			PrintChanges();
+			return true;
+		});
 	}
 
-	// Runs one command; false when the player should stop.
-	public bool Run(string line)
+	// Runs one command; false when the player should stop (quit, or the game quit).
+	public bool Run(string line) { return Logged(() => Command(line)) && !Application.isQuitting; }
+
+	// What a command or the screen's print sets off and throws is logged and the player goes on, as Unity does with
+	// a script's exception.
+	static bool Logged(Func<bool> run)
+	{
+		try { return run(); }
+		catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); return true; }
+	}
+
+	bool Command(string line)
 	{
 		string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;

@@ -82,6 +82,7 @@ public class EditorTests
 			Assert.True(File.Exists(file));
 
 			sc_Grid grid = Editor();
+			Assert.True(new Player(TextWriter.Null).Run("editor LoadFromDisk " + name + "-missing")); // the error is logged, the player goes on
 			Assert.Equal("LoadFromDisk: True", EditorScene.Call("LoadFromDisk " + name));
 			Assert.Equal((4, 5, sc_Slot.SlotType.Hidden, sc_Tile.TileType.Rock_1), (grid.width, grid.height, grid.slots[0, 0].slotType, grid.slots[2, 3].Tile.tileType));
 			sc_LevelEditor editor = UnityEngine.Object.FindObjectOfType<sc_LevelEditor>();

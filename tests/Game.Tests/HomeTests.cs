@@ -355,7 +355,7 @@ public class HomeTests
 			player.Run("click Settings/Quit");
 			Engine.RunSeconds(1f);
 			Assert.False(Application.isQuitting);
-			player.Run("click QuitConfirm/Yes");
+			Assert.False(player.Run("click QuitConfirm/Yes")); // the player ends as the game quits
 			Assert.True(Application.isQuitting);
 		}
 		finally { Application.urlOpened -= opened; }
