@@ -69,7 +69,7 @@ public static class GameScene
 		}
 		Child(ui.objectives, "3/Arrow/Char", typeof(Image));
 		Transform word = Child(t, "Word");
-		for (int i = 0; i < 12; i++) Child(word, i + "/Letter", typeof(Image));
+		for (int i = 0; i < 12; i++) Child(word, i + "/Letter", typeof(Image)).parent.gameObject.SetActive(false); // shown as a word is dragged
 		foreach (string n in new[] { "B", "O1", "O2", "M", "Flare1", "Flare2" }) Child(t, "Boom/" + n, typeof(Image));
 		Button(t, "Share", ui.Share);
 		Button(t, "Help", ui.OpenLevelHelpPopup);

@@ -172,7 +172,9 @@ public class Player
 
 	// The grid a row a line: "#" hole, "." empty, a letter, "R3".."R1" rock, "T" token, "D" its door, "L" locked
 	// padlock; after a letter "*" line exploder, "2" double letter, "l" open padlock, "!n" bomb with its countdown;
-	// "~n" jelly layers. Then score, moves left, where tiles fall and the objective.
+	// "~n" jelly layers; "^" the tile bounces as a hint. Then score, moves left, where tiles fall and the objective;
+	// the HUD: the word preview's letters and colour, the score bar with its lit star marks, the bonus bar; the
+	// reshuffle popup.
 	static IEnumerable<string> GridView()
 	{
 		sc_Grid g = Grid();
@@ -187,6 +189,15 @@ public class Player
 			r.objective_jelliesToDestroy > 0 ? "jellies " + s.tilesDestroyed_jelly + "/" + r.objective_jelliesToDestroy :
 			r.objective_tilesToDestroy > 0 ? "letters " + s.tilesDestroyed + "/" + r.objective_tilesToDestroy :
 			"token to the door" + (sc_GameReferee.Instance != null && sc_GameReferee.Instance.HasTokenReachedTarget() ? " (reached)" : ""));
+		GameUI ui = GameUI.Instance;
+		if (ui == null || !ui.gameObject.activeInHierarchy) yield break;
+		Image[] word = ui.currentWord.Cast<Transform>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.GetChild(0).GetComponent<Image>()).ToArray();
+		if (word.Length > 0 && !Shrunk(ui.currentWord))
+			yield return "word: " + string.Concat(word.Select(l => l.sprite != null ? l.sprite.name.Replace("letter_", "") : "?")) + (word[0].color == ui.wordLetterColorOK ? " (OK colour)" : " (normal colour)");
+		PointsUI p = ui.GetComponentInChildren<PointsUI>();
+		yield return "score bar " + Mathf.RoundToInt(p.bar.fillAmount * 100) + "%, star marks lit: " + (p.starsOn.Any(o => !Shrunk(o)) ? string.Join(" ", Enumerable.Range(1, 3).Where(i => !Shrunk(p.starsOn[i - 1]))) : "none") +
+			"; bonus bar " + Mathf.RoundToInt(ui.bonus.GetComponent<Image>().fillAmount * 100) + "%";
+		if (ui.reshuffle.gameObject.activeInHierarchy && !Shrunk(ui.reshuffle.transform)) yield return "reshuffle popup: no word left, the tiles are shuffled";
 	}
 
 	static string Cell(sc_Slot slot)
@@ -209,7 +220,8 @@ public class Player
 			case sc_Tile.TileType.DoubleLetter: c += "2"; break;
 			case sc_Tile.TileType.Bomb: c += "!" + t.bombCountDown; break;
 		}
-		return c + jelly;
+		BouncyScale bounce = t.GetComponent<BouncyScale>();
+		return c + jelly + (bounce.going && bounce.speed == 11f ? "^" : ""); // 11: AnimationHint's speed
 	}
 
 	// Scaled to nothing (as popups are before they open, and stars before they are won): not on screen.
