@@ -260,7 +260,7 @@ public static class GameScreens
 		s.FacebookButton = Button(panel, "Facebook", s.Button_FacebookConnectDisconnect).gameObject;
 		Child(s.FacebookButton.transform, "Image", typeof(Image));
 		Label(s.FacebookButton.transform, "Text");
-		s.GooglePlusButton = Button(panel, "GooglePlus", () => Manager.Instance.DoGooglePlusLogin()).gameObject;
+		s.GooglePlusButton = Button(panel, "GooglePlus", () => Manager.Instance.GooglePlusLogin(null)).gameObject;
 		s.ContactUsButton = Child(panel, "ContactUs").gameObject;
 		s.CloseButton = Button(panel, "Close", s.SettingsButton).gameObject;
 
