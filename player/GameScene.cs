@@ -18,7 +18,9 @@ public static class GameScene
 		Camera.main.orthographicSize = 8f;
 		Scenes.Persistent();
 		new GameObject("SceneInitializer").AddComponent<sc_SceneInitializer>();
-		new GameObject("Background", typeof(SpriteRenderer)).AddComponent<sc_BackgroundColorInitializer>();
+		GameObject background = Sprited("Background", "background");
+		background.AddComponent<sc_BackgroundColorInitializer>();
+		background.AddComponent<sc_SpriteToScreenSize>(); // the tiles' explosions take its colour
 
 		// Roots are filled while inactive, then woken in the order their Awakes need.
 		GameObject effects = Root("EffectCanvas", typeof(RectTransform), typeof(Canvas));

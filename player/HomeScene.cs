@@ -163,7 +163,7 @@ public static class HomeScene
 		for (int i = 0; i < 5; i++)
 		{
 			Transform e = Child(list.content, i.ToString(), typeof(Image));
-			e.gameObject.AddComponent<Button>().onClick.AddListener(() => c.AcceptSingleRequests(int.Parse(e.name)));
+			e.gameObject.AddComponent<Button>().onClick.AddListener(e.gameObject.AddComponent<RequestListener>().OnItemClicked);
 			Label(e, "RequestText", "");
 			Child(e, "Type", typeof(Image));
 			Child(e, "Picture/RequestPicture", typeof(RawImage));

@@ -81,6 +81,7 @@ public class GameTests
 		Assert.Equal(1, MatchManager.Instance.Scores.totalMoves);
 		Assert.Equal(path.Length, MatchManager.Instance.Scores.tilesDestroyed);
 		Assert.Equal(path.Length * sc_Tile.TILE_DESTROY_BASE_SCORE, MatchManager.Instance.Scores.score);
+		Assert.Equal(Manager.Instance.themesBackgrounds[0], grid.slots[path[0].Item1, path[0].Item2].transform.Find("Particle System").GetComponent<ParticleSystem>().startColor); // the theme's colour
 		Assert.Equal(sc_Grid.Status.Active, grid.currentStatus);
 		Assert.DoesNotContain('.', Letters(grid).Where((c, i) => grid.slots[i / grid.height, i % grid.height].IsPlayable));
 	}
