@@ -238,7 +238,8 @@ public static class HomeScene
 			return tree;
 		}).ToArray();
 		BouncyTranslation cloud = Child(panels[0], "Cloud", typeof(Image)).gameObject.AddComponent<BouncyTranslation>();
-		cloud.translationAmount = new Vector3(60f, 0f, 0f);
+		cloud.translationAmount = new Vector3(2.5f, 0f, 0f); // world units: 250 px under the map's 0.01 scale
+		cloud.speed = new Vector3(0.5f, 0f, 0f);
 		cloud.loop = BouncyTranslation.Loop.Loop;
 		FireAnimation fire = Child(panels[1], "Fire").gameObject.AddComponent<FireAnimation>();
 		fire.moveCurve = fire.moveCurveBack = ease;
