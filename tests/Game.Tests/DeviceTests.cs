@@ -52,6 +52,12 @@ public class DeviceTests : IDisposable
 	{
 		StartAtSplash();
 		Assert.False(SocialManager.GPG.IsLoggedIn);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Assert.True(UnityEngine.EventSystems.EventSystem.Click(Player.FindActive("GooglePlus")));
+		Engine.RunFrames(2);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Assert.False(SocialManager.GPG.IsConnected); // offline: the sign-in failed, no achievements screen
+		Assert.DoesNotContain("GPG achievements screen shown", log);
 		Assert.True(UnityEngine.EventSystems.EventSystem.Click(Player.FindActive("GooglePlus")));
 		Engine.RunFrames(2);
 		Assert.True(SocialManager.GPG.IsLoggedIn);

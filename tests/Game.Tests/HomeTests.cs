@@ -253,6 +253,13 @@ public class HomeTests
 		}
 
 		int coins = m.Coins;
+		player.Run("network off");
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		player.Run("network on");
+		Assert.True(Shown("UI/CoinsPanel/Wheel/Text: \"No connessione\"")); // offline: no served date
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
 		player.Run("click Header/Coins");
 		Engine.RunSeconds(1f);
 		player.Run("click CoinsPanel/Wheel");
@@ -330,6 +337,7 @@ public class HomeTests
 			player.Run("type parola");
 			player.Run("click Suggest/Send");
 			Assert.True(Shown("Toast: \"Suggerimento inviato con successo\""));
+			Assert.Contains("GET https://word-suggest.example/?word=parola", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "server-log.txt")));
 			player.Run("key escape");
 			Engine.RunSeconds(1f);
 			Assert.False(UiController.Instance.SettingsManager.gameObject.activeSelf);

@@ -1,5 +1,6 @@
 // Stand-in for the Google Play Games bridge plugin (Java class com.VelteVio.GPG.GooglePlayGames): signs in a local
-// player and answers the game by UnitySendMessage to the object named at Init, on the next frame, as the plugin does.
+// player (fails with no network) and answers the game by UnitySendMessage to the object named at Init, on the next
+// frame, as the plugin does.
 // Achievement steps are counted for this session; events and the achievements screen are logged.
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,6 +25,12 @@ public class PlayGamesStandIn : JavaStandIn
 			case "IsLoggedIn":
 				return signedIn;
 			case "Login":
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+				{
+					Debug.Log("GPG sign-in failed: no network");
+					Engine.SendMessageNextFrame(listener, "OnConnectionFailed", "NETWORK_ERROR");
+					return null;
+				}
 				signedIn = true;
 				Debug.Log("GPG sign-in: " + PlayerName + " (" + PlayerId + ")");
 				Engine.SendMessageNextFrame(listener, "OnConnected", "{\"id\":\"" + PlayerId + "\",\"name\":\"" + PlayerName + "\",\"pic\":\"" + PlayerPic + "\"}");

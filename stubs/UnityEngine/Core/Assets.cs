@@ -1,5 +1,6 @@
 // Engine stand-in: assets. Resources.Load reads text files under Assets/Resources, gives blank placeholder art for
-// sprites and textures (the art is missing), and prefabs from builders the player registers; the plainest AssetBundle.
+// sprites and textures (the art is missing), and prefabs from builders the player registers; the plainest AssetBundle;
+// WWW, served from stubs/web.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,23 +116,28 @@ namespace UnityEngine
 		readonly int readyFrame;
 		readonly bool bundle;
 		public string url { get; }
-		public WWW(string url) : this(url, false) { }
-		public WWW(string url, WWWForm form) : this(url, false) { }
-		WWW(string url, bool bundle)
+		public WWW(string url) : this(url, false, null) { }
+		public WWW(string url, WWWForm form) : this(url, false, form) { }
+		// Offline, no server answers: an error and no headers. Else what the server is sent (the URL and the form's
+		// fields) is appended to server-log.txt in the data folder, a line a request.
+		WWW(string url, bool bundle, WWWForm form)
 		{
 			this.url = url;
 			this.bundle = bundle;
 			readyFrame = Time.frameCount + 1;
+			responseHeaders = new Dictionary<string, string>();
+			if (Application.internetReachability == NetworkReachability.NotReachable) { error = "Could not resolve host"; return; }
+			File.AppendAllText(Path.Combine(Application.persistentDataPath, "server-log.txt"), (form == null ? "GET " : "POST ") + url +
+				(form == null ? "" : " " + string.Join("&", form.fields.Select(f => f.Key + "=" + EscapeURL(f.Value)))) + "\n");
 			string file = Engine.WebFile(url);
 			if (file != null) data = File.ReadAllBytes(file);
 			else error = "404 Not Found";
-			if (Application.internetReachability == NetworkReachability.NotReachable) { data = null; error = "Could not resolve host"; }
-			responseHeaders = new Dictionary<string, string> { { "DATE", DateTime.UtcNow.ToString("r") } };
+			responseHeaders["DATE"] = DateTime.UtcNow.ToString("r");
 			if (data != null) responseHeaders["STATUS"] = "HTTP/1.1 200 OK";
 		}
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
-			var w = new WWW(url, true);
+			var w = new WWW(url, true, null);
 			if (w.error == null) Caching.cached.Add(url + "#" + version);
 			return w;
 		}
