@@ -18,7 +18,9 @@ public static class GameScene
 		Camera.main.orthographicSize = 8f;
 		Scenes.Persistent();
 		new GameObject("SceneInitializer").AddComponent<sc_SceneInitializer>();
-		new GameObject("Background", typeof(SpriteRenderer)).AddComponent<sc_BackgroundColorInitializer>();
+		GameObject background = Sprited("Background", "background");
+		background.AddComponent<sc_BackgroundColorInitializer>();
+		background.AddComponent<sc_SpriteToScreenSize>(); // the tiles' explosions take its colour
 
 		// Roots are filled while inactive, then woken in the order their Awakes need.
 		GameObject effects = Root("EffectCanvas", typeof(RectTransform), typeof(Canvas));
@@ -69,7 +71,7 @@ public static class GameScene
 		}
 		Child(ui.objectives, "3/Arrow/Char", typeof(Image));
 		Transform word = Child(t, "Word");
-		for (int i = 0; i < 12; i++) Child(word, i + "/Letter", typeof(Image));
+		for (int i = 0; i < 12; i++) Child(word, i + "/Letter", typeof(Image)).parent.gameObject.SetActive(false); // shown as a word is dragged
 		foreach (string n in new[] { "B", "O1", "O2", "M", "Flare1", "Flare2" }) Child(t, "Boom/" + n, typeof(Image));
 		Button(t, "Share", ui.Share);
 		Button(t, "Help", ui.OpenLevelHelpPopup);

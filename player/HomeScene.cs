@@ -163,7 +163,7 @@ public static class HomeScene
 		for (int i = 0; i < 5; i++)
 		{
 			Transform e = Child(list.content, i.ToString(), typeof(Image));
-			e.gameObject.AddComponent<Button>().onClick.AddListener(() => c.AcceptSingleRequests(int.Parse(e.name)));
+			e.gameObject.AddComponent<Button>().onClick.AddListener(e.gameObject.AddComponent<RequestListener>().OnItemClicked);
 			Label(e, "RequestText", "");
 			Child(e, "Type", typeof(Image));
 			Child(e, "Picture/RequestPicture", typeof(RawImage));
@@ -238,7 +238,8 @@ public static class HomeScene
 			return tree;
 		}).ToArray();
 		BouncyTranslation cloud = Child(panels[0], "Cloud", typeof(Image)).gameObject.AddComponent<BouncyTranslation>();
-		cloud.translationAmount = new Vector3(60f, 0f, 0f);
+		cloud.translationAmount = new Vector3(2.5f, 0f, 0f); // world units: 250 px under the map's 0.01 scale
+		cloud.speed = new Vector3(0.5f, 0f, 0f);
 		cloud.loop = BouncyTranslation.Loop.Loop;
 		FireAnimation fire = Child(panels[1], "Fire").gameObject.AddComponent<FireAnimation>();
 		fire.moveCurve = fire.moveCurveBack = ease;

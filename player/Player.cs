@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,13 +18,27 @@ public class Player
 
 	public void Start(string scene)
 	{
-		Engine.LoadSceneNow(scene);
-		Engine.Step();
-		PrintChanges();
+		Logged(() =>
+		{
+			Engine.LoadSceneNow(scene);
+			Engine.Step();
+			PrintChanges();
+			return true;
+		});
 	}
 
-	// Runs one command; false when the player should stop.
-	public bool Run(string line)
+	// Runs one command; false when the player should stop (quit, or the game quit).
+	public bool Run(string line) { return Logged(() => Command(line)) && !Application.isQuitting; }
+
+	// What a command or the screen's print sets off and throws is logged and the player goes on, as Unity does with
+	// a script's exception.
+	static bool Logged(Func<bool> run)
+	{
+		try { return run(); }
+		catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); return true; }
+	}
+
+	bool Command(string line)
 	{
 		string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
@@ -47,7 +62,7 @@ public class Player
 			case "drag":
 			case "tap":
 				string[] cells = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (!Drag(cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
+				if (!Drag(PrintChanges, cells.Take(words[0] == "tap" ? 1 : cells.Length).Select(c => c.Split(',')).Select(c => (int.Parse(c[0]), int.Parse(c[1]))).ToArray()))
 					output.WriteLine("no grid slot at: " + arg);
 				break;
 			case "type":
@@ -109,7 +124,10 @@ public class Player
 	// releases, through Input, with OnMouseDown/Enter/Over/Exit/Up sent to the slot under the pointer. First waits
 	// (up to 10 s) for the grid to settle and take input, unless the slot is in the level editor's edit mode. False
 	// when there is no such slot.
-	public static bool Drag(params (int x, int y)[] path)
+	public static bool Drag(params (int x, int y)[] path) { return Drag(null, path); }
+
+	// The same, with what is on screen while the finger is still down (the word being formed) shown before it lifts.
+	public static bool Drag(Action held, params (int x, int y)[] path)
 	{
 		sc_Grid grid = Grid();
 		if (grid == null || path.Length == 0 || path.Any(p => p.x < 0 || p.y < 0 || p.x >= grid.width || p.y >= grid.height)) return false;
@@ -129,6 +147,7 @@ public class Player
 			Send(now, "OnMouseOver");
 			Engine.Step();
 		}
+		if (held != null) held();
 		Input.SetMouseButton(0, false);
 		Send(pressed, "OnMouseUp");
 		Send(over, "OnMouseExit");
@@ -157,7 +176,9 @@ public class Player
 
 	// The grid a row a line: "#" hole, "." empty, a letter, "R3".."R1" rock, "T" token, "D" its door, "L" locked
 	// padlock; after a letter "*" line exploder, "2" double letter, "l" open padlock, "!n" bomb with its countdown;
-	// "~n" jelly layers. Then score, moves left, where tiles fall and the objective.
+	// "~n" jelly layers; "^" the tile bounces as a hint. Then score, moves left, where tiles fall and the objective;
+	// the HUD: the word preview's letters and colour, the score bar with its lit star marks, the bonus bar; the
+	// reshuffle popup.
 	static IEnumerable<string> GridView()
 	{
 		sc_Grid g = Grid();
@@ -172,6 +193,15 @@ public class Player
 			r.objective_jelliesToDestroy > 0 ? "jellies " + s.tilesDestroyed_jelly + "/" + r.objective_jelliesToDestroy :
 			r.objective_tilesToDestroy > 0 ? "letters " + s.tilesDestroyed + "/" + r.objective_tilesToDestroy :
 			"token to the door" + (sc_GameReferee.Instance != null && sc_GameReferee.Instance.HasTokenReachedTarget() ? " (reached)" : ""));
+		GameUI ui = GameUI.Instance;
+		if (ui == null || !ui.gameObject.activeInHierarchy) yield break;
+		Image[] word = ui.currentWord.Cast<Transform>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.GetChild(0).GetComponent<Image>()).ToArray();
+		if (word.Length > 0 && !Shrunk(ui.currentWord))
+			yield return "word: " + string.Concat(word.Select(l => l.sprite != null ? l.sprite.name.Replace("letter_", "") : "?")) + (word[0].color == ui.wordLetterColorOK ? " (OK colour)" : " (normal colour)");
+		PointsUI p = ui.GetComponentInChildren<PointsUI>();
+		yield return "score bar " + Mathf.RoundToInt(p.bar.fillAmount * 100) + "%, star marks lit: " + (p.starsOn.Any(o => !Shrunk(o)) ? string.Join(" ", Enumerable.Range(1, 3).Where(i => !Shrunk(p.starsOn[i - 1]))) : "none") +
+			"; bonus bar " + Mathf.RoundToInt(ui.bonus.GetComponent<Image>().fillAmount * 100) + "%";
+		if (ui.reshuffle.gameObject.activeInHierarchy && !Shrunk(ui.reshuffle.transform)) yield return "reshuffle popup: no word left, the tiles are shuffled";
 	}
 
 	static string Cell(sc_Slot slot)
@@ -194,7 +224,8 @@ public class Player
 			case sc_Tile.TileType.DoubleLetter: c += "2"; break;
 			case sc_Tile.TileType.Bomb: c += "!" + t.bombCountDown; break;
 		}
-		return c + jelly;
+		BouncyScale bounce = t.GetComponent<BouncyScale>();
+		return c + jelly + (bounce.going && bounce.speed == 11f ? "^" : ""); // 11: AnimationHint's speed
 	}
 
 	// Scaled to nothing (as popups are before they open, and stars before they are won): not on screen.

@@ -258,6 +258,13 @@ public class HomeTests
 		}
 
 		int coins = m.Coins;
+		player.Run("network off");
+		player.Run("click Header/Coins");
+		Engine.RunSeconds(1f);
+		player.Run("network on");
+		Assert.True(Shown("UI/CoinsPanel/Wheel/Text: \"No connessione\"")); // offline: no served date
+		player.Run("click CoinsPanel/Close");
+		Engine.RunSeconds(1f);
 		player.Run("click Header/Coins");
 		Engine.RunSeconds(1f);
 		player.Run("click CoinsPanel/Wheel");
@@ -335,6 +342,7 @@ public class HomeTests
 			player.Run("type parola");
 			player.Run("click Suggest/Send");
 			Assert.True(Shown("Toast: \"Suggerimento inviato con successo\""));
+			Assert.Contains("GET https://word-suggest.example/?word=parola", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "server-log.txt")));
 			player.Run("key escape");
 			Engine.RunSeconds(1f);
 			Assert.False(UiController.Instance.SettingsManager.gameObject.activeSelf);
@@ -360,7 +368,7 @@ public class HomeTests
 			player.Run("click Settings/Quit");
 			Engine.RunSeconds(1f);
 			Assert.False(Application.isQuitting);
-			player.Run("click QuitConfirm/Yes");
+			Assert.False(player.Run("click QuitConfirm/Yes")); // the player ends as the game quits
 			Assert.True(Application.isQuitting);
 		}
 		finally { Application.urlOpened -= opened; }
