@@ -347,6 +347,7 @@ public class SocialManager
                 {
                     if (!BetterPrefs.GetBool("APP42_User"))
                     {
+                        BetterPrefs.SetBool("APP42_User", true);
                         if (!reupload)
                         {
                             storageService.FindDocumentByKeyValue(APP42_DB, APP42_COLLECTION, "i", "f" + FBook.ID, new SearchDocIDCallback(true));
@@ -356,8 +357,6 @@ public class SocialManager
                             UploadScores();
                         }
                     }
-
-                    BetterPrefs.SetBool("APP42_User", true);
                 }
             }
         }

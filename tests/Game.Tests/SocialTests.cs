@@ -88,8 +88,9 @@ public class SocialTests
 
 	static string Doc(string file, string user) { return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))["storage"]["TheDB"]["WordsData"].AsObject().Single(d => (string)d.Value["i"] == user).Value.ToJsonString(); }
 
-	// Cloud save: a level won while logged in uploads the scores document; a fresh install sharing the App42 server logs
-	// in, finds its document by "i", keeps the higher score per level, refreshes the map and saves back to that document.
+	// Cloud save: the first login uploads the progress made before it; a level won while logged in uploads the scores
+	// document; a fresh install sharing the App42 server logs in, finds its document by "i", keeps the higher score per
+	// level, refreshes the map and saves back to that document.
 	[Fact]
 	public void CloudSave_AWonLevelUploads_AFreshInstallRestoresIt()
 	{
@@ -100,13 +101,15 @@ public class SocialTests
 			Home(2);
 			Click("UI/Facebook");
 			Engine.RunSeconds(1f);
+			Assert.Contains("\"0\":\"1000\",\"1\":\"1000\",\"2\":\"0\"", Doc(server, "f100001")); // the progress made before the first login
 			Click("0/Level3");
 			Engine.RunSeconds(1.5f);
 			Click("LevelPopup/Play");
 			Engine.RunSeconds(1f);
 			Win();
 			int score = SocialManager.GetScore(2);
-			Assert.Contains("\"0\":\"1000\",\"1\":\"1000\",\"2\":\"" + score + "\",\"3\":\"0\"", Doc(server, "f100001"));
+			Assert.Contains("\"2\":\"" + score + "\"", Doc(server, "f100001"));
+			Assert.Contains("\"3\":\"0\"", Doc(server, "f100001"));
 
 			TestGame.Start();
 			SocialManager.SetScore(0, 5000);
