@@ -440,7 +440,6 @@ public class SocialManager
                     if (i == 2)
                     {
                         Notifications.ClearAll(new int[] { (int)NotificationData.Type.OpenFriend });
-                        FBook.ShareSbloccatoStory(() => { }, 15 * currentPanel + 1);
                     }
                     return true;
                 }

@@ -214,20 +214,22 @@ public class SocialTests
 		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
 	}
 
-	// Story: a theme unlocked (here with coins from its lock panel) posts the "Sbloccato" story through FB.API.
+	// Story: the lives panel's purchase with too few coins goes back through UiController.LifePopupPressed, which posts
+	// the "Sbloccato" story (livello = Peanult.Lives) through FB.API.
 	[Fact]
 	public void Story_PostedThroughTheGraph()
 	{
 		string dir = TestGame.Fresh();
 		Home(15, dir);
-		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		Manager.Instance.Coins = 10;
+		Manager.Instance.Lifes = 2;
 		Click("UI/Facebook");
 		Engine.RunSeconds(1f);
-		Click("1/Level1");
-		Engine.RunSeconds(1.5f);
-		Click("LockPanel/Coins");
+		Click("UI/Header/Lives");
+		Engine.RunSeconds(1f);
+		Click("LivesPanel/Lifes/0/Price");
 		Engine.RunSeconds(0.5f);
 		var stories = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "facebook.json")))["users"]["100001"]["stories"].AsArray();
-		Assert.Equal(new[] { FB.AppId + ":Sbloccato 16" }, stories.Select(st => (string)st["action"] + " " + (string)st["livello"]));
+		Assert.Equal(new[] { FB.AppId + ":Sbloccato 5" }, stories.Select(st => (string)st["action"] + " " + (string)st["livello"]));
 	}
 }
