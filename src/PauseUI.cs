@@ -27,6 +27,7 @@ public class PauseUI : MonoBehaviour
     Vector2 closedPos = Vector2.zero;
 
     public SettingsManager settingsManager;
+    public bool gridInput;
 
     public enum BackButtonFunctionality
     {
@@ -278,6 +279,7 @@ public class PauseUI : MonoBehaviour
         switch(backButtonFunctionality_)
         {
             case BackButtonFunctionality.OpenSettings:
+                gridInput = GameUI.Instance.grid.SlotList().Exists(s => s.GetComponent<sc_SlotInput>().enabled);
                 GameUI.Instance.grid.EnableInput(false);
                 settingsManager.OpenPauseMenu();
                 SoundsManager.PlayEffect("popup_in");

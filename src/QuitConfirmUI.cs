@@ -50,7 +50,8 @@ public class QuitConfirmUI : MonoBehaviour
 
         settingsOverlay.gameObject.SetActive(false);
         settingsOverlay.GetComponent<UnityEngine.UI.Button>().interactable = true;
-        GameUI.Instance.grid.EnableInput(true);
+        if (GameUI.Instance.pauseUI.gridInput)
+            GameUI.Instance.grid.EnableInput(true);
     }
 
     public void ReturnToMenu()

@@ -156,7 +156,7 @@ public class SettingsManager : MonoBehaviour {
 
 		animating = false;
 		open = false;
-		if (inGame && hideOverlay) GameUI.Instance.grid.EnableInput(true);
+		if (inGame && hideOverlay && GameUI.Instance.pauseUI.gridInput) GameUI.Instance.grid.EnableInput(true);
 		Background.SetActive (!hideOverlay);
 		gameObject.SetActive(false);
 		if (UiController.Instance != null) {

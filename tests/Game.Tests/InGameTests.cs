@@ -69,6 +69,11 @@ public class InGameTests
 		Engine.RunSeconds(3f);
 		Assert.Equal((0, 0, false), (tutorial.currentIndex, tutorial.currentMessage, InputOn(grid)));
 		Assert.Equal("Forma parole con le lettere della griglia.", Text("Tutorial/Text"));
+		Click("Home Button");
+		Engine.RunSeconds(1f);
+		Click("Settings/Close");
+		Engine.RunSeconds(1.5f);
+		Assert.False(InputOn(grid)); // closing settings gives back only the input that opening them took
 		Click("Tutorial/Continue");
 		Assert.Null(Find("Tutorial/Continue")); // waits for a move
 		Word(grid);
