@@ -177,6 +177,7 @@ public class sc_GameReferee : MonoBehaviour
 			do {
 				x = 0;
 				y = 0;
+				if (alreadyChosen.Count == gameGrid.width * gameGrid.height) alreadyChosen.Clear();
 				do
 				{
 					x = Random.Range(0, gameGrid.width);

@@ -97,6 +97,23 @@ public class EditorTests
 		finally { File.Delete(file); }
 	}
 
+	// A new 2x2 map played and won with more moves left than slots: the end bonus ends and the won screen comes.
+	[Fact]
+	public void SmallMapWonWithMovesLeft()
+	{
+		Editor();
+		EditorScene.Call("NewMap 2 2");
+		WordsHelper.respawnQueue = "casa".ToList(); // the letters a level's respawn queue would give
+		foreach (string call in new[] { "FillTiles", "UnfreezeMap", "Remove" }) EditorScene.Call(call);
+		MatchManager.Instance.levelRules.objective_tilesToDestroy = 4; // the rules played: one word wins
+		MatchManager.Instance.levelRules.stars_thresholds = new[] { 100f, 200f, 300f };
+		Engine.RunSeconds(1f);
+		Assert.True(Player.Drag((0, 0), (1, 0), (0, 1), (1, 1)));
+		Engine.RunSeconds(25f);
+		Assert.Equal(MatchManager.Instance.levelRules.timers_allowedMoves, MatchManager.Instance.Scores.totalMoves);
+		Assert.NotNull(Player.FindActive("Game End"));
+	}
+
 	[Fact]
 	public void ShareAWord()
 	{
