@@ -86,6 +86,10 @@ public class Notifications
 		}
 		try
 		{
+			if (!Manager.Instance.NotificationsEnabled)
+			{
+				return;
+			}
 			if (Notifications.jc == null)
 			{
 				Notifications.Init();

@@ -106,7 +106,7 @@ public class DeviceTests : IDisposable
 	}
 
 	[Fact]
-	public void Notifications_ThemeReminderScheduledAndCleared_DailyPrizeReminder_LaunchPayloadParsed()
+	public void Notifications_ThemeReminderScheduledAndCleared_NoneWhileTurnedOff_LaunchPayloadParsed()
 	{
 		Environment.SetEnvironmentVariable("LAUNCH_NOTIFICATION", "{\"title\":\"VerBoom\",\"alert\":\"Premio!\",\"link\":\"-\",\"type\":2}");
 		try { TestGame.Start(); }
@@ -129,10 +129,16 @@ public class DeviceTests : IDisposable
 		Engine.LoadSceneNow("Splash");
 		Engine.RunSeconds(5f);
 		var player = new Player(TextWriter.Null);
+		player.Run("key escape"); // settings: notifications off
+		Engine.RunSeconds(1f);
+		player.Run("click Settings/Notifications");
+		player.Run("key escape");
+		Engine.RunSeconds(1f);
 		player.Run("click PrizesButton");
 		Engine.RunSeconds(1f);
 		player.Run("click Prizes/Collect");
-		Assert.InRange(NotificationActivityStandIn.Pending()[7].at, DateTime.Now.AddDays(1).AddMinutes(-21), DateTime.Now.AddDays(1).AddMinutes(-20));
+		Assert.Equal(108, Manager.Instance.Coins); // the prize collected (8 coins), its reminder not scheduled
+		Assert.Empty(NotificationActivityStandIn.Pending());
 	}
 
 	[Fact]
