@@ -88,8 +88,9 @@ public class SocialTests
 
 	static string Doc(string file, string user) { return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file))["storage"]["TheDB"]["WordsData"].AsObject().Single(d => (string)d.Value["i"] == user).Value.ToJsonString(); }
 
-	// Cloud save: a level won while logged in uploads the scores document; a fresh install sharing the App42 server logs
-	// in, finds its document by "i", keeps the higher score per level, refreshes the map and saves back to that document.
+	// Cloud save: the first login uploads the progress made before it; a level won while logged in uploads the scores
+	// document; a fresh install sharing the App42 server logs in, finds its document by "i", keeps the higher score per
+	// level, refreshes the map and saves back to that document.
 	[Fact]
 	public void CloudSave_AWonLevelUploads_AFreshInstallRestoresIt()
 	{
@@ -100,13 +101,15 @@ public class SocialTests
 			Home(2);
 			Click("UI/Facebook");
 			Engine.RunSeconds(1f);
+			Assert.Contains("\"0\":\"1000\",\"1\":\"1000\",\"2\":\"0\"", Doc(server, "f100001")); // the progress made before the first login
 			Click("0/Level3");
 			Engine.RunSeconds(1.5f);
 			Click("LevelPopup/Play");
 			Engine.RunSeconds(1f);
 			Win();
 			int score = SocialManager.GetScore(2);
-			Assert.Contains("\"0\":\"1000\",\"1\":\"1000\",\"2\":\"" + score + "\",\"3\":\"0\"", Doc(server, "f100001"));
+			Assert.Contains("\"2\":\"" + score + "\"", Doc(server, "f100001"));
+			Assert.Contains("\"3\":\"0\"", Doc(server, "f100001"));
 
 			TestGame.Start();
 			SocialManager.SetScore(0, 5000);
@@ -211,20 +214,22 @@ public class SocialTests
 		Assert.Equal(new[] { "Luca Bianchi LIFE_REQUEST", "Luca Bianchi LEVEL_REQUEST", "Luca Bianchi LEVEL_ACCEPTED" }, Requests(dir, "100004"));
 	}
 
-	// Story: a theme unlocked (here with coins from its lock panel) posts the "Sbloccato" story through FB.API.
+	// Story: the lives panel's purchase with too few coins goes back through UiController.LifePopupPressed, which posts
+	// the "Sbloccato" story (livello = Peanult.Lives) through FB.API.
 	[Fact]
 	public void Story_PostedThroughTheGraph()
 	{
 		string dir = TestGame.Fresh();
 		Home(15, dir);
-		BetterPrefs.SetInt("LastWheelPrizeWon", -2);
+		Manager.Instance.Coins = 10;
+		Manager.Instance.Lifes = 2;
 		Click("UI/Facebook");
 		Engine.RunSeconds(1f);
-		Click("1/Level1");
-		Engine.RunSeconds(1.5f);
-		Click("LockPanel/Coins");
+		Click("UI/Header/Lives");
+		Engine.RunSeconds(1f);
+		Click("LivesPanel/Lifes/0/Price");
 		Engine.RunSeconds(0.5f);
 		var stories = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "facebook.json")))["users"]["100001"]["stories"].AsArray();
-		Assert.Equal(new[] { FB.AppId + ":Sbloccato 16" }, stories.Select(st => (string)st["action"] + " " + (string)st["livello"]));
+		Assert.Equal(new[] { FB.AppId + ":Sbloccato 5" }, stories.Select(st => (string)st["action"] + " " + (string)st["livello"]));
 	}
 }
