@@ -89,11 +89,4 @@ public static class CoinsPanel
 		Button(t, "Close", () => { if (UiController.Instance != null) UiController.Instance.GraphicsAnimator.SetTrigger("BackPressed"); else m.ClosePauseMenu(); });
 		return m;
 	}
-
-	static Text Label(Transform parent, string path, string text)
-	{
-		Text t = Child(parent, path, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
-	}
 }

@@ -196,11 +196,18 @@ public static class GameScene
 		return go;
 	}
 
-	static GameObject Root(string name, params Type[] components)
+	public static GameObject Root(string name, params Type[] components)
 	{
 		var go = new GameObject(name, components);
 		go.SetActive(false);
 		return go;
+	}
+
+	public static Text Label(Transform parent, string path, string text = "")
+	{
+		Text label = Child(parent, path, typeof(Text)).GetComponent<Text>();
+		label.text = text;
+		return label;
 	}
 
 	static GameObject Sprited(string name, string sprite)

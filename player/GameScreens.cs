@@ -43,13 +43,6 @@ public static class GameScreens
 		return new[] { settingsRoot, endRoot, keys };
 	}
 
-	static Text Label(Transform parent, string path, string text = "")
-	{
-		Text label = Child(parent, path, typeof(Text)).GetComponent<Text>();
-		label.text = text;
-		return label;
-	}
-
 	static AnimationCurve Curve(float from = 0f, float to = 1f) { return AnimationCurve.EaseInOut(0f, from, 1f, to); }
 
 	// The score bar: the score counted up, the bar filled and its three star marks lit at the level's thresholds.

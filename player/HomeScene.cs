@@ -290,12 +290,7 @@ public static class HomeScene
 		Child(bottom, "Back");
 		LeaderboardScrollView board = Child(bottom, "Leaderboard/ScrollRect").gameObject.AddComponent<LeaderboardScrollView>();
 		board.content = Child(board.transform, "Content");
-		for (int i = 0; i < 4; i++)
-		{
-			Transform e = Child(board.content, i.ToString());
-			foreach (string n in new[] { "Rank", "Name", "Score" }) Child(e, n, typeof(Text));
-			Child(e, "Picture", typeof(RawImage));
-		}
+		SocialParts.LeaderboardRows(board.content);
 		Child(pop, "Bonus");
 		lp.startButton = Button(pop, "Play", lp.PlayLevel).GetComponent<Button>();
 		Button(pop, "Close", close);
@@ -444,23 +439,9 @@ public static class HomeScene
 		return m;
 	}
 
-	static GameObject Root(string name, params Type[] components)
-	{
-		var go = new GameObject(name, components);
-		go.SetActive(false);
-		return go;
-	}
-
 	static GameObject Inactive(Transform t)
 	{
 		t.gameObject.SetActive(false);
 		return t.gameObject;
-	}
-
-	static Text Label(Transform parent, string path, string text)
-	{
-		Text t = Child(parent, path, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
 	}
 }

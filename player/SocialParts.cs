@@ -21,7 +21,7 @@ public static class SocialParts
 		});
 	}
 
-	// The friends' ranking rows of a leaderboard (LeaderboardScrollView reuses them as it scrolls): rank, name, score, picture.
+	// The friends' ranking rows of a leaderboard (LeaderboardScrollView fills them): rank, name, score, picture.
 	public static void LeaderboardRows(Transform content)
 	{
 		for (int i = 0; i < 4; i++)

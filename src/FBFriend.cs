@@ -4,14 +4,13 @@ public class FBFriend
 {
 	public static bool scoresLoaded = false;
 
-	public string ID, firstName, lastName, pic;
+	public string ID, firstName, pic;
 	public List<int> scores = new List<int>();
 
 	public FBFriend(string id, string firstName, string lastName, string pic)
 	{
 		ID = id;
 		this.firstName = firstName;
-		this.lastName = lastName;
 		this.pic = pic;
 	}
 

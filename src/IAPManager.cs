@@ -358,7 +358,15 @@ public class IAPManager
 	{
 		Action<GooglePurchase> bought = null;
 		Action<string> failed = null;
-		Action<bool> end = ok => { GoogleIABManager.purchaseSucceededEvent -= bought; GoogleIABManager.purchaseFailedEvent -= failed; if (ok) new ConsumeRequest(sku, callback); else callback(false); };
+		Action<bool> end = ok =>
+		{
+			GoogleIABManager.purchaseSucceededEvent -= bought;
+			GoogleIABManager.purchaseFailedEvent -= failed;
+			if (ok)
+				new ConsumeRequest(sku, callback);
+			else
+				callback(false);
+		};
 		bought = p => end(p.productId.Equals(sku));
 		failed = error => end(false);
 		GoogleIABManager.purchaseSucceededEvent += bought;

@@ -208,7 +208,7 @@ public class SocialManager
         private static void AfterUserInit()
         {
             storageService.FindDocumentByKeyValue(APP42_DB, APP42_COLLECTION, "i", "f" + FBook.ID, new SearchDocIDCallback(true));
-            SubscribeToPush(FBook.ID);
+            SubscribeToPush(FBook.ID, true);
         }
 
         public static void LoadData()

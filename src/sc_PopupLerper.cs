@@ -3,8 +3,8 @@ using UnityEngine;
 //slides a popup in from a side of the screen to where it rests, and out to a side
 public class sc_PopupLerper : MonoBehaviour
 {
-	public enum EnteringSide { Left, Right, Top, Bottom }
-	static readonly Vector2[] OUTSIDE = { new Vector2(-1000f, 0f), new Vector2(1000f, 0f), new Vector2(0f, 2000f), new Vector2(0f, -2000f) };
+	public enum EnteringSide { Left, Right }
+	static readonly Vector2[] OUTSIDE = { new Vector2(-1000f, 0f), new Vector2(1000f, 0f) };
 
 	public float enteringDuration = 0.4f;
 	public float exitingDuration = 0.3f;

@@ -335,41 +335,9 @@ namespace SimpleJSON
 			while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '-' || s[i] == '+' || s[i] == '.'))
 				i++;
 			string token = s.Substring(start, i - start);
-			if (token == "true" || token == "false" || token == "null" || IsNumber(token))
+			if (token.Length > 0)
 				return token;
 			throw Error(s, start, "a value");
-		}
-
-		private static bool IsNumber(string t)
-		{
-			int i = 0;
-			if (i < t.Length && t[i] == '-')
-				i++;
-			if (!Digits(t, ref i))
-				return false;
-			if (i < t.Length && t[i] == '.')
-			{
-				i++;
-				if (!Digits(t, ref i))
-					return false;
-			}
-			if (i < t.Length && (t[i] == 'e' || t[i] == 'E'))
-			{
-				i++;
-				if (i < t.Length && (t[i] == '+' || t[i] == '-'))
-					i++;
-				if (!Digits(t, ref i))
-					return false;
-			}
-			return i == t.Length;
-		}
-
-		private static bool Digits(string t, ref int i)
-		{
-			int start = i;
-			while (i < t.Length && t[i] >= '0' && t[i] <= '9')
-				i++;
-			return i > start;
 		}
 
 		private static void SkipSpace(string s, ref int i)

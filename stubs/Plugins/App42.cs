@@ -87,7 +87,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.pushNotification
 {
 	using push;
 
-	// Keeps what it is given (tokens, channels, sent messages); delivery to the device is not made here.
+	// Keeps what it is given (tokens, channels, sent messages) and delivers a message to the user's devices.
 	public class PushNotificationService
 	{
 		// A message for a user goes to each of that user's device tokens (the device push plugin's stand-in listens).
