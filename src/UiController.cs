@@ -813,10 +813,8 @@ public class UiController : MonoBehaviour
 	}
 	public void UpdateTime(){
 		
-		var t = new TimeSpan(0,0,Manager.Instance.Seconds);
-		string time = string.Format("{0}:{1:00}", (int)t.TotalMinutes, t.Seconds);
 		if (Manager.Instance != null) {
-			if (Manager.Instance.Seconds <= 0) {
+			while (Manager.Instance.Seconds <= 0) {
 				if (Manager.Instance.Lifes <= 4) {
 					Manager.Instance.Lifes += 1;
 					Manager.Instance.Seconds =  30 * 60 - Mathf.Abs(Manager.Instance.Seconds);
@@ -826,6 +824,10 @@ public class UiController : MonoBehaviour
 				}
 
 			}
+		}
+		var t = new TimeSpan(0,0,Manager.Instance.Seconds);
+		string time = string.Format("{0}:{1:00}", (int)t.TotalMinutes, t.Seconds);
+		if (Manager.Instance != null) {
 			if (Manager.Instance.Lifes < 5) {
 				Timer.text = time;
 			}

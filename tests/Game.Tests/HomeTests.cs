@@ -155,6 +155,12 @@ public class HomeTests
 		player.Run("key escape");
 		Engine.RunSeconds(1f);
 		Assert.True(Shown("[UI/Home/Settings]"));
+
+		// Two days away refill the lives at once, no negative timer shown.
+		BetterPrefs.SetDateTime("LastTick", DateTime.Now.AddDays(-2));
+		Engine.Broadcast("OnApplicationPause", false);
+		Engine.RunSeconds(1f);
+		Assert.True(m.Lifes == 5 && Shown("UI/Header/Lives/Timer: \"PIENO\""));
 	}
 
 	static bool Slot(int i) { return UiController.Instance.LevelRequests[i].transform.Find("Mask").gameObject.activeSelf; }
