@@ -21,25 +21,18 @@ namespace UnityEngine
 	{
 		public int width { get; set; } = 64;
 		public int height { get; set; } = 64;
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
 		public byte[] EncodeToJPG() { return EncodeToPNG(); }
 		public byte[] EncodeToPNG() { return Png.Encode(width, height, pixels); }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 	public class Sprite : Object
@@ -47,10 +40,6 @@ namespace UnityEngine
 		public Texture2D texture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
 		public float pixelsPerUnit { get; set; } = 100f;
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-		{
-			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
-		}
 		public static Sprite Blank(string name) { return new Sprite { name = name, texture = new Texture2D(100, 100) { name = name } }; }
 	}
 	public static class Resources
@@ -88,7 +77,6 @@ namespace UnityEngine
 			return Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault();
 		}
 		public static void UnloadAsset(Object asset) { }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { doneFrame = 0 }; }
 	}
 
 	public class AssetBundle : Object
@@ -100,7 +88,6 @@ namespace UnityEngine
 		}
 		internal static AssetBundle FromBytes(byte[] binary) { return new AssetBundle { mainAsset = new TextAsset(binary) }; }
 		public T[] LoadAllAssets<T>() where T : Object { return mainAsset is T t ? new[] { t } : new T[0]; }
-		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
 
@@ -108,17 +95,15 @@ namespace UnityEngine
 	{
 		internal static readonly HashSet<string> cached = new HashSet<string>();
 		public static bool IsVersionCached(string url, int version) { return cached.Contains(url + "#" + version); }
-		public static bool CleanCache() { cached.Clear(); return true; }
 	}
 
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		readonly byte[] data;
 		readonly int readyFrame;
 		readonly bool bundle;
 		public string url { get; }
 		public WWW(string url) : this(url, false) { }
-		public WWW(string url, WWWForm form) : this(url, false) { }
 		// Offline, no server answers: an error and no headers. Else what the server is sent (its URL) is appended to
 		// server-log.txt in the data folder, a line a request.
 		WWW(string url, bool bundle)
@@ -142,22 +127,13 @@ namespace UnityEngine
 			return w;
 		}
 		public bool isDone { get { return Time.frameCount >= readyFrame; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get; }
-		public byte[] bytes { get { return isDone ? data : null; } }
 		public string text { get { return isDone && data != null ? Encoding.UTF8.GetString(data) : ""; } }
 		public Dictionary<string, string> responseHeaders { get; }
 		public Texture2D texture { get { return isDone && data != null ? new Texture2D(64, 64) { name = url } : null; } }
 		public AssetBundle assetBundle { get { return isDone && data != null ? AssetBundle.FromBytes(data) : null; } }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
-		public void Dispose() { }
 	}
 
-	public sealed class WWWForm
-	{
-		internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-		public void AddField(string name, string value) { fields[name] = value; }
-		public void AddField(string name, int value) { fields[name] = value.ToString(); }
-	}
+	public sealed class WWWForm { }
 }

@@ -15,28 +15,11 @@ namespace UnityEngine
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal int doneFrame = int.MaxValue;
 		public bool isDone { get { return Time.frameCount >= doneFrame; } }
 		public float progress { get { return isDone ? 1f : 0.9f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -72,7 +55,6 @@ namespace UnityEngine
 					case WaitForSeconds _: return Time.time >= resumeAt;
 					case Coroutine c: return c.Done;
 					case AsyncOperation a: return a.isDone;
-					case CustomYieldInstruction y: return !y.keepWaiting;
 					case WWW w: return w.isDone;
 					default: return true;
 				}
@@ -97,10 +79,10 @@ namespace UnityEngine
 				object y = top.Current;
 				waitingOn = null;
 				endOfFrame = false;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
+				if (y is IEnumerator nested) { stack.Push(nested); continue; }
 				if (y is WaitForSeconds s) resumeAt = Time.time + s.seconds;
 				if (y is WaitForEndOfFrame) endOfFrame = true;
-				else if (y is YieldInstruction || y is CustomYieldInstruction || y is WWW) waitingOn = y;
+				else if (y is YieldInstruction || y is WWW) waitingOn = y;
 				return;
 			}
 		}

@@ -66,7 +66,6 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build) { if (!sceneOrder.Contains(name)) sceneOrder.Add(name); sceneBuilders[name] = build; }
 		public static int SceneIndex(string name) { return sceneOrder.IndexOf(name); }
 		public static string SceneName(int index) { return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null; }
-		public static int SceneCount { get { return sceneOrder.Count; } }
 		public static string LoadedScene { get; private set; }
 
 		internal static AsyncOperation RequestLoad(string name, bool additive)
@@ -271,7 +270,5 @@ namespace UnityEngine
 		}
 
 		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) { invokes.Add(new Invocation { target = mb, method = method, at = Time.time + time, rate = rate }); }
-		internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => ReferenceEquals(i.target, mb) && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => ReferenceEquals(i.target, mb) && (method == null || i.method == method)); }
 	}
 }

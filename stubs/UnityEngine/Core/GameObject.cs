@@ -42,9 +42,6 @@ namespace UnityEngine
 			if (!before && activeInHierarchy) Engine.Activated(this);
 		}
 		internal void SetActiveQuiet(bool value) { activeSelfValue = value; }
-		public void SetActiveRecursively(bool value) { SetActive(value); foreach (Transform c in transform.children.ToArray()) c.gameObject.SetActiveRecursively(value); }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -75,7 +72,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -89,19 +85,7 @@ namespace UnityEngine
 			list.AddRange(go.GetComponents<T>());
 			foreach (Transform c in go.transform.children) Collect(c.gameObject, includeInactive, list);
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null && !(c is Object o && o == null)) return c;
-			}
-			return default(T);
-		}
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options)
 		{
 			bool found = false;
@@ -109,11 +93,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !mb.destroyed) found |= Messages.Call(mb, method, value, true);
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform c in transform.children.ToArray()) c.gameObject.BroadcastMessage(method, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -132,7 +111,6 @@ namespace UnityEngine
 			}
 			return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}

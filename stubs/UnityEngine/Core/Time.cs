@@ -8,9 +8,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float time { get; private set; }
-		public static float unscaledTime { get { return unscaled; } }
 		public static float realtimeSinceStartup { get { return unscaled; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
-		public bool hasChanged { get; set; }
 
 		internal void TakeOver(Transform old)
 		{
@@ -54,7 +53,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public int GetSiblingIndex() { return parentValue != null ? parentValue.children.IndexOf(this) : 0; }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentValue == null) return;
@@ -63,8 +61,6 @@ namespace UnityEngine
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
 		public Transform Find(string path)
 		{
@@ -88,12 +84,9 @@ namespace UnityEngine
 			get { return parentValue != null ? parentValue.rotation * localRotation : localRotation; }
 			set { localRotation = parentValue != null ? Quaternion.Inverse(parentValue.rotation) * value : value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentValue != null ? Vector3.Scale(parentValue.lossyScale, localScale) : localScale; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -106,11 +99,8 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
 		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
@@ -119,14 +109,10 @@ namespace UnityEngine
 			if (space == Space.Self) localRotation = localRotation * Quaternion.Euler(euler);
 			else rotation = Quaternion.Euler(euler) * rotation;
 		}
-		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 	}
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
-
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
@@ -144,14 +130,6 @@ namespace UnityEngine
 			set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
 		}
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-		}
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
-		}
 		public void GetWorldCorners(Vector3[] corners)
 		{
 			Rect r = rect;
@@ -159,12 +137,6 @@ namespace UnityEngine
 			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
 			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
 			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
-		}
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-			corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
 		}
 	}
 }

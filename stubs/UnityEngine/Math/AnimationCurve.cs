@@ -17,9 +17,6 @@ namespace UnityEngine
             set => list = value == null ? new List<Keyframe>() : value.OrderBy(k => k.time).ToList();
         }
 
-        public int length => list.Count;
-        public Keyframe this[int index] => list[index];
-
         public int AddKey(Keyframe key)
         {
             int i = 0;

@@ -1,4 +1,4 @@
-// Engine stand-in: Color32, bytes converted to and from Color.
+// Engine stand-in: Color32, bytes converted from Color.
 using System;
 using System.Globalization;
 
@@ -16,7 +16,6 @@ namespace UnityEngine
         static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 
         public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }

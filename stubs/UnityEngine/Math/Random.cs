@@ -6,8 +6,6 @@ namespace UnityEngine
         static int currentSeed = System.Environment.TickCount;
         static System.Random rng = new System.Random(currentSeed);
 
-        public static int seed { get => currentSeed; set { currentSeed = value; rng = new System.Random(value); } }
-
         public static float value => rng.Next(0, 16777217) / 16777216f;
 
         public static int Range(int min, int max)
@@ -18,29 +16,5 @@ namespace UnityEngine
         }
 
         public static float Range(float min, float max) => min + (max - min) * value;
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
     }
 }

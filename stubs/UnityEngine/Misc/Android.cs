@@ -1,5 +1,5 @@
 // Engine stand-in: the Java bridge (AndroidJavaClass, AndroidJavaObject) and SystemInfo. Java classes are C# stand-ins
-// registered by class name; the factory gets the constructor's arguments, or null for an AndroidJavaClass (statics).
+// registered by class name; an AndroidJavaClass reaches the stand-in's statics (its factory gets no arguments).
 // A class with no stand-in throws AndroidJavaException, as on a device without it.
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public virtual object Call(string method, object[] args) { throw new AndroidJavaException("no such method " + method); }
 		public virtual object CallStatic(string method, object[] args) { throw new AndroidJavaException("no such method " + method); }
-		public virtual object Get(string field) { throw new AndroidJavaException("no such field " + field); }
 		public virtual object GetStatic(string field) { throw new AndroidJavaException("no such field " + field); }
 	}
 
@@ -23,7 +22,6 @@ namespace UnityEngine
 	public static class AndroidJavaRegistry
 	{
 		static readonly Dictionary<string, Func<object[], JavaStandIn>> classes = new Dictionary<string, Func<object[], JavaStandIn>>();
-		public static void Register(string className, Func<object[], JavaStandIn> create) { classes[className] = create; }
 		internal static JavaStandIn Create(string className, object[] args)
 		{
 			if (!classes.TryGetValue(className, out var create)) create = Find(className);
@@ -46,7 +44,6 @@ namespace UnityEngine
 	{
 		readonly JavaStandIn target;
 		internal AndroidJavaObject(JavaStandIn target) { this.target = target; }
-		public AndroidJavaObject(string className, params object[] args) : this(AndroidJavaRegistry.Create(className, args)) { }
 		public void Call(string method, params object[] args) { target.Call(method, args); }
 		public void CallStatic(string method, params object[] args) { target.CallStatic(method, args); }
 		public T CallStatic<T>(string method, params object[] args) { return To<T>(target.CallStatic(method, args)); }

@@ -1,5 +1,5 @@
 // Engine stand-in: Animator playing a controller graph built in code (AnimatorGraph: states with a length and
-// StateMachineBehaviours; transitions from a state or from any state on a trigger, a bool, an int or exit time).
+// StateMachineBehaviours; transitions from a state or from any state on a trigger or exit time).
 using System;
 using System.Collections.Generic;
 
@@ -14,13 +14,9 @@ namespace UnityEngine
 		public sealed class Transition
 		{
 			public State from, to;
-			public string trigger, boolName, intName;
-			public bool boolValue;
-			public int intValue;
+			public string trigger;
 			public float exitTime = -1f;
 			public Transition OnTrigger(string name) { trigger = name; return this; }
-			public Transition If(string name, bool value) { boolName = name; boolValue = value; return this; }
-			public Transition If(string name, int value) { intName = name; intValue = value; return this; }
 			public Transition AtExit(float normalizedTime = 1f) { exitTime = normalizedTime; return this; }
 		}
 		public readonly List<State> states = new List<State>();
@@ -105,8 +101,6 @@ namespace UnityEngine
 		bool Ready(AnimatorGraph.Transition t)
 		{
 			return (t.trigger == null || triggers.Contains(t.trigger))
-				&& (t.boolName == null || (bools.TryGetValue(t.boolName, out bool b) && b) == t.boolValue)
-				&& (t.intName == null || (ints.TryGetValue(t.intName, out int i) ? i : 0) == t.intValue)
 				&& (t.exitTime < 0f || GetCurrentAnimatorStateInfo(0).normalizedTime >= t.exitTime - 1e-4f);
 		}
 

@@ -1,5 +1,5 @@
 // Engine stand-in: audio. Nothing is heard: a source plays for its clip's length (or on, when looping). Play and Stop
-// log what is heard ("audio: plays NAME", "audio: stops NAME"), nothing while the source is muted or at volume 0.
+// log what is heard ("audio: plays NAME", "audio: stops NAME"), nothing while the source is at volume 0.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -15,16 +15,9 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool isPlaying { get { return startedAt >= 0f && clip != null && (loop || (Time.time - startedAt) * Mathf.Abs(pitch) < clip.length); } }
 		public void Play() { startedAt = Time.time; Heard("plays"); }
 		public void Stop() { if (isPlaying) Heard("stops"); startedAt = -1f; }
-		void Heard(string what) { if (clip != null && !mute && volume > 0f) Debug.Log("audio: " + what + " " + clip.name); }
-	}
-
-	public static class AudioListener
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
+		void Heard(string what) { if (clip != null && volume > 0f) Debug.Log("audio: " + what + " " + clip.name); }
 	}
 }

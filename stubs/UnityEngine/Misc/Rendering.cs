@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Nothing = 4 }
 
 	public class Camera : MonoBehaviour
 	{
@@ -29,9 +29,6 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; }
-		public Vector3 extents { get { return size * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 	}
 
 	public class Material : Object { }
@@ -73,7 +70,6 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public struct LayerMask

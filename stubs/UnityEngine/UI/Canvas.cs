@@ -3,8 +3,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum RenderMode { ScreenSpaceCamera }
+	public enum TextAnchor { MiddleLeft, MiddleCenter }
 
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour

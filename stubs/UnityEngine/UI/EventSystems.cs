@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 		void OnEnable() { current = this; }
-		void OnDisable() { if (current == this) current = null; }
 
 		// The player's click on an object. As in Unity, nothing takes it without an enabled EventSystem, or under a
 		// CanvasGroup that does not block raycasts; a Button runs onClick and a Toggle flips when interactable.

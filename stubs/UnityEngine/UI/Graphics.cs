@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum FillMethod { Horizontal, Radial360 }
 		public enum OriginHorizontal { Left, Right }
 		public enum Origin360 { Bottom, Right, Top, Left }
 		public Sprite sprite { get; set; }
