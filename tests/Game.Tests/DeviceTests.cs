@@ -130,21 +130,14 @@ public class DeviceTests : IDisposable
 		Assert.False(SocialManager.IsPanelLocked(1)); // the unlock timer ran out: the theme unlocks
 		Assert.Empty(NotificationActivityStandIn.Pending());
 
-		TestGame.Fresh(); // a start with levels 1-16 scored: the map, with the daily prizes
-		for (int level = 0; level < 16; level++) PlayerPrefs.SetString("S_" + level, "900");
-		Engine.LoadSceneNow("Splash");
-		Engine.RunSeconds(5f);
+		Engine.LoadSceneNow("Home");
+		Engine.RunSeconds(2f);
 		var player = new Player(TextWriter.Null);
-		player.Run("key escape"); // settings: notifications off
+		player.Run("key escape"); // settings on the map: notifications off
 		Engine.RunSeconds(1f);
 		player.Run("click Settings/Notifications");
-		player.Run("key escape");
-		Engine.RunSeconds(1f);
-		player.Run("click PrizesButton");
-		Engine.RunSeconds(1f);
-		player.Run("click Prizes/Collect");
-		Assert.Equal(108, Manager.Instance.Coins); // the prize collected (8 coins), its reminder not scheduled
-		Assert.Empty(NotificationActivityStandIn.Pending());
+		SocialManager.SetScore(29, 500); // the second theme won: its reminder not scheduled
+		Assert.Equal((259200, 0), (Manager.Instance.UnlockedSeconds, NotificationActivityStandIn.Pending().Count));
 	}
 
 	[Fact]

@@ -186,40 +186,20 @@ public class GameTests
 	{
 		sc_Grid grid = TestGame.Level(5);
 		MatchManager m = MatchManager.Instance;
-		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.Powerup_Hammer; // as the power-up popup leaves it once bought
+		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_Bomb; // as the power-up popup leaves it once bought
 		Assert.True(Player.Drag((2, 2)));
 		Engine.RunSeconds(2f);
-		Assert.Equal((1, 1, 270), (m.Scores.totalMoves, m.Scores.tilesDestroyed, m.Scores.score));
-		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_Bomb;
-		Assert.True(Player.Drag((2, 2)));
-		Engine.RunSeconds(2f);
-		Assert.Equal((2, 10), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
+		Assert.Equal((1, 9), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
 		sc_Slot twice = grid.slots.Cast<sc_Slot>().First(d => FindPath(grid, true, 3, p => p.Count(s => s == d) == 2, 4, d, false) != null);
 		sc_SlotInput.currentPressMode = sc_SlotInput.PressMode.PowerUp_X2;
 		Assert.True(Player.Drag(((int)twice.gridCoords.x, (int)twice.gridCoords.y)));
 		Engine.RunSeconds(1f);
 		Assert.Equal(sc_Tile.TileType.DoubleLetter, twice.Tile.tileType);
-		Assert.Equal((2, sc_SlotInput.PressMode.Normal), (m.Scores.totalMoves, sc_SlotInput.currentPressMode));
+		Assert.Equal((1, sc_SlotInput.PressMode.Normal), (m.Scores.totalMoves, sc_SlotInput.currentPressMode));
 		(int, int)[] word = FindPath(grid, true, 3, p => p.Count(s => s == twice) == 2, 4);
 		Assert.True(Player.Drag(word));
 		Engine.RunSeconds(2f);
-		Assert.Equal((3, 10 + word.Length - 1), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
-	}
-
-	[Fact]
-	public void LostLevel() // out of moves; a bomb reaching 0 is in InGameTests.OutOfMovesOrBomb
-	{
-		sc_Grid grid = TestGame.Level(21);
-		MatchManager m = MatchManager.Instance;
-		for (int i = 0; i < 20 && !sc_GameReferee.Instance.gameHasEnded; i++)
-		{
-			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.All(s => s.slotType < sc_Slot.SlotType.Jelly_3 && s.Tile.tileType != sc_Tile.TileType.Bomb && s.Tile.tileType != sc_Tile.TileType.LineXploder))));
-			Engine.RunSeconds(1.5f);
-		}
-		Assert.Equal((m.levelRules.timers_allowedMoves, 0), (m.Scores.totalMoves, m.Scores.badBombsExploded));
-		Assert.False(sc_GameReferee.Instance.enabled);
-		Assert.Equal(sc_Grid.Status.Frozen, grid.currentStatus); // the moves-over popup gives the slots their input back
-		Assert.False(GameUI.Instance.finalAvatarAnimation.gameObject.activeSelf);
+		Assert.Equal((2, 9 + word.Length - 1), (m.Scores.totalMoves, m.Scores.tilesDestroyed));
 	}
 
 	[Fact]

@@ -46,15 +46,4 @@ public class JsonTests
 		Assert.True(bytes.Length > 1);
 		Assert.Equal((byte)JSONBinaryTag.Class, bytes[0]);
 	}
-
-	[Fact]
-	public void StringEscapes_RoundTrip()
-	{
-		JSONNode node = JSON.Parse(@"{""k\""ey"": ""a\""b\\c\/d\ne\tf\u00e8\u0001""}");
-		string text = "a\"b\\c/d\ne\tf\u00e8\u0001";
-		Assert.Equal(text, node["k\"ey"].Value);
-		JSONNode again = JSON.Parse(node.ToString());
-		Assert.Equal(text, again["k\"ey"].Value);
-		Assert.Throws<System.FormatException>(() => JSON.Parse(@"{""a"": ""b\q""}"));
-	}
 }

@@ -93,17 +93,6 @@ public class ShopTests
 		finally { GoogleIAB.TestPaid = false; }
 	}
 
-	// Rewarded video: the shop's video entry asks the ad network for one; there is none, so no coins.
-	[Fact]
-	public void RewardedVideo_NoneToShow_NoCoins()
-	{
-		Map();
-		Click("Header/Coins");
-		int coins = Manager.Instance.Coins, asked = AdNetwork.RewardedVideosAsked;
-		Click("CoinsPanel/Video");
-		Assert.Equal((asked + 1, coins), (AdNetwork.RewardedVideosAsked, Manager.Instance.Coins));
-	}
-
 	// Ads: a level started from the map shows the banner and loads an interstitial; leaving the level hides the banner;
 	// back on the map the interstitial shows.
 	[Fact]

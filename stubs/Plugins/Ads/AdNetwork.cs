@@ -7,11 +7,10 @@ public static class AdNetwork
 	public static bool BannerShown { get; private set; }
 	public static bool InterstitialLoaded { get; private set; }
 	public static int InterstitialsShown { get; private set; }
-	public static int RewardedVideosAsked { get; private set; }
 
 	public static void ShowBanner() { BannerShown = true; Debug.Log("ads: banner shown"); }
 	public static void HideBanner() { BannerShown = false; Debug.Log("ads: banner hidden"); }
 	public static void LoadInterstitial() { InterstitialLoaded = true; Debug.Log("ads: interstitial loaded"); }
 	public static void ShowInterstitial() { if (InterstitialLoaded) { InterstitialLoaded = false; InterstitialsShown++; Debug.Log("ads: interstitial shown"); } }
-	public static void ShowRewardedVideo(Action<bool> done) { RewardedVideosAsked++; Debug.Log("ads: no rewarded video to show"); done(false); }
+	public static void ShowRewardedVideo(Action<bool> done) { Debug.Log("ads: no rewarded video to show"); done(false); }
 }
