@@ -124,6 +124,43 @@ public class GameTests
 		Assert.False(GameUI.Instance.gameObject.activeSelf); // the won screen comes once the avatar's Animator reached "Finished"
 	}
 
+	// Level 4: words with the hidden sentence's letters still missing (any word while none is on the grid), until each
+	// is found: the level is won.
+	[Fact]
+	public void SentenceLevelWon()
+	{
+		sc_Grid grid = TestGame.Level(4, true);
+		MatchManager m = MatchManager.Instance;
+		Func<sc_Slot, bool> missing = s => m.levelRules.objective_sentenceToFind.Where((c, i) => m.Scores.sentenceFound[i] == '0').Contains(s.Tile.Character);
+		while (m.Scores.sentenceFound.Contains('0') && !sc_GameReferee.Instance.gameHasEnded)
+		{
+			Assert.True(Player.Drag(FindPath(grid, true, 3, p => p.Any(missing), 6, null, false) ?? FindPath(grid, true)));
+			Engine.RunSeconds(1f);
+		}
+		Assert.Equal("ciao_mondo", new string(m.Scores.sentenceFound));
+		Engine.RunSeconds(15f);
+		Assert.NotNull(Player.FindActive("Game End")); // the won screen
+	}
+
+	// Level 12: words through the tiles under the token (or beside them, while none is under it), until it falls next
+	// to its door and into it: the level is won.
+	[Fact]
+	public void TokenLevelWon()
+	{
+		sc_Grid grid = TestGame.Level(12, true);
+		sc_Tile token = grid.slots.Cast<sc_Slot>().First(s => s.Tile.tileType == sc_Tile.TileType.Token).Tile;
+		sc_Slot door = grid.slots.Cast<sc_Slot>().First(s => s.Tile.tileType == sc_Tile.TileType.TokenTarget);
+		Func<int, (int, int)[]> under = d => FindPath(grid, true, 3, p => p.Any(s => Math.Abs(s.gridCoords.x - token.Slot.gridCoords.x) <= d && s.gridCoords.y > token.Slot.gridCoords.y), 6, null, d > 0);
+		while (token.Slot.gridCoords.y < door.gridCoords.y - 1 && !sc_GameReferee.Instance.gameHasEnded)
+		{
+			Assert.True(Player.Drag(under(0) ?? under(1)));
+			Engine.RunSeconds(2f);
+		}
+		Engine.RunSeconds(15f);
+		Assert.Equal(door, token.Slot);
+		Assert.NotNull(Player.FindActive("Game End")); // the won screen
+	}
+
 	static sc_Slot.NeighbourDir[] Sides = { sc_Slot.NeighbourDir.N, sc_Slot.NeighbourDir.E, sc_Slot.NeighbourDir.S, sc_Slot.NeighbourDir.W };
 
 	[Fact]
