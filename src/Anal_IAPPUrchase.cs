@@ -13,7 +13,7 @@ public class Anal_IAPPUrchase :CustomAnalyticsEvent
 	{
 		store_ = "GooglePlay";
 
-		priceString_ = purchasePrice.ToString ();
+		priceString_ = purchasePrice.ToString ("0.00");
 		priceString_ = priceString_.Replace (".", string.Empty);
 		priceString_ = priceString_.Replace (",", string.Empty);
 		levelID_ = purchasedOnLevel.ToString ();

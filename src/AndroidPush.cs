@@ -130,24 +130,26 @@ public class AndroidPush : MonoBehaviour, PushInterface
 		if(myUserID == null || deviceID == null || myUserID.Equals(string.Empty) || deviceID.Equals(string.Empty))
 			return;
 		
+		bool newID = !deviceID.Equals(BetterPrefs.GetString("Push_Dev_ID", "-"));
 		BetterPrefs.SetString("Push_Dev_ID",deviceID, false);
 		
-		// A token already recorded as stored is not sent again; only the saved device ID is
-		// refreshed.
-		if(!BetterPrefs.GetBool("Push_Stored_Token", false))
+		// A token already recorded as stored is not sent again, unless the platform gave a new
+		// device ID.
+		if(newID || !BetterPrefs.GetBool("Push_Stored_Token", false))
 		{
 			_pushService.StoreDeviceToken(myUserID, deviceID, "Android", new StoreTokenCallback(this));
 		}
 	}
 	
-	private void AfterTokenStorage()
+	private void AfterTokenStorage(bool stored)
 	{
 		if(myUserID == null)
 			return;
 		
-		// Reached after both success and failure of the store request, so the flag is set and the
-		// channels are subscribed either way.
-		BetterPrefs.SetBool("Push_Stored_Token", true, false);
+		// Reached after both success and failure of the store request: the flag records whether
+		// the token was stored, so a failed store is tried again, and the channels are subscribed
+		// either way.
+		BetterPrefs.SetBool("Push_Stored_Token", stored, false);
 		
 		if(myChannels != null && myChannels.Length > 0)
 		{
@@ -182,12 +184,12 @@ public class AndroidPush : MonoBehaviour, PushInterface
 		
 		public void OnSuccess(object response) 
 		{
-			main.AfterTokenStorage();
+			main.AfterTokenStorage(true);
 		}
 		
 		public void OnException(Exception ex) 
 		{
-			main.AfterTokenStorage();
+			main.AfterTokenStorage(false);
 		}
 	}
 	

@@ -556,7 +556,9 @@ public class BetterPrefs : MonoBehaviour
 		rmCrypto.BlockSize = 256;
 		rmCrypto.KeySize = 256;
 		rmCrypto.Mode = CipherMode.CBC;
-		rmCrypto.Padding = PaddingMode.ISO10126;
+		// Padding with fixed bytes, so a key always encrypts to the same string; Decrypt's ISO10126
+		// reads only the padding's length, so it reads these and the values stored before.
+		rmCrypto.Padding = PaddingMode.PKCS7;
 		rmCrypto.Key = keyBytes;
 		rmCrypto.IV = ivBytes;
 		var encryptor = rmCrypto.CreateEncryptor (rmCrypto.Key, rmCrypto.IV);

@@ -112,9 +112,9 @@ public class BuyCoinsPopupManager : MonoBehaviour
 					{
 						string price = "";
 						for (int k = 0; k < IAPManager.AvailableItems.Count; k++)
-							if (IAPManager.SpecialOfferEquivalent(IAPManager.AvailableItems[IAPManager.AvailableItems[i].inGameSortOrder].sku, BetterPrefs.GetString("IAP_specialOffer_ID", "")))
+							if (IAPManager.SpecialOfferEquivalent(IAPManager.AvailableItems[k].sku, BetterPrefs.GetString("IAP_specialOffer_ID", "")))
 						{
-							price = IAPManager.AvailableItems[IAPManager.AvailableItems[i].inGameSortOrder].price.Replace("$", "").Replace("€", "").Replace("EUR", "").Replace("USD", "") + " " + IAPManager.AvailableItems[IAPManager.AvailableItems[i].inGameSortOrder].currency;
+							price = IAPManager.AvailableItems[k].price.Replace("$", "").Replace("€", "").Replace("EUR", "").Replace("USD", "") + " " + IAPManager.AvailableItems[k].currency;
 							price = price.Replace("EUR", "€").Replace("USD", "$");
 						}
 

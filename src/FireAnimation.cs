@@ -46,13 +46,13 @@ public class FireAnimation : MonoBehaviour {
         {
            if(forward)
            {
-               Fire1.color = new Color(Fire2.color.r, Fire2.color.g, Fire2.color.b, moveCurve.Evaluate(passed / Duration));
-               Fire2.color = new Color(Fire2.color.r, Fire2.color.g, Fire2.color.b, moveCurve.Evaluate(duration - passed / Duration));
+               Fire1.color = new Color(Fire1.color.r, Fire1.color.g, Fire1.color.b, moveCurve.Evaluate(passed / Duration));
+               Fire2.color = new Color(Fire2.color.r, Fire2.color.g, Fire2.color.b, moveCurve.Evaluate(1 - passed / Duration));
            }
            else
            {
                Fire2.color = new Color(Fire2.color.r, Fire2.color.g, Fire2.color.b, moveCurve.Evaluate(passed / Duration));
-               Fire1.color = new Color(Fire2.color.r, Fire2.color.g, Fire2.color.b, moveCurve.Evaluate(duration - passed / Duration));
+               Fire1.color = new Color(Fire1.color.r, Fire1.color.g, Fire1.color.b, moveCurve.Evaluate(1 - passed / Duration));
 
            }
         }

@@ -70,7 +70,7 @@ public class FooterLineUI : MonoBehaviour
 	private IEnumerator _ShowPowerUp(int powerup)
 	{
 		float waitStart = Time.timeSinceLevelLoad;
-		while (animating && Time.timeSinceLevelLoad - waitStart < 0.75f)
+		while (animating && Time.timeSinceLevelLoad - waitStart < animationDuration)
 		{
 			yield return 0;
 		}
@@ -117,7 +117,7 @@ public class FooterLineUI : MonoBehaviour
 	private IEnumerator _ShowMain()
 	{
 		float waitStart = Time.timeSinceLevelLoad;
-		while (animating && Time.timeSinceLevelLoad - waitStart < 0.75f)
+		while (animating && Time.timeSinceLevelLoad - waitStart < animationDuration)
 		{
 			yield return 0;
 		}

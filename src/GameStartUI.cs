@@ -98,7 +98,7 @@ public class GameStartUI : MonoBehaviour
 
         yield return new WaitForSeconds(delay);
 
-        while (canvasGroup.alpha >= 0)
+        while (canvasGroup.alpha > 0)
         {
             canvasGroup.alpha -= Time.deltaTime * FADEOUT_SPEED * multiplier;
             overlayImage.color = new Color(overlayImage.color.r, overlayImage.color.g, overlayImage.color.b, initialOverlayAlpha * canvasGroup.alpha);

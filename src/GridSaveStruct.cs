@@ -70,6 +70,7 @@ public class GridSaveStruct
 		aJSONClass["rules_objective_sentenceToFind"] = levelRules.objective_sentenceToFind.ToString();
 		aJSONClass["rules_objective_jellies"] = levelRules.objective_jelliesToDestroy.ToString();
 		aJSONClass["rules_timers_allowedMoves"] = levelRules.timers_allowedMoves.ToString();
+		if (levelRules.token_min > 0) aJSONClass["rules_token_min"] = levelRules.token_min.ToString();
 		aJSONClass["rules_score_modifiers"] = new SimpleJSON.JSONArray();
 		for(int i = 0; i < 3; i++)
 			aJSONClass["rules_score_modifiers"].Add(levelRules.stars_threshold_modifier[i].ToString());

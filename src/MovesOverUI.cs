@@ -199,7 +199,7 @@ public class MovesOverUI : MonoBehaviour
 	{
 		if (GameUI.Instance != null && GameUI.Instance.grid != null)
 		{
-			GameUI.Instance.grid.EnableInput(true);
+			GameUI.Instance.grid.EnableInput(false);
 		}
 
 		yield return new WaitForSeconds(delay);

@@ -24,6 +24,7 @@ public class PopupManager : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
+		if (r != null) return; // opened before its Start: it stays open
 		r = GetComponent<RectTransform>();
 
 		bgImage = UiController.Instance.PopUpBackground.GetComponent<Image>();
@@ -81,7 +82,8 @@ public class PopupManager : MonoBehaviour
 
 		if (bgImage == null || r == null)
 		{
-			Start();
+			r = GetComponent<RectTransform>();
+			bgImage = UiController.Instance.PopUpBackground.GetComponent<Image>();
 		}
 
 		if (bgImage.color != endColor)

@@ -260,6 +260,7 @@ public class SocialManager
 
             void ParseData()
             {
+                storageService.SetPageOffset(0); // the paging is over: later finds start at the first document
                 if (allDocs.Count > 0)
                 {
                     App42DocID = allDocs[0].docId;

@@ -443,7 +443,8 @@ public class sc_Grid : MonoBehaviour
 
                                     int searchIndex = staticSearchIndex++ % (int)lineCount;
 
-                                    while (!tileRespawners_[(int)currentOrientation_, searchIndex].enabled)
+                                    // each line once at most: with no respawner on this side the tile is not respawned
+                                    for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < (int)lineCount; tries++)
                                         searchIndex = staticSearchIndex++ % (int)lineCount;
                                     {
                                         tileRespawner.waitFrameCount = 0;
@@ -583,7 +584,7 @@ public class sc_Grid : MonoBehaviour
                                             // No move for this group.. it's blocked
                                             slotToRespawn = null;
                                             int searchIndex = staticSearchIndex++ % (int)lineCount;
-                                            while (!tileRespawners_[(int)currentOrientation_, searchIndex].enabled)
+                                            for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < (int)lineCount; tries++)
                                                 searchIndex = staticSearchIndex++ % (int)lineCount;
 
                                             tileRespawner.waitFrameCount = 0;
@@ -807,7 +808,7 @@ public class sc_Grid : MonoBehaviour
         {
             if (slot.Tile != null)
             {
-                slot.gameObject.SetActive(false);
+                slot.Tile.gameObject.SetActive(false);
                 slot.Tile.DestroyTile(true);
             }
         }
@@ -912,7 +913,7 @@ public class sc_Grid : MonoBehaviour
         string stringedText = text.text;
 
         // recupero numero righe e colonne
-        string[] result = stringedText.Split('\n');
+        string[] result = stringedText.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         width = result[0].Length; height = result.Length;
         Initialize(width, height);

@@ -699,9 +699,9 @@ public class sc_Slot : MonoBehaviour
 					case( XPLODE_POWERUP ): scoreToAdd = 270; break;
 					}
 				}
-			}
 
-			MatchManager.Instance.Scores.score += scoreToAdd;
+				MatchManager.Instance.Scores.score += scoreToAdd;
+			}
 			
 			if( scoreToAdd > 0 )
 			{

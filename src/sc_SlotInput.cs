@@ -217,7 +217,8 @@ public class sc_SlotInput : MonoBehaviour {
 								MatchManager.Instance.levelStats.powerup_used_x2++;
 							}
 
-							slot.Tile.SetTileType(sc_Tile.TileType.DoubleLetter);
+							if(slot.Tile != null)
+								slot.Tile.SetTileType(sc_Tile.TileType.DoubleLetter);
 							currentPressMode = PressMode.WaitingRelease;
 							break;
 						}

@@ -101,6 +101,15 @@ public class DeviceTests : IDisposable
 		Assert.Equal("Android", (string)server()["devices"][user][App42PushServiceStandIn.Token]);
 		Assert.True(BetterPrefs.GetBool("Push_Stored_Token"));
 
+		// the platform gives a new device ID: it is stored; offline, a store that fails is not marked stored
+		Engine.SendMessageNextFrame("PushReceiver", "RegisterPush", "token-2");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Android", (string)server()["devices"][user]["token-2"]);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try { Engine.SendMessageNextFrame("PushReceiver", "RegisterPush", "token-3"); Engine.RunSeconds(1f); }
+		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		Assert.False(BetterPrefs.GetBool("Push_Stored_Token"));
+
 		Manager.Log = true;
 		try
 		{

@@ -74,6 +74,7 @@ public class EditorTests
 		try
 		{
 			EditorScene.Call("LoadFromDisk level_1");
+			UnityEngine.Object.FindObjectOfType<sc_LevelEditor>().levelRules.token_min = 5; // set in the Inspector
 			Assert.Equal("NewMap done", EditorScene.Call("NewMap 4 5"));
 			Tap(0, 0);
 			Space(); Space();
@@ -86,7 +87,7 @@ public class EditorTests
 			Assert.Equal("LoadFromDisk: True", EditorScene.Call("LoadFromDisk " + name));
 			Assert.Equal((4, 5, sc_Slot.SlotType.Hidden, sc_Tile.TileType.Rock_1), (grid.width, grid.height, grid.slots[0, 0].slotType, grid.slots[2, 3].Tile.tileType));
 			sc_LevelEditor editor = UnityEngine.Object.FindObjectOfType<sc_LevelEditor>();
-			Assert.Equal((13, new string('0', 20)), (editor.levelRules.timers_allowedMoves, editor.letters_fixedLetters));
+			Assert.Equal((13, 5, new string('0', 20)), (editor.levelRules.timers_allowedMoves, editor.levelRules.token_min, editor.letters_fixedLetters));
 
 			// The loaded level plays: the tiles filled in, the map unfrozen and the editor removed, a word counts.
 			foreach (string call in new[] { "ClearTiles", "FillTiles", "UnfreezeMap", "Remove" }) EditorScene.Call(call);

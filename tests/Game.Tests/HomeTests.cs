@@ -317,6 +317,7 @@ public class HomeTests
 			Application.Quit();
 			TestGame.Fresh(dir);
 			Engine.LoadSceneNow("Home");
+			UiController.Instance.PrizesManager.gameObject.SetActive(false); // a scene may hold the popup inactive: it opens before its Start
 			Engine.RunSeconds(2f);
 			Assert.Equal(coins, Collect(player));
 		}

@@ -164,6 +164,7 @@ public class InGameTests
 		MatchManager m = MatchManager.Instance;
 		PlayOut(grid);
 		Assert.Equal("TI SERVONO ALTRE MOSSE?", Text("Game Over/Back/Title"));
+		Assert.False(InputOn(grid)); // the grid behind the panel takes no input
 		Assert.Equal("50", Text("Buy Moves Button/Text_Cost"));
 		Manager.Instance.Coins = 49;
 		Click("Buy Moves Button");
@@ -194,6 +195,7 @@ public class InGameTests
 		Assert.Equal("SCOPPIA LE GELATINE", Text("ObjectivesDisplay/1/Text"));
 		Assert.Equal("obiettivo_fallito", Sprite("ObjectivesDisplay/1/Check/Mark"));
 		Assert.Null(Find("ObjectivesDisplay/2"));
+		Assert.False(InputOn(GameUI.Instance.grid));
 		Assert.Equal("icona_mappa", Sprite("Home Button/Icon"));
 		Click("Game Over_2/Back/Retry Button");
 		Engine.Step();

@@ -37,6 +37,7 @@ public class SceneryTests
 		fire.moveCurve = ease;
 		fire.Fire1 = Ui<Image>("Fire1", fire.transform);
 		fire.Fire2 = Ui<Image>("Fire2", fire.transform);
+		fire.Fire1.color = new Color(1f, 0f, 0f);
 
 		GameObject cloud = new GameObject("Cloud");
 		cloud.transform.position = new Vector3(0, 10, 0);
@@ -53,6 +54,8 @@ public class SceneryTests
 			Engine.Step();
 			minFire1 = Mathf.Min(minFire1, fire.Fire1.color.a);
 			maxFire2 = Mathf.Max(maxFire2, fire.Fire2.color.a);
+			Assert.Equal(1f, fire.Fire1.color.a + fire.Fire2.color.a, 3); // a crossfade
+			Assert.Equal((1f, 0f), (fire.Fire1.color.r, fire.Fire1.color.g)); // each fire keeps its own tint
 			maxCloud = Mathf.Max(maxCloud, cloud.transform.position.y);
 		}
 		Assert.True((bat.transform.localPosition.x - batX) * batDirection > 0);

@@ -16,7 +16,8 @@ namespace UnityEngine
 
 	public sealed class CanvasGroup : Behaviour
 	{
-		public float alpha { get; set; } = 1f;
+		float alpha_ = 1f;
+		public float alpha { get { return alpha_; } set { alpha_ = Mathf.Clamp01(value); } } // kept between 0 and 1, as Unity keeps it
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
 	}
