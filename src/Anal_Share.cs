@@ -27,7 +27,7 @@ public class Anal_Share : CustomAnalyticsEvent {
 			userData.ToString(),
 			appVersion_,
 			1,
-			word_,
+			WWW.EscapeURL(word_),
 			activeSceneName_);
 		
 		Debug.Log("URL: " + url);

@@ -421,7 +421,7 @@ public class BuyCoinsPopupManager : MonoBehaviour
 		}
 		else
 		{
-			FacebookPressed();
+			Manager.Instance.FacebookLogin(null);
 			string eventName = "Facebook";
 			var eventData = new Dictionary<string, object>();
 			eventData.Add("Type", "Login");

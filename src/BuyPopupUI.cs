@@ -208,6 +208,8 @@ public class BuyPopupUI : MonoBehaviour
 			animationsRoot.transform.Find("0").gameObject.SetActive(value: true);
 			animationsRoot.transform.Find("1").gameObject.SetActive(value: false);
 			animationsRoot.transform.Find("2").gameObject.SetActive(value: false);
+			animationsRoot.transform.Find("0/Hammer").GetComponent<Powerup_hammer_fx>().Onhit -= animationsRoot.transform.Find("0/Tile").GetComponent<BouncyScale>().Go;
+			animationsRoot.transform.Find("0/Hammer").GetComponent<Powerup_hammer_fx>().Onhit -= animationsRoot.transform.Find("0/Tile/Particle System").GetComponent<ParticleSystem>().Play;
 			animationsRoot.transform.Find("0/Hammer").GetComponent<Powerup_hammer_fx>().Onhit += animationsRoot.transform.Find("0/Tile").GetComponent<BouncyScale>().Go;
 			animationsRoot.transform.Find("0/Hammer").GetComponent<Powerup_hammer_fx>().Onhit += animationsRoot.transform.Find("0/Tile/Particle System").GetComponent<ParticleSystem>().Play;
 			break;

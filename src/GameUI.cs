@@ -101,7 +101,7 @@ public class GameUI : MonoBehaviour
 		if (Instance != null)
 		{
 			Destroy(gameObject);
-			UpdatePowerupIcons();
+			Instance.UpdatePowerupIcons();
 			return;
 		}
 		overlay.enabled = false;
@@ -298,6 +298,8 @@ public class GameUI : MonoBehaviour
 
 	void OnApplicationFocus(bool focusStatus)
 	{
+		if (grid == null)
+			return;
 		if (!focusStatus)
 		{
 			//pause:
@@ -1014,7 +1016,7 @@ public class GameUI : MonoBehaviour
 			yield return www;
 		}
 
-		if (www != null) {
+		if (www != null && string.IsNullOrEmpty(www.error)) {
 			try {
 				node = JSON.Parse(www.text);
 			} catch {

@@ -75,6 +75,7 @@ public static class LevelLoader
 					}
 					catch
 					{
+						sr.Close();
 						currentLevelVersion = -1;
 					}		
 				}
@@ -195,6 +196,7 @@ public static class LevelLoader
 				bundle = w.assetBundle;
 				
 				var levels = bundle.LoadAllAssets<TextAsset>();
+				bundle.Unload(false);
 				if (levels.Length > 0)
 				{
 					Debug.Log("Levels received: " + levels.Length);

@@ -169,6 +169,7 @@ public class LevelPopupUI : MonoBehaviour
         if (!levelRules.HasValue)
         {
             Debug.LogError("Can't get level rules for level " + currentLevel);
+            CloseUI();
             return;
         }
 

@@ -28,7 +28,7 @@ public class MultiWWW
 	private int index;
 
 	/// <summary>
-	/// This stays -1 when the URL list is empty, and then Return invokes no callback at all.
+	/// 0 for a plain request, 1 for an asset bundle; set before Return can run.
 	/// </summary>
 	private int type = -1;
 
@@ -38,7 +38,9 @@ public class MultiWWW
 	{
 		if (urls == null || urls.Length == 0)
 		{
-			// Callbacks have not been stored yet, so with no URLs the caller is never called back.
+			// With no URLs the caller is called back at once with no result.
+			this.callbackWWW = callback;
+			this.type = 0;
 			this.Return(null);
 			return;
 		}
@@ -57,6 +59,8 @@ public class MultiWWW
 	{
 		if (urls == null || urls.Length == 0)
 		{
+			this.callbackAsset = callback;
+			this.type = 1;
 			this.Return(null);
 			return;
 		}
@@ -135,6 +139,7 @@ public class MultiWWW
 					yield break;
 				}
 			}
+			w.Dispose();
 			this.Attempt();
 		}
 		else

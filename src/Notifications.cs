@@ -26,8 +26,8 @@ public class Notifications
 		try
 		{
 			Notifications.jc = new AndroidJavaClass("com.VelteVio.Notifications.NotificationActivity");
-			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			Notifications.context = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+			using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+				Notifications.context = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		}
 		catch
 		{

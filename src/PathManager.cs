@@ -120,9 +120,9 @@ public class PathManager : MonoBehaviour {
         }
 
       }
-      if(unlocked == NUM_OF_LEVELS && SocialManager.GetScore(NUM_OF_LEVELS) < 0){
+      if(unlocked == NUM_OF_LEVELS - 1 && SocialManager.GetScore(NUM_OF_LEVELS - 1) < 0){
           Debug.Log("Setto score a 0 per livello 135");
-          SocialManager.SetScore(NUM_OF_LEVELS,0);
+          SocialManager.SetScore(NUM_OF_LEVELS - 1,0);
       }
 
 
@@ -206,7 +206,7 @@ public class PathManager : MonoBehaviour {
 			}else{
                 Anal.LogEvent("LevelsUnlock","UNLOCK_"+ (ToSend + 1),"Unlocked level " + (ToSend + 1), getDaysToUnlock(ToSend));
 
-                BetterPrefs.GetDateTime("Unlock" + ToSend.ToString(),DateTime.Now);
+                BetterPrefs.SetDateTime("Unlock" + ToSend.ToString(),DateTime.Now);
                 SoundsManager.PlayEffect("new_level_on_map");
 			    SendToLevel(ToSend,delegate{
 					

@@ -49,6 +49,10 @@ public class Powerup_bomb_fx : MonoBehaviour {
 		{
 			transform.rotation = Quaternion.Euler(0, 0, -45);
 		}
+		else
+		{
+			transform.rotation = Quaternion.identity;
+		}
 	}
 
 	void StartAnimation()

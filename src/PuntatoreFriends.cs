@@ -32,6 +32,6 @@ public class PuntatoreFriends : MonoBehaviour {
 
 	public override string ToString ()
 	{
-		return string.Format ("[PuntatoreFriends] " + this.friendName + " id: " + this.id);
+		return string.Format ("[PuntatoreFriends] {0} id: {1}", this.friendName, this.id);
 	}
 }

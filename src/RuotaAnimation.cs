@@ -67,6 +67,7 @@ public class RuotaAnimation : MonoBehaviour
     public void Go()
 	{	
 		phase = 0;
+		passed = 0;
 		spinSoundID = SoundsManager.PlayEffect("wheel_spin", 0, true);
 		StartCoroutine(Animate());
         if (SocialManager.GetScore(15) <= 0 && wheelMode == WheelMode.LevelUnlock)

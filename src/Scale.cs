@@ -64,7 +64,9 @@ public class Scale : MonoBehaviour
 				started = false;
 				passed = 0;
 				wait = 300;
+				Action done = callback;
 				StartAnimation( finalScale, startScale,  Duration, null);
+				if( done != null ) done();
 			}
 		}
 	}

@@ -70,6 +70,7 @@ public class UiController : MonoBehaviour
 	void Awake(){
 		if (Instance != null) {
 			Destroy(this.gameObject);
+			return;
 		}
 		Instance = this;
 
@@ -236,7 +237,8 @@ public class UiController : MonoBehaviour
 	void OnDestroy(){
 		Manager.OnFacebookLogin -= FacebookLoginDone;
 		Manager.OnFacebookLogout -= FacebookLogoutDone;
-		Instance = null;
+		if (Instance == this)
+			Instance = null;
 	}
 
 	public void QuitGame(){
@@ -896,7 +898,7 @@ public class UiController : MonoBehaviour
 		}
 	}
 	IEnumerator SendWord(string word){
-		WWW www = new WWW (BASE_URL + word);
+		WWW www = new WWW (BASE_URL + WWW.EscapeURL(word));
 		yield return www;
 		if (www.error == null) {
 			Toast.ShowToast("Suggerimento inviato con successo",1,0.25f );
@@ -971,7 +973,7 @@ public class UiController : MonoBehaviour
 							}
 						}
 						SocialManager.UploadScores ();
-						UpdateLockInterface (lastLockedPanel);
+						UpdateLockInterface (lastLockedPanel * 15);
 						PathManager.UIAnimator.SetTrigger ("BackPressed");
 				}
 	}

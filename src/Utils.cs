@@ -145,8 +145,9 @@ public static class Utils
 			{
 				if (request.isDone && request.responseHeaders != null && request.responseHeaders.ContainsKey("DATE"))
 				{
-					DateTime.TryParse(request.responseHeaders["DATE"], out result);
-					safeTime = true;
+					safeTime = DateTime.TryParse(request.responseHeaders["DATE"], out result);
+					if (!safeTime)
+						result = DateTime.Now;
 				}
 			}
 			catch

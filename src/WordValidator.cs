@@ -103,6 +103,7 @@ public class WordValidator
 				Debug.Log("got answer from multiWWW");
 			}
 			ParseRawData(((TextAsset)asset.mainAsset).text);
+			asset.Unload(false);
 		}
 	}
 
@@ -151,6 +152,7 @@ public class WordValidator
 
 
 		ParseRawData(((TextAsset)abReq.assetBundle.mainAsset).text, callback);
+		abReq.assetBundle.Unload(false);
 
 	}
 

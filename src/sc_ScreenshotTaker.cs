@@ -42,13 +42,13 @@ public class sc_ScreenshotTaker : MonoBehaviour
 			shouldTakeScreenShot = false;
 		}
 		
-		if (lateScreen_1)
+		else if (lateScreen_1)
 		{
 			lateScreen_2 = true;
 			lateScreen_1 = false;
 		}
 		
-		if (lateScreen_2 && AtleastOneupdate)
+		else if (lateScreen_2 && AtleastOneupdate)
 		{
 			TakeScreenshot_(saveToDiskRequested);
 			lateScreen_2 = false;
@@ -62,7 +62,7 @@ public class sc_ScreenshotTaker : MonoBehaviour
 	void TakeScreenshot_(bool saveToDisk = false)
 	{
 		// reutilizziamo il buffer invece di crearne uno nuovo
-		if(screenshotTexture == null)
+		if(screenshotTexture == null || screenshotTexture.width != Screen.width || screenshotTexture.height != Screen.height)
 			screenshotTexture = new Texture2D(Screen.width, Screen.height);
 		
 		screenshotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);

@@ -88,6 +88,7 @@ namespace UnityEngine
 		}
 		internal static AssetBundle FromBytes(byte[] binary) { return new AssetBundle { mainAsset = new TextAsset(binary) }; }
 		public T[] LoadAllAssets<T>() where T : Object { return mainAsset is T t ? new[] { t } : new T[0]; }
+		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
 
@@ -133,6 +134,7 @@ namespace UnityEngine
 		public Texture2D texture { get { return isDone && data != null ? new Texture2D(64, 64) { name = url } : null; } }
 		public AssetBundle assetBundle { get { return isDone && data != null ? AssetBundle.FromBytes(data) : null; } }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
+		public void Dispose() { }
 	}
 
 	public sealed class WWWForm { }
