@@ -54,7 +54,6 @@ public class ShopTests
 		Assert.Equal(("3,99 €", "400", true), (shop.prices[1].text, Coins(shop, 1), Pack(shop, 1, "DiscountMarker").gameObject.activeSelf));
 		Assert.Equal("4,99 €", Pack(shop, 1, "Price/StrokedPrice").GetComponent<Text>().text);
 		Array.Reverse(GoogleIAB.Products); // a store that lists its products in another order
-		IAPManager.AvailableItems.Clear(); // as a new program has them (the tests' reset leaves them)
 		try { Map(Offer(23)); Click("Header/Coins"); }
 		finally { Array.Reverse(GoogleIAB.Products); }
 		Assert.Equal("4,99 €", Pack(UiController.Instance.BuyCoinsManager, 1, "Price/StrokedPrice").GetComponent<Text>().text);
