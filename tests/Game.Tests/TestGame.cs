@@ -13,10 +13,12 @@ static class TestGame
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Engine.Reset();
 		// The billing plugin and IAPManager as a new program finds them (their statics outlive a run in the test process).
-		foreach (string name in new[] { "_IsReady", "_IsSupported", "InitCompleteCallback" })
-			typeof(IAPManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, name == "InitCompleteCallback" ? null : (object)false);
+		const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+		typeof(IAPManager).GetField("_IsReady", statics).SetValue(null, false);
+		typeof(IAPManager).GetField("_IsSupported", statics).SetValue(null, false);
+		typeof(IAPManager).GetField("InitCompleteCallback", statics).SetValue(null, null);
 		IAPManager.AvailableItems.Clear();
-		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) f.SetValue(null, null);
+		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(statics)) f.SetValue(null, null);
 		Manager.FinishedLevel = -1; // no level just finished and no slot selected, as a new program starts
 		sc_SlotInput.selectedSlots.Clear();
 		WordBuffer.currentWord = string.Empty;
