@@ -373,20 +373,20 @@ public class sc_Grid : MonoBehaviour
             timer_failsafe_destroyQueueNotCleared = 0;
 
             int enabledSpawners = 0;
-            for (int southEast = 0; southEast < 4; southEast++)
-                for (int slot = 0; slot < (int)lineCount; slot++)
-                    if (tileRespawners_[southEast, slot].enabled)
+            for (int side = 0; side < 4; side++)
+                for (int slot = 0; slot < lineCount; slot++)
+                    if (tileRespawners_[side, slot].enabled)
                         enabledSpawners++;
 
             waveWait += Time.deltaTime;
-            for (int southEast = 0; southEast < 4; southEast++)
-                for (int slotIndex = 0; slotIndex < (int)lineCount; slotIndex++)
+            for (int side = 0; side < 4; side++)
+                for (int slotIndex = 0; slotIndex < lineCount; slotIndex++)
                 {
-                    TileRespawner tileRespawner = tileRespawners_[southEast, slotIndex];
+                    TileRespawner tileRespawner = tileRespawners_[side, slotIndex];
                     if (tileRespawner.TilesToSpawn > 0)
                     {
                         bool blocked = false;
-                        for (int y = 0; y < (int)lineDepth && !blocked; y++)
+                        for (int y = 0; y < lineDepth && !blocked; y++)
                         {
                             if (currentOrientation_ == GridOrientation.North || currentOrientation_ == GridOrientation.South)
                             {
@@ -437,15 +437,15 @@ public class sc_Grid : MonoBehaviour
                                         break;
                                 }
                                 
-                                if (southEast != (int)currentOrientation_)
+                                if (side != (int)currentOrientation_)
                                 {
                                     slotToRespawn = null;
 
-                                    int searchIndex = staticSearchIndex++ % (int)lineCount;
+                                    int searchIndex = staticSearchIndex++ % lineCount;
 
                                     // each line once at most: with no respawner on this side the tile is not respawned
-                                    for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < (int)lineCount; tries++)
-                                        searchIndex = staticSearchIndex++ % (int)lineCount;
+                                    for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < lineCount; tries++)
+                                        searchIndex = staticSearchIndex++ % lineCount;
                                     {
                                         tileRespawner.waitFrameCount = 0;
                                         StartCoroutine(LateRespawnOnColumn_(searchIndex, tile.Character, currentOrientation_));
@@ -565,14 +565,14 @@ public class sc_Grid : MonoBehaviour
                                         bool sideSlotFound = false;
 
                                         if (slotToRespawn.GetSideSlot_right() != null && slotToRespawn.GetSideSlot_right().isEmpty && slotToRespawn.GetSideSlot_right().reservedFor == null && slotToRespawn.GetSideSlot_right().IsPlayable && slotToRespawn.GetSideSlot_right().framesSinceLastExplode > 24)
-                                            if (slotIndex + 1 >= lineCount || !tileRespawners_[southEast, slotIndex + 1].enabled)
+                                            if (slotIndex + 1 >= lineCount || !tileRespawners_[side, slotIndex + 1].enabled)
                                             {
                                                 slotToRespawn = slotToRespawn.GetSideSlot_right();
                                                 sideSlotFound = true;
                                             }
 
                                         if (!sideSlotFound && slotToRespawn.GetSideSlot_left() != null && slotToRespawn.GetSideSlot_left().isEmpty && slotToRespawn.GetSideSlot_left().reservedFor == null && slotToRespawn.GetSideSlot_left().IsPlayable && slotToRespawn.GetSideSlot_left().framesSinceLastExplode > 24)
-                                            if (slotIndex - 1 < 0 || !tileRespawners_[southEast, slotIndex - 1].enabled)
+                                            if (slotIndex - 1 < 0 || !tileRespawners_[side, slotIndex - 1].enabled)
                                             {
                                                 slotToRespawn = slotToRespawn.GetSideSlot_left();
                                                 sideSlotFound = true;
@@ -583,9 +583,9 @@ public class sc_Grid : MonoBehaviour
                                             // Must reset timer here
                                             // No move for this group.. it's blocked
                                             slotToRespawn = null;
-                                            int searchIndex = staticSearchIndex++ % (int)lineCount;
-                                            for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < (int)lineCount; tries++)
-                                                searchIndex = staticSearchIndex++ % (int)lineCount;
+                                            int searchIndex = staticSearchIndex++ % lineCount;
+                                            for (int tries = 1; !tileRespawners_[(int)currentOrientation_, searchIndex].enabled && tries < lineCount; tries++)
+                                                searchIndex = staticSearchIndex++ % lineCount;
 
                                             tileRespawner.waitFrameCount = 0;
                                             StartCoroutine(LateRespawnOnColumn_(searchIndex, tile.Character, currentOrientation_));
@@ -881,9 +881,9 @@ public class sc_Grid : MonoBehaviour
 
         // Caching respawners
         tileRespawners_ = new TileRespawner[4, Mathf.Max(width, height)];
-        for (int southEast = 0; southEast < 4; southEast++)
+        for (int side = 0; side < 4; side++)
             for (int index = 0; index < Mathf.Max(width, height); index++)
-                tileRespawners_[southEast, index] = new TileRespawner();
+                tileRespawners_[side, index] = new TileRespawner();
     }
 
     public void LoadFromTextFile(string fileName)
