@@ -108,8 +108,8 @@ public static class Utils
 					JSONNode json = JSON.Parse(result.Text);
 					if (json["data"]["url"] != null)
 					{
-						string value = json["data"]["url"].Value;
-						mono.StartCoroutine(Utils._FillImage(image, value, fallback, friendID));
+						string pictureUrl = json["data"]["url"].Value;
+						mono.StartCoroutine(Utils._FillImage(image, pictureUrl, fallback, friendID));
 					}
 				}
 			}, null);
@@ -185,10 +185,10 @@ public static class Utils
 	/// </summary>
 	private static Canvas _FindCanvas(Transform t)
 	{
-		Canvas component = t.GetComponent<Canvas>();
-		if (component != null)
+		Canvas canvas = t.GetComponent<Canvas>();
+		if (canvas != null)
 		{
-			return component;
+			return canvas;
 		}
 		if (t.parent != null)
 		{
@@ -299,15 +299,15 @@ public static class Utils
 
 	public static Camera GetRenderingCamera(GameObject obj)
 	{
-		Camera[] array = UnityEngine.Object.FindObjectsOfType<Camera>();
+		Camera[] cameras = UnityEngine.Object.FindObjectsOfType<Camera>();
 		// For example, layer 5 gives the mask bit 32. The first camera whose culling mask has that
 		// bit wins, in the order FindObjectsOfType returns them.
-		int num = 1 << obj.layer;
-		for (int i = 0; i < array.Length; i++)
+		int layerBit = 1 << obj.layer;
+		for (int i = 0; i < cameras.Length; i++)
 		{
-			if ((num & array[i].cullingMask) != 0)
+			if ((layerBit & cameras[i].cullingMask) != 0)
 			{
-				return array[i];
+				return cameras[i];
 			}
 		}
 		return null;
