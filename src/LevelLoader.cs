@@ -18,7 +18,7 @@ public static class LevelLoader
 		Application.LoadLevel("Game");
 	}
 
-	private static string LEVEL_FILENAME_SUFFIX = "level_";
+	private static string LEVEL_FILENAME_PREFIX = "level_";
 	private static readonly string DOWNLOADED_LEVELS_FILE_EXTENSION = ".vbl"; //"Verboom Level"
 	private static readonly string DOWNLOADED_LEVELS_URL = "http://levels.example/DownloadableLevels/";
 	public static bool[] onlineLevelCheck = new bool[135];
@@ -34,7 +34,7 @@ public static class LevelLoader
 
 	private static IEnumerator DownloadOnlineLevel_(int levelNumber, Action onComplete)
 	{
-		WWW w = new WWW(DOWNLOADED_LEVELS_URL + LEVEL_FILENAME_SUFFIX + (levelNumber + 1).ToString() + ".txt");
+		WWW w = new WWW(DOWNLOADED_LEVELS_URL + LEVEL_FILENAME_PREFIX + (levelNumber + 1).ToString() + ".txt");
 		yield return w;
 		if (w != null && string.IsNullOrEmpty(w.error))
 		{
@@ -43,7 +43,7 @@ public static class LevelLoader
 				System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/Levels/");
 			}
 			
-			string filePath = Application.persistentDataPath + "/Levels/" + LEVEL_FILENAME_SUFFIX + (levelNumber + 1).ToString() + DOWNLOADED_LEVELS_FILE_EXTENSION;
+			string filePath = Application.persistentDataPath + "/Levels/" + LEVEL_FILENAME_PREFIX + (levelNumber + 1).ToString() + DOWNLOADED_LEVELS_FILE_EXTENSION;
 			int currentLevelVersion = -1;
 
 			
@@ -119,7 +119,7 @@ public static class LevelLoader
 	{
 		string data = string.Empty; 
 		
-		string filePath = Application.persistentDataPath + "/Levels/" + LEVEL_FILENAME_SUFFIX + (levelNumber + 1).ToString() + DOWNLOADED_LEVELS_FILE_EXTENSION;
+		string filePath = Application.persistentDataPath + "/Levels/" + LEVEL_FILENAME_PREFIX + (levelNumber + 1).ToString() + DOWNLOADED_LEVELS_FILE_EXTENSION;
 		if (File.Exists(filePath))
 		{
 			StreamReader sr = new StreamReader(filePath);
