@@ -74,7 +74,7 @@ public class ScreenHelper
 			{
 				return (float)DisplayMetricsAndroid.DensityDPI;
 			}
-			return (Screen.dpi != 0f) ? Screen.dpi : 160f;
+			return (Screen.dpi != 0f) ? Screen.dpi : ScreenHelper.DEFAULT_DPI;
 		}
 	}
 
@@ -82,7 +82,7 @@ public class ScreenHelper
 	{
 		get
 		{
-			return ScreenHelper.DPI / 160f;
+			return ScreenHelper.DPI / ScreenHelper.DEFAULT_DPI;
 		}
 	}
 
@@ -100,7 +100,7 @@ public class ScreenHelper
 
 	public static float GetBannerHeight()
 	{
-		float num = 0f;
+		float bannerHeight = 0f;
 		if (!ScreenHelper.gotScreenSize)
 		{
 			ScreenHelper.gotScreenSize = true;
@@ -115,13 +115,13 @@ public class ScreenHelper
 		}
 		if (!ScreenHelper.deviceSize.Equals("xlarge"))
 		{
-			num = (float)ScreenHelper.DpToPixel(50f);
+			bannerHeight = (float)ScreenHelper.DpToPixel(50f);
 		}
 		else
 		{
-			num = (float)ScreenHelper.DpToPixel(90f);
+			bannerHeight = (float)ScreenHelper.DpToPixel(90f);
 		}
 		// Turns real pixels into virtual units. Continuing the example above, 151 × 0.667 ≈ 100.7.
-		return num * ScreenHelper.ScreenRatio;
+		return bannerHeight * ScreenHelper.ScreenRatio;
 	}
 }
