@@ -73,18 +73,18 @@ public class Scroller : MonoBehaviour
 		}
 		else if (Input.GetMouseButton(0))
 		{
-			Vector2 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector2 pointerPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			// Movement is measured in world units, so threshold is in world units as well.
-			float num = vector.y - this.lastPos.y;
-			this.lastPos = vector;
-			if (Mathf.Abs(num) > this.threshold)
+			float deltaY = pointerPos.y - this.lastPos.y;
+			this.lastPos = pointerPos;
+			if (Mathf.Abs(deltaY) > this.threshold)
 			{
 				this.EventSystem.SetActive(false);
 				Scroller.IsDragging = true;
 				// Only the direction of the last drag step above the threshold is kept; the
 				// coasting speed is worked out on release.
-				this.inertingDirection = ((num <= 0f) ? -1f : 1f);
-				this.content.Translate(new Vector3(0f, num, 0f));
+				this.inertingDirection = ((deltaY <= 0f) ? -1f : 1f);
+				this.content.Translate(new Vector3(0f, deltaY, 0f));
 			}
 		}
 		else if (Input.GetMouseButtonUp(0))
@@ -123,13 +123,13 @@ public class Scroller : MonoBehaviour
 			return;
 		}
 		// Hitting either limit snaps the content onto that limit and cancels any coasting.
-		float num = this.content.localPosition.y + this.adjustY;
-		if (num > this.firstY)
+		float edgeY = this.content.localPosition.y + this.adjustY;
+		if (edgeY > this.firstY)
 		{
 			this.content.localPosition = new Vector3(0f, this.firstY - this.adjustY, 0f);
 			this.inerting = false;
 		}
-		else if (num < -this.lastY)
+		else if (edgeY < -this.lastY)
 		{
 			this.content.localPosition = new Vector3(0f, -this.lastY - this.adjustY, 0f);
 			this.inerting = false;
