@@ -102,8 +102,8 @@ public class SocialManager
 
             if (push == null)
             {
-                GameObject obj = new GameObject("PushReceiver");
-                push = obj.AddComponent<AndroidPush>();
+                GameObject receiver = new GameObject("PushReceiver");
+                push = receiver.AddComponent<AndroidPush>();
             }
             if (reset == false)
             {
@@ -292,17 +292,17 @@ public class SocialManager
                 if (allDocs.Count > 1)
                 {
                     UploadScores();
-                    List<string> d = new List<string>();
+                    List<string> extraDocIds = new List<string>();
 
                     for (int i = 1; i < allDocs.Count; i++)
                     {
-                        d.Add(allDocs[i].docId);
+                        extraDocIds.Add(allDocs[i].docId);
                     }
-                    if (d.Count > 0)
+                    if (extraDocIds.Count > 0)
                     {
-                        string next = d[0];
-                        d.RemoveAt(0);
-                        storageService.DeleteDocumentById(APP42_DB, APP42_COLLECTION, next, new DeleteCallback(d));
+                        string next = extraDocIds[0];
+                        extraDocIds.RemoveAt(0);
+                        storageService.DeleteDocumentById(APP42_DB, APP42_COLLECTION, next, new DeleteCallback(extraDocIds));
                     }
                 }
                 else if(BetterPrefs.GetBool("FIRST_NEW", true)) {
@@ -313,10 +313,10 @@ public class SocialManager
 
             class DeleteCallback : App42CallBack
             {
-                List<string> dd = new List<string>();
-                public DeleteCallback(List<string> tt)
+                List<string> docIds = new List<string>();
+                public DeleteCallback(List<string> remainingDocIds)
                 {
-                    dd = tt;
+                    docIds = remainingDocIds;
                 }
 
                 public void OnSuccess(object response)
@@ -330,11 +330,11 @@ public class SocialManager
 
                 void Proceed()
                 {
-                    if (dd.Count > 0)
+                    if (docIds.Count > 0)
                     {
-                        string next = dd[0];
-                        dd.RemoveAt(0);
-                        storageService.DeleteDocumentById(APP42_DB, APP42_COLLECTION, next, new DeleteCallback(dd));
+                        string next = docIds[0];
+                        docIds.RemoveAt(0);
+                        storageService.DeleteDocumentById(APP42_DB, APP42_COLLECTION, next, new DeleteCallback(docIds));
                     }
                 }
             }
@@ -472,12 +472,12 @@ public class SocialManager
             }
             if (Manager.Instance.UnlockedSeconds <= 0)
             {
-                List<string> d = GetLock(Panel);
+                List<string> locks = GetLock(Panel);
 
                 int rand = UnityEngine.Random.Range(0, 1000000);
                 for (int i = 0; i < 3; i++)
                 {
-                    if (d[i].Equals(string.Empty))
+                    if (locks[i].Equals(string.Empty))
                     {
                         SocialManager.SetLock(Panel, "t" + i + rand);
                     }
@@ -505,11 +505,11 @@ public class SocialManager
         int stars = 0;
         if (levelInfo.HasValue)
         {
-            float[] t = levelInfo.Value.stars_thresholds;
+            float[] thresholds = levelInfo.Value.stars_thresholds;
             int score = GetScore(level);
-            for (int i = 0; i < t.Length; i++)
+            for (int i = 0; i < thresholds.Length; i++)
             {
-                if (score >= t[i])
+                if (score >= thresholds[i])
                 {
                     stars++;
                 }
@@ -521,7 +521,7 @@ public class SocialManager
 
     public static List<FBFriend> GenerateLeaderboard(int level)
     {
-        List<FBFriend> ff = new List<FBFriend>();
+        List<FBFriend> leaderboard = new List<FBFriend>();
 
         if (FBFriend.scoresLoaded)
         {
@@ -529,7 +529,7 @@ public class SocialManager
             {
                 if (Manager.Log) Debug.Log("friend " + f.firstName + " " + f.scores[level]);
                 if (f.scores[level] >= 0)
-                    ff.Add(f);
+                    leaderboard.Add(f);
             }
         }
 
@@ -537,23 +537,23 @@ public class SocialManager
         {
             FBFriend known = new FBFriend(FBook.ID, FBook.FirstName, FBook.LastName, FBook.Pic);
             known.scores = myScores;
-            ff.Add(known);
+            leaderboard.Add(known);
         }
 
-        foreach (FBFriend f in ff)
+        foreach (FBFriend f in leaderboard)
         {
             if (Manager.Log) Debug.Log(f.firstName + " " + f.scores[level]);
         }
 
-        ff.Sort(new FBFriend.ScoresComparer(level));
+        leaderboard.Sort(new FBFriend.ScoresComparer(level));
 
-        foreach (FBFriend f in ff)
+        foreach (FBFriend f in leaderboard)
         {
             if (Manager.Log) Debug.Log(f.firstName + " " + f.scores[level]);
         }
 
 
-        return ff;
+        return leaderboard;
     }
     #endregion
 
