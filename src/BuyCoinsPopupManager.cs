@@ -293,8 +293,8 @@ public class BuyCoinsPopupManager : MonoBehaviour
 			r.anchoredPosition = Vector2.Lerp(startPos, endPos, openingCurve.Evaluate(t));
 			for (int i = 0; i < delayPos.Length; i++)
 			{
-				float startY = t + ((delayPos.Length - i)) / (delayPos.Length * 2f);
-				delayedAnimations[i].anchoredPosition = Vector2.Lerp(delayPos[i], delayPos[i] - new Vector2(0, 220) * delayCurve.Evaluate(startY), t
+				float delayedT = t + ((delayPos.Length - i)) / (delayPos.Length * 2f);
+				delayedAnimations[i].anchoredPosition = Vector2.Lerp(delayPos[i], delayPos[i] - new Vector2(0, 220) * delayCurve.Evaluate(delayedT), t
 				                                                    );
 			}
 			
@@ -342,8 +342,8 @@ public class BuyCoinsPopupManager : MonoBehaviour
 			r.anchoredPosition = Vector2.Lerp(startPos, endPos, openingCurve.Evaluate(t));
 			for (int i = 0; i < delayPos.Length; i++)
 			{
-				float startY = t + ((delayPos.Length - i)) / (delayPos.Length * 2f);
-				delayedAnimations[i].anchoredPosition = Vector2.Lerp(delayPos[i], delayPos[i] + new Vector2(0, 220) * delayCurve.Evaluate(startY), t);
+				float delayedT = t + ((delayPos.Length - i)) / (delayPos.Length * 2f);
+				delayedAnimations[i].anchoredPosition = Vector2.Lerp(delayPos[i], delayPos[i] + new Vector2(0, 220) * delayCurve.Evaluate(delayedT), t);
 			}
 			
 			yield return 0;
