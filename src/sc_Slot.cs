@@ -398,8 +398,8 @@ public class sc_Slot : MonoBehaviour
 
 		yield return new WaitForSeconds( TILE_DESTROY_DELAY + additionalDelay );
 		
-		int orientationDependantCoordinate = ( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South ) ? (int) gridCoords.x : (int) gridCoords.y;
-		int orientationDependantSize = ( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South ) ? parentGrid_.width : parentGrid_.height;
+		int orientationDependantCoordinate = ( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South ) ? (int) gridCoords.x : (int) gridCoords.y;
+		int orientationDependantSize = ( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South ) ? parentGrid_.width : parentGrid_.height;
 
 		if( parentGrid_.IsRewpawnerEnabled( orientationDependantCoordinate ) )
 		{
@@ -492,7 +492,7 @@ public class sc_Slot : MonoBehaviour
 			float delay = 0.0f;
 
 			NeighbourDir rot = tile_.xploderDir;
-			if( rot == NeighbourDir.N && ( (int) parentGrid.currentOrientation == 0 || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
+			if( rot == NeighbourDir.N && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.North || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
 				rot == NeighbourDir.E && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.West || parentGrid.currentOrientation == sc_Grid.GridOrientation.East ) )
 			{
 				sc_Slot currentSlot = GetNeighbour( NeighbourDir.N );
@@ -538,7 +538,7 @@ public class sc_Slot : MonoBehaviour
 				fx.GetComponent<SpecialTiles_lineXploder_fx_new>( ).SetMask( true, false, false, false, true, false, false, false );
 
 			}
-			else if( rot == NeighbourDir.E && ( (int) parentGrid.currentOrientation == 0 || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
+			else if( rot == NeighbourDir.E && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.North || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
 				  	 rot == NeighbourDir.N && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.West || parentGrid.currentOrientation == sc_Grid.GridOrientation.East ) )
 			{
 				
@@ -583,7 +583,7 @@ public class sc_Slot : MonoBehaviour
 
 				fx.GetComponent<SpecialTiles_lineXploder_fx_new>( ).SetMask( false, false, true, false, false, false, true, false );
 			}
-			else if( rot == NeighbourDir.NE && ( (int) parentGrid.currentOrientation == 0 || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
+			else if( rot == NeighbourDir.NE && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.North || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
 					 rot == NeighbourDir.NW && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.West || parentGrid.currentOrientation == sc_Grid.GridOrientation.East ) )
 			{
 				sc_Slot currentSlot = GetNeighbour( NeighbourDir.NE );
@@ -627,7 +627,7 @@ public class sc_Slot : MonoBehaviour
 
 				fx.GetComponent<SpecialTiles_lineXploder_fx_new>( ).SetMask( false, true, false, false, false, true, false, false );
 			}
-			else if( rot == NeighbourDir.NW && ( (int) parentGrid.currentOrientation == 0 || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
+			else if( rot == NeighbourDir.NW && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.North || parentGrid.currentOrientation == sc_Grid.GridOrientation.South ) ||
 					 rot == NeighbourDir.NE && ( parentGrid.currentOrientation == sc_Grid.GridOrientation.West || parentGrid.currentOrientation == sc_Grid.GridOrientation.East ) )
 			{				
 				sc_Slot currentSlot = GetNeighbour( NeighbourDir.NW );
@@ -769,7 +769,7 @@ public class sc_Slot : MonoBehaviour
 				{
 				case NeighbourDir.N:
 				case NeighbourDir.S:
-					if( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
+					if( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
 					{
 						tile.SetOverlayRotation( 90.0f ); 
 						tile.xploderDir = NeighbourDir.N;
@@ -782,7 +782,7 @@ public class sc_Slot : MonoBehaviour
 					break;
 				case NeighbourDir.E:
 				case NeighbourDir.W:
-					if( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
+					if( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
 					{
 						tile.SetOverlayRotation( 0.0f );
 						tile.xploderDir = NeighbourDir.E;
@@ -796,7 +796,7 @@ public class sc_Slot : MonoBehaviour
 				
 				case NeighbourDir.NE:
 				case NeighbourDir.SW:
-					if( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
+					if( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
 					{
 						tile.SetOverlayRotation( 45.0f );
 						tile.xploderDir = NeighbourDir.NE;
@@ -810,7 +810,7 @@ public class sc_Slot : MonoBehaviour
 
 				case NeighbourDir.SE:
 				case NeighbourDir.NW:
-					if( (int) parentGrid_.currentOrientation == 0 || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
+					if( parentGrid_.currentOrientation == sc_Grid.GridOrientation.North || parentGrid_.currentOrientation == sc_Grid.GridOrientation.South )
 					{
 						tile.SetOverlayRotation( 135.0f, true );
 						tile.xploderDir = NeighbourDir.NW;
@@ -894,7 +894,7 @@ public class sc_Slot : MonoBehaviour
 		{
 		case( sc_Slot.SlotType.Jelly_3 ):
 		{
-			if( Tile == null || ( !Tile.isRock && explodeType != -1 ) )
+			if( Tile == null || ( !Tile.isRock && explodeType != XPLODE_NOSCORE ) )
 			{
 				ChangeSlotType( sc_Slot.SlotType.Jelly_2 );
 			
@@ -910,7 +910,7 @@ public class sc_Slot : MonoBehaviour
 
 		case( sc_Slot.SlotType.Jelly_2 ):
 		{
-			if( Tile == null || ( !Tile.isRock && explodeType != -1 ) )
+			if( Tile == null || ( !Tile.isRock && explodeType != XPLODE_NOSCORE ) )
 			{
 				ChangeSlotType( sc_Slot.SlotType.Jelly_1 );
 				
@@ -926,7 +926,7 @@ public class sc_Slot : MonoBehaviour
 
 		case( sc_Slot.SlotType.Jelly_1 ):
 		{
-			if( Tile == null || ( !Tile.isRock && explodeType != -1 ) )
+			if( Tile == null || ( !Tile.isRock && explodeType != XPLODE_NOSCORE ) )
 			{
 			
 				if( MatchManager.Instance != null )
