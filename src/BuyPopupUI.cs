@@ -62,8 +62,7 @@ public class BuyPopupUI : MonoBehaviour
 		buyPowerUpText = t.Find("Back/Text").GetComponent<Text>();
 		buyButton = t.Find("Back/Buy Button").gameObject;
 		t.localScale = Vector3.zero;
-		RectTransform[] array = delayedAnimations;
-		foreach (RectTransform rectTransform in array)
+		foreach (RectTransform rectTransform in delayedAnimations)
 		{
 			rectTransform.localScale = Vector3.zero;
 		}
@@ -119,10 +118,10 @@ public class BuyPopupUI : MonoBehaviour
 		{
 			if (timer_animation == 0f)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_bomb_fx"), base.transform.position, Quaternion.identity);
-				gameObject.transform.SetParent(animationsRoot.transform);
-				gameObject.transform.localScale = Vector3.one * 40f;
-				gameObject.transform.position = animationsRoot.transform.position;
+				GameObject bombFx = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_bomb_fx"), base.transform.position, Quaternion.identity);
+				bombFx.transform.SetParent(animationsRoot.transform);
+				bombFx.transform.localScale = Vector3.one * 40f;
+				bombFx.transform.position = animationsRoot.transform.position;
 			}
 			timer_animation += Time.deltaTime;
 			if (timer_animation >= 1f)
@@ -190,8 +189,7 @@ public class BuyPopupUI : MonoBehaviour
 			t.localScale = Vector3.zero;
 			base.gameObject.SetActive(value: true);
 			toReenable.Clear();
-			Button[] array = disabledIfOpen;
-			foreach (Button button in array)
+			foreach (Button button in disabledIfOpen)
 			{
 				if (button.enabled)
 				{
@@ -284,12 +282,12 @@ public class BuyPopupUI : MonoBehaviour
 	{
 		if (GameUI.Instance != null && GameUI.Instance.grid != null)
 		{
-			bool enable = false;
+			bool keepInputDisabled = false;
 			if (tutorialUI != null && (tutorialUI.currentIndex == 7 || tutorialUI.currentIndex == 8 || tutorialUI.currentIndex == 9))
 			{
-				enable = true;
+				keepInputDisabled = true;
 			}
-			if (!enable)
+			if (!keepInputDisabled)
 			{
 				GameUI.Instance.grid.EnableInput(enable: true);
 			}
@@ -322,8 +320,7 @@ public class BuyPopupUI : MonoBehaviour
 			yield return 0;
 		}
 		t.localScale = Vector3.zero;
-		RectTransform[] array = delayedAnimations;
-		foreach (RectTransform rectTransform in array)
+		foreach (RectTransform rectTransform in delayedAnimations)
 		{
 			rectTransform.localScale = Vector3.zero;
 		}
