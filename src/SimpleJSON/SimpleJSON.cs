@@ -156,7 +156,7 @@ namespace SimpleJSON
 
 		public override void Serialize (System.IO.BinaryWriter aWriter)
 		{
-			aWriter.Write((byte)2);
+			aWriter.Write((byte)JSONBinaryTag.Class);
 			// The pair count follows tag 2, so a reader knows how many key and node pairs come
 			// next.
 			aWriter.Write(m_Dict.Count);
@@ -252,7 +252,7 @@ namespace SimpleJSON
 			}
 			// Text that matches none of the readings is written under tag 3 as a length-prefixed
 			// string.
-			aWriter.Write((byte)3);
+			aWriter.Write((byte)JSONBinaryTag.Value);
 			aWriter.Write(m_Data);
 		}
 	}
