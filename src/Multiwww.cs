@@ -40,7 +40,7 @@ public class MultiWWW
 		{
 			// With no URLs the caller is called back at once with no result.
 			this.callbackWWW = callback;
-			this.type = 0;
+			this.type = WWW_REQUEST;
 			this.Return(null);
 			return;
 		}
@@ -51,7 +51,7 @@ public class MultiWWW
 		UnityEngine.Object.DontDestroyOnLoad(this.monoObject);
 		this.mono = this.monoObject.AddComponent<MultiWWW.MultiWWWmono>();
 		this.index = 0;
-		this.type = 0;
+		this.type = WWW_REQUEST;
 		this.Attempt();
 	}
 
@@ -60,7 +60,7 @@ public class MultiWWW
 		if (urls == null || urls.Length == 0)
 		{
 			this.callbackAsset = callback;
-			this.type = 1;
+			this.type = ASSET_BUNDLE;
 			this.Return(null);
 			return;
 		}
@@ -72,7 +72,7 @@ public class MultiWWW
 		UnityEngine.Object.DontDestroyOnLoad(this.monoObject);
 		this.mono = this.monoObject.AddComponent<MultiWWW.MultiWWWmono>();
 		this.index = 0;
-		this.type = 1;
+		this.type = ASSET_BUNDLE;
 		this.Attempt();
 	}
 
@@ -93,7 +93,7 @@ public class MultiWWW
 	private IEnumerator _Attempt()
 	{
 		WWW w = null;
-		if (this.type == 0)
+		if (this.type == WWW_REQUEST)
 		{
 			// Being offline ends the whole chain at once; the remaining URLs are not tried.
 			if (Application.internetReachability != NetworkReachability.NotReachable)
@@ -106,7 +106,7 @@ public class MultiWWW
 				yield break;
 			}
 		}
-		else if (this.type == 1)
+		else if (this.type == ASSET_BUNDLE)
 		{
 			// A bundle can still load offline when this exact version is already in Unity's cache.
 			if (Application.internetReachability != NetworkReachability.NotReachable || Caching.IsVersionCached(this.urls[this.index], this.asset_version))
@@ -128,12 +128,12 @@ public class MultiWWW
 			{
 				// A bundle request counts as success only when a bundle was actually produced;
 				// otherwise the next URL is tried.
-				if (this.type == 1 && w.assetBundle != null)
+				if (this.type == ASSET_BUNDLE && w.assetBundle != null)
 				{
 					this.Return(w);
 					yield break;
 				}
-				if (this.type == 0)
+				if (this.type == WWW_REQUEST)
 				{
 					this.Return(w);
 					yield break;
@@ -154,11 +154,11 @@ public class MultiWWW
 		// The host is destroyed first; the WWW passed to the callback is a separate object and can
 		// still be read.
 		UnityEngine.Object.Destroy(this.monoObject);
-		if (this.type == 0 && this.callbackWWW != null)
+		if (this.type == WWW_REQUEST && this.callbackWWW != null)
 		{
 			this.callbackWWW(result);
 		}
-		else if (this.type == 1 && this.callbackAsset != null)
+		else if (this.type == ASSET_BUNDLE && this.callbackAsset != null)
 		{
 			if (result != null && result.assetBundle != null)
 			{
