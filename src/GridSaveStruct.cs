@@ -146,10 +146,10 @@ public class GridSaveStruct
 		}
 		
 		int plusPuntegGioColo = -1;
-		int level = -1;
+		int theme = -1;
 		if (int.TryParse(gridName.Substring(6), out plusPuntegGioColo))
 		{
-			level = (plusPuntegGioColo - 1) / 15;
+			theme = (plusPuntegGioColo - 1) / 15;
 		}
 		
 		float minFast = 0.65f, maxFast = 1.75f, fastScore = 0.85f;
@@ -160,35 +160,35 @@ public class GridSaveStruct
 		{
 			complexity = levelRules.objective_tilesToDestroy;
 			
-			if (level == 0)
+			if (theme == 0)
 			{
 				maxFast = 1f;
 				minFast = 0.6f;
 				fastScore = 0.65f;
 			}
-			else if (level == 1)
+			else if (theme == 1)
 			{
 				minFast = 0.62f;
 				maxFast = 1.1f;
 				fastScore = 0.75f;
 			}
-			else if (level == 2)
+			else if (theme == 2)
 			{
 				maxFast = 1.2f;
 			}
-			else if (level == 3)
+			else if (theme == 3)
 			{
 				maxFast = 1.35f;
 			}
-			else if (level == 4)
+			else if (theme == 4)
 			{
 				maxFast = 1.5f;
 			}
-			else if (level == 5)
+			else if (theme == 5)
 			{
 				maxFast = 1.6f;
 			}
-			else if (level == 6)
+			else if (theme == 6)
 			{
 				maxFast = 1.75f;
 			}
@@ -197,35 +197,35 @@ public class GridSaveStruct
 		{
 			complexity = levelRules.objective_jelliesToDestroy;
 			
-			if (level == 0)
+			if (theme == 0)
 			{
 				minFast = 0.6f;
 				maxFast = 1.7f;
 				fastScore = 0.65f;
 			}
-			else if (level == 1)
+			else if (theme == 1)
 			{
 				minFast = 0.62f;
 				maxFast = 1.8f;
 				fastScore = 0.75f;
 			}
-			else if (level == 2)
+			else if (theme == 2)
 			{
 				maxFast = 1.9f;
 			}
-			else if (level == 3)
+			else if (theme == 3)
 			{
 				maxFast = 2f;
 			}
-			else if (level == 4)
+			else if (theme == 4)
 			{
 				maxFast = 2f;
 			}
-			else if (level == 5)
+			else if (theme == 5)
 			{
 				maxFast = 2f;
 			}
-			else if (level == 6)
+			else if (theme == 6)
 			{
 				maxFast = 2f;
 			}
@@ -237,35 +237,35 @@ public class GridSaveStruct
 				sentenceMultipl = levelRules.objective_sentenceToFind.Length * 1.75f;
 			complexity = Mathf.RoundToInt(sentenceMultipl);
 			
-			if (level == 0)
+			if (theme == 0)
 			{
 				minFast = 0.6f;
 				maxFast = 1.4f;
 				fastScore = 0.65f;
 			}
-			else if (level == 1)
+			else if (theme == 1)
 			{
 				minFast = 0.62f;
 				maxFast = 1.5f;
 				fastScore = 0.75f;
 			}
-			else if (level == 2)
+			else if (theme == 2)
 			{
 				maxFast = 1.6f; 
 			}
-			else if (level == 3)
+			else if (theme == 3)
 			{
 				maxFast = 1.7f;
 			}
-			else if (level == 4)
+			else if (theme == 4)
 			{
 				maxFast = 1.8f;
 			}
-			else if (level == 5)
+			else if (theme == 5)
 			{
 				maxFast = 1.9f;
 			}
-			else if (level == 6)
+			else if (theme == 6)
 			{
 				maxFast = 2f;
 			}
@@ -274,35 +274,35 @@ public class GridSaveStruct
 		{
 			complexity = levelRules.token_min;
 			
-			if (level == 0)
+			if (theme == 0)
 			{
 				minFast = 0.6f;
 				maxFast = 1.3f;
 				fastScore = 0.65f;
 			}
-			else if (level == 1)
+			else if (theme == 1)
 			{
 				minFast = 0.62f;
 				maxFast = 1.4f;
 				fastScore = 0.75f;
 			}
-			else if (level == 2)
+			else if (theme == 2)
 			{
 				maxFast = 1.5f;
 			}
-			else if (level == 3)
+			else if (theme == 3)
 			{
 				maxFast = 1.6f;
 			}
-			else if (level == 4)
+			else if (theme == 4)
 			{
 				maxFast = 1.65f;
 			}
-			else if (level == 5)
+			else if (theme == 5)
 			{
 				maxFast = 1.7f;
 			}
-			else if (level == 6)
+			else if (theme == 6)
 			{
 				maxFast = 1.75f;
 			}
