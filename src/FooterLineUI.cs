@@ -29,23 +29,23 @@ public class FooterLineUI : MonoBehaviour
 	private void Awake()
 	{
 		r = GetComponent<RectTransform>();
-		Transform transform = base.transform.Find("PowerUp Helper");
-		powerUpHelper = transform.gameObject;
-		RectTransform component = transform.GetComponent<RectTransform>();
-		component.offsetMin = new Vector2(ScreenHelper.ScreenWidth, component.offsetMin.y);
-		component.offsetMax = new Vector2(ScreenHelper.ScreenWidth, component.offsetMax.y);
-		icon = transform.Find("Icon Container").GetChild(0).GetChild(0)
+		Transform helperTransform = base.transform.Find("PowerUp Helper");
+		powerUpHelper = helperTransform.gameObject;
+		RectTransform helperRect = helperTransform.GetComponent<RectTransform>();
+		helperRect.offsetMin = new Vector2(ScreenHelper.ScreenWidth, helperRect.offsetMin.y);
+		helperRect.offsetMax = new Vector2(ScreenHelper.ScreenWidth, helperRect.offsetMax.y);
+		icon = helperTransform.Find("Icon Container").GetChild(0).GetChild(0)
 			.GetComponent<Image>();
 		buttons = new Button[4];
 		buttons[0] = base.transform.Find("Home").GetChild(0).GetComponent<Button>();
-		Transform transform2 = base.transform.Find("Buy");
-		buttons[1] = transform2.Find("0").GetChild(0).GetComponent<Button>();
-		buttons[2] = transform2.Find("1").GetChild(0).GetComponent<Button>();
-		buttons[3] = transform2.Find("2").GetChild(0).GetComponent<Button>();
+		Transform buyTransform = base.transform.Find("Buy");
+		buttons[1] = buyTransform.Find("0").GetChild(0).GetComponent<Button>();
+		buttons[2] = buyTransform.Find("1").GetChild(0).GetComponent<Button>();
+		buttons[3] = buyTransform.Find("2").GetChild(0).GetComponent<Button>();
 		powerUpHelper.SetActive(value: false);
 	}
 
-	public void SetEnabledButtons(bool val)
+	public void SetEnabledButtons(bool enable)
 	{
 		if (buttons != null)
 		{
@@ -53,7 +53,7 @@ public class FooterLineUI : MonoBehaviour
 			{
 				if (buttons[i] != null)
 				{
-					buttons[i].enabled = val;
+					buttons[i].enabled = enable;
 				}
 			}
 		}
