@@ -28,29 +28,29 @@ public class NotificationData
 		if(string.IsNullOrEmpty(jsonData))
 			return;
 			
-		JSONNode obj = JSON.Parse(jsonData);
+		JSONNode payload = JSON.Parse(jsonData);
 		
-		if(obj == null)
+		if(payload == null)
 			return;
 		
 		string m = string.Empty;
 		
 		// The message comes from a top-level "alert", falling back to "alert" inside "aps".
-		if(obj["alert"] == null)
+		if(payload["alert"] == null)
 		{
-			if(obj["aps"]["alert"] != null)
-				m = obj["aps"]["alert"].Value;
+			if(payload["aps"]["alert"] != null)
+				m = payload["aps"]["alert"].Value;
 		}
 		else
-			m = obj["alert"].Value;
+			m = payload["alert"].Value;
 		
 		// All three keys must be present or no field is set, even when an alert was found.
-		if(obj["title"] != null && obj["link"] != null && obj["type"] != null)
+		if(payload["title"] != null && payload["link"] != null && payload["type"] != null)
 		{
-			title = obj["title"].Value;
+			title = payload["title"].Value;
 			message = m;
-			data = obj["link"].Value;
-			type = obj["type"].AsInt;
+			data = payload["link"].Value;
+			type = payload["type"].AsInt;
 		}
 	}
 	
