@@ -1054,15 +1054,15 @@ public class GameUI : MonoBehaviour
 		}
 
 		if (node != null) {
-			JSONArray array = node["levelURLs"].AsArray;
-			for (int i = 0; i < array.Count; i++) {
-				if (array[i]["level"].AsInt == MatchManager.Instance.levelNumber + 1) {
-					if (array[i]["video"].ToString ().Length > 5) {
-						tutorialUI.helpVideoURL = array[i]["video"];
+			JSONArray levelURLs = node["levelURLs"].AsArray;
+			for (int i = 0; i < levelURLs.Count; i++) {
+				if (levelURLs[i]["level"].AsInt == MatchManager.Instance.levelNumber + 1) {
+					if (levelURLs[i]["video"].ToString ().Length > 5) {
+						tutorialUI.helpVideoURL = levelURLs[i]["video"];
 					} else {
 						tutorialUI.helpVideoURL = string.Empty;
 					}
-					tutorialUI.levelHelpMessage = array[i]["message"];
+					tutorialUI.levelHelpMessage = levelURLs[i]["message"];
 					helpButton.SetActive(true);
 				}
 			}
@@ -1076,6 +1076,6 @@ public class GameUI : MonoBehaviour
 		if (grid.currentStatus == sc_Grid.Status.Frozen)
 			return;
 		//show help popup:
-		tutorialUI.ShowTutorial(6, this);
+		tutorialUI.ShowTutorial(TutorialUI.LEVEL_HELP, this);
 	}
 }
