@@ -177,7 +177,7 @@ public class PathManager : MonoBehaviour {
     }
 
 		// Integer division gives the theme panel, so level 47 is in panel 3.
-		CurrentPanel = ToSend/15;
+		CurrentPanel = ToSend/LEVELS_PER_THEME;
       Scroller.ScrollToLevel(ToSend);
     LockScroll(ToSend/LEVELS_PER_THEME);
     
