@@ -29,9 +29,9 @@ public class SettingsManager : MonoBehaviour {
 		r = GetComponent<RectTransform> ();
 		float banner = ScreenHelper.GetBannerHeight();
 		if (Manager.Instance != null) {
-			Music.sprite = Manager.Instance.Music ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
-			Effects.sprite = Manager.Instance.Effects ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
-			Notifications.sprite = Manager.Instance.NotificationsEnabled ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
+			Music.sprite = Manager.Instance.Music ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
+			Effects.sprite = Manager.Instance.Effects ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
+			Notifications.sprite = Manager.Instance.NotificationsEnabled ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
 		}
 		BackgroundImg = Background.GetComponent<UnityEngine.UI.Image> ();
 		if (Application.loadedLevelName == "Game") {
@@ -72,9 +72,9 @@ public class SettingsManager : MonoBehaviour {
 		}
 
 		if (Manager.Instance != null) {
-			Music.sprite = Manager.Instance.Music ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
-			Effects.sprite = Manager.Instance.Effects ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
-			Notifications.sprite = Manager.Instance.NotificationsEnabled ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
+			Music.sprite = Manager.Instance.Music ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
+			Effects.sprite = Manager.Instance.Effects ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
+			Notifications.sprite = Manager.Instance.NotificationsEnabled ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
 		}
 
 		closedPos = r.anchoredPosition;
@@ -181,7 +181,7 @@ public class SettingsManager : MonoBehaviour {
 
 	public void MusicPressed(){
 		Manager.Instance.Music = !Manager.Instance.Music;
-		Music.sprite = Manager.Instance.Music ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
+		Music.sprite = Manager.Instance.Music ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
 		if (Manager.Instance.Music) {
 			Anal.LogEvent("Music", "TurnOn", "Button in settings", 1);
 		} else {
@@ -191,7 +191,7 @@ public class SettingsManager : MonoBehaviour {
 
 	public void EffectsPressed(){
 		Manager.Instance.Effects = !Manager.Instance.Effects;
-		Effects.sprite = Manager.Instance.Effects ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
+		Effects.sprite = Manager.Instance.Effects ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
 		if (Manager.Instance.Effects) {
 			Anal.LogEvent("Effects", "TurnOn", "Button in settings", 1);
 		} else {
@@ -201,7 +201,7 @@ public class SettingsManager : MonoBehaviour {
 
 	public void NotificationsPressed(){
 		Manager.Instance.NotificationsEnabled = !Manager.Instance.NotificationsEnabled;
-		Notifications.sprite = Manager.Instance.NotificationsEnabled ? (Sprite)Manager.Instance.ButtonVerde : (Sprite)Manager.Instance.ButtonRosso;
+		Notifications.sprite = Manager.Instance.NotificationsEnabled ? Manager.Instance.ButtonVerde : Manager.Instance.ButtonRosso;
 		if (Manager.Instance.NotificationsEnabled) {
 			Anal.LogEvent("Notifications", "TurnOn", "Button in settings", 1);
 		} else {
