@@ -187,15 +187,15 @@ public class UiController : MonoBehaviour
 					m_ScoreTransform[closerLevel] = new List<RectTransform>();
 				}
 				if (Manager.Log) Debug.Log("Trovato amico " + SocialManager.FBook.Friends[i].firstName + " livello: " + closerLevel);
-				GameObject go2 = (GameObject)Instantiate(Resources.Load("Prefabs/Home Elements/FriendsPointer"));
-				go2.transform.SetParent(PathManager.gameObject.transform,false);
-				go2.GetComponent<RectTransform>().localPosition = PathManager.levels[closerLevel].m_transform.localPosition + PathManager.levels[closerLevel].transform.parent.localPosition + PathManager.Offset;
+				GameObject go = (GameObject)Instantiate(Resources.Load("Prefabs/Home Elements/FriendsPointer"));
+				go.transform.SetParent(PathManager.gameObject.transform,false);
+				go.GetComponent<RectTransform>().localPosition = PathManager.levels[closerLevel].m_transform.localPosition + PathManager.levels[closerLevel].transform.parent.localPosition + PathManager.Offset;
 
-				go2.GetComponent<PuntatoreFriends>().SetFriend(SocialManager.FBook.Friends[i].firstName, SocialManager.FBook.Friends[i].ID);
-				go2.name = SocialManager.FBook.Friends[i].firstName;
-					m_ScoreTransform[closerLevel].Add(go2.GetComponent<RectTransform>());
+				go.GetComponent<PuntatoreFriends>().SetFriend(SocialManager.FBook.Friends[i].firstName, SocialManager.FBook.Friends[i].ID);
+				go.name = SocialManager.FBook.Friends[i].firstName;
+					m_ScoreTransform[closerLevel].Add(go.GetComponent<RectTransform>());
 				PuntatoreManager.Instance.gameObject.transform.SetAsLastSibling();
-				Friends.Add(go2);
+				Friends.Add(go);
 
 			}
 
@@ -408,18 +408,18 @@ public class UiController : MonoBehaviour
 		}
 	}
 
-	public void RatePressed(int num) {
-		Debug.Log("RatePressed: " + num);
-		rateAnimator.SetInteger("StarsOn", num);
-		StartCoroutine(DelayedRate(num));	
+	public void RatePressed(int stars) {
+		Debug.Log("RatePressed: " + stars);
+		rateAnimator.SetInteger("StarsOn", stars);
+		StartCoroutine(DelayedRate(stars));	
 	}
 
-	private IEnumerator DelayedRate(int num)
+	private IEnumerator DelayedRate(int stars)
 	{
 		yield return new WaitForSeconds(0.5f);
 		GraphicsAnimator.SetTrigger("BackPressed");
 		yield return new WaitForSeconds(0.5f);
-		if (num >= 4) {
+		if (stars >= 4) {
 			RateUs ();	
 		} else {
 			string subject = WWW.EscapeURL("VerBoom").Replace("+","%20");
