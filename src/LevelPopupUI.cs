@@ -78,7 +78,7 @@ public class LevelPopupUI : MonoBehaviour
             return;        
 
         if (UiController.Instance != null)
-            UiController.Instance.SetPopupOpen(5);
+            UiController.Instance.SetPopupOpen(UiController.LEVEL);
 
         Instance.currentLevel = level;
         Instance.ShowLevelPopup(level);
@@ -339,9 +339,9 @@ public class LevelPopupUI : MonoBehaviour
         // Disable additional start level dialogs
         currentLevel = -1;
 
-        int num = BetterPrefs.GetInt("TriesLevelOpenings" + level,0);
-        num = num + 1;
-        BetterPrefs.SetInt("TriesLevelOpenings" + level, num, true);
+        int openings = BetterPrefs.GetInt("TriesLevelOpenings" + level,0);
+        openings = openings + 1;
+        BetterPrefs.SetInt("TriesLevelOpenings" + level, openings, true);
 
         LevelLoader.LoadLevel(level);
     }
@@ -357,7 +357,7 @@ public class LevelPopupUI : MonoBehaviour
 
 
         if (UiController.Instance != null)
-            UiController.Instance.SetPopupOpen(-1);
+            UiController.Instance.SetPopupOpen(UiController.NONE);
     }
 
     void OnDestroy()
