@@ -71,7 +71,6 @@ public class sc_AudioDictionary : MonoBehaviour
 
 	private bool Validate()
 	{
-		bool flag = false;
-		return !flag;
+		return true;
 	}
 }
