@@ -41,12 +41,11 @@ public class BetterLog
 		string text = string.Empty;
 		if (BetterLog.timeStamp)
 		{
-			string prefix = text;
 			// The separator is " - " when the origin follows on the same line, and a newline when
 			// it doesn't.
 			text = string.Concat(new string[]
 			{
-				prefix,
+				text,
 				"[",
 				DateTime.Now.ToString("HH:mm.ss.fff"),
 				"]",
@@ -58,10 +57,9 @@ public class BetterLog
 			// Frame 0 is this method, frame 1 is the public Log method and frame 2 is its caller.
 			// An originAdd of 1 skips one more frame.
 			MethodBase method = new StackFrame(2 + originAdd).GetMethod();
-			string prefix = text;
 			text = string.Concat(new string[]
 			{
-				prefix,
+				text,
 				method.DeclaringType.ToString(),
 				".",
 				method.Name,
