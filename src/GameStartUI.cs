@@ -40,7 +40,7 @@ public class GameStartUI : MonoBehaviour
                         gameTypesRoots[i].Find("Title").GetComponent<Text>().text = string.Format("USA {0} LETTERE", MatchManager.Instance.levelRules.objective_tilesToDestroy);
 
                     if (GameUI.Instance.currentGameType == sc_TileData.GameType.CHARACTER)
-                        gameTypesRoots[i].Find("Arrow/Char").GetComponent<Image>().sprite = GameUI.Instance.tokenSprites[(MatchManager.Instance.levelNumber / 15)];
+                        gameTypesRoots[i].Find("Arrow/Char").GetComponent<Image>().sprite = GameUI.Instance.tokenSprites[(MatchManager.Instance.levelNumber / PathManager.LEVELS_PER_THEME)];
                 }
                 else
                     gameTypesRoots[i].gameObject.SetActive(false);

@@ -208,11 +208,11 @@ public class LevelLockedManager : MonoBehaviour {
 
 						//Setto il tempo di sblocco
 						if (prizeIndex == 2)
-							Manager.Instance.UnlockedSeconds = 3 * 60 * 60;
+							Manager.Instance.UnlockedSeconds = RuotaAnimation.BONUS_SECONDS_MID;
 						else if (prizeIndex == 5)
-							Manager.Instance.UnlockedSeconds = 24 * 60 * 60;
+							Manager.Instance.UnlockedSeconds = RuotaAnimation.BONUS_SECONDS_LOW;
 						else
-							Manager.Instance.UnlockedSeconds = 30 * 60;
+							Manager.Instance.UnlockedSeconds = RuotaAnimation.BONUS_SECONDS_HI;
 						
 						break;
 					
@@ -250,7 +250,7 @@ public class LevelLockedManager : MonoBehaviour {
 					foreach (Transform child in Coins.transform)
 						child.gameObject.SetActive(true);
 					
-						SetPrice( (prizeIndex == 1) ? 30 : 50 );
+						SetPrice( (prizeIndex == 1) ? RuotaAnimation.BONUS_DISCOUNTEDPRICE_HI : RuotaAnimation.BONUS_DISCOUNTEDPRICE_LOW );
 						Coins.GetComponent<Button>().interactable = true;
 					
 					break;

@@ -790,7 +790,7 @@ public class sc_Tile : MonoBehaviour {
                 overlayRenderer.sortingOrder = characterRenderer.sortingOrder;
                 overlayRenderer.sprite = tileType == TileType.Token ?
                     //HARDCODE TOKEN SPRITES
-                    sc_SpriteAtlas.GetSprite(SPRITENAME_TOKEN[MatchManager.Instance != null ? MatchManager.Instance.levelNumber / 15 : 0]) :
+                    sc_SpriteAtlas.GetSprite(SPRITENAME_TOKEN[MatchManager.Instance != null ? MatchManager.Instance.levelNumber / PathManager.LEVELS_PER_THEME : 0]) :
                     sc_SpriteAtlas.GetSprite("porta");
                 if (sc_GameReferee.Instance != null)
                     sc_GameReferee.Instance.RegisterToken(
