@@ -219,7 +219,7 @@ public static class GameScene
 
 	static GameObject Pooled(string prefab, Transform pool)
 	{
-		var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), pool);
+		var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), pool);
 		go.SetActive(false);
 		return go;
 	}
