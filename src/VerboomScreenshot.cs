@@ -91,11 +91,11 @@ public class VerboomScreenshot : MonoBehaviour {
 		gridClone.GetComponent<sc_Grid>().ApplySelectionMask(grid.selectionMask);
 		MoveToLayer(gridClone.transform,LayerMask.NameToLayer("Screenshot"));
 		headerText.text="#"+headerSentences[UnityEngine.Random.Range(0,headerSentences.Length)];
-		string ss=grid.lastWord;
-		VerboomScreenshot.sharedWord=ss;
+		string word=grid.lastWord;
+		VerboomScreenshot.sharedWord=word;
 		for(int i=0;i<wordTiles.Length;i++){
-			if(ss.Length>i){
-				wordTilesLetters[i].sprite=GameUI.Instance.GetLetterSprite(ss[i]);
+			if(word.Length>i){
+				wordTilesLetters[i].sprite=GameUI.Instance.GetLetterSprite(word[i]);
 				wordTilesLetters[i].color=new Color(30.0f/255.0f,255.0f/255.0f,0.0f/255.0f);
 				if(!wordTiles[i].activeSelf){
 					wordTiles[i].SetActive(true);

@@ -135,9 +135,9 @@ public class sc_SlotInput : MonoBehaviour {
 								MatchManager.Instance.Scores.totalMoves++;
 							}
 
-							GameObject a = (GameObject)GameObject.Instantiate( Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_hammer_fx"),transform.position, Quaternion.identity);
-							if(a != null && slot.parentGrid != null && slot.parentGrid.effectCanvas != null){
-								a.transform.SetParent(slot.parentGrid.effectCanvas.transform);
+							GameObject hammerFx = (GameObject)GameObject.Instantiate( Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_hammer_fx"),transform.position, Quaternion.identity);
+							if(hammerFx != null && slot.parentGrid != null && slot.parentGrid.effectCanvas != null){
+								hammerFx.transform.SetParent(slot.parentGrid.effectCanvas.transform);
 							}
 							SoundsManager.PlayEffect(SoundsDictionary.POWERUP_HAMMER);
 							if(MatchManager.Instance != null){
@@ -202,9 +202,9 @@ public class sc_SlotInput : MonoBehaviour {
 							}
 							currentPressMode = PressMode.WaitingRelease;
 
-							GameObject b = (GameObject)GameObject.Instantiate( Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_bomb_fx"),transform.position, Quaternion.identity);
-							if(b != null && slot.parentGrid != null && slot.parentGrid.effectCanvas != null){
-								b.transform.SetParent(slot.parentGrid.effectCanvas.transform);
+							GameObject bombFx = (GameObject)GameObject.Instantiate( Resources.Load<GameObject>("Prefabs/Game Elements/Effects/Powerup_bomb_fx"),transform.position, Quaternion.identity);
+							if(bombFx != null && slot.parentGrid != null && slot.parentGrid.effectCanvas != null){
+								bombFx.transform.SetParent(slot.parentGrid.effectCanvas.transform);
 							}
 							SoundsManager.PlayEffect(SoundsDictionary.BOMB_EXPLODE);
 							if(MatchManager.Instance != null){
