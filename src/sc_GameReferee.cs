@@ -142,9 +142,9 @@ public class sc_GameReferee : MonoBehaviour
 					spice = MovesOverUI.PopupVariant.AlmostCompleted;
 
 					if (MatchManager.Instance.levelNumber <= 14)
-						GameUI.ShowMovesOverUI(10 * (retryCount + 1), MovesOverUI.GameOverReason.MovesOver, spice);
+						GameUI.ShowMovesOverUI(IAPManager.BASE_COINS_FOR_NEW_MOVES_AFTER_GAME_OVER_LOW * (retryCount + 1), MovesOverUI.GameOverReason.MovesOver, spice);
 					else
-                        GameUI.ShowMovesOverUI(50 * (retryCount + 1), MovesOverUI.GameOverReason.MovesOver, spice);
+                        GameUI.ShowMovesOverUI(IAPManager.BASE_COINS_FOR_NEW_MOVES_AFTER_GAME_OVER_STANDARD * (retryCount + 1), MovesOverUI.GameOverReason.MovesOver, spice);
                 }
 				else
 				{
