@@ -47,7 +47,7 @@ public class RuotaAnimation : MonoBehaviour
 	{
 		if (m_transform == null)
 		{
-			m_transform = GetComponent<UnityEngine.RectTransform>() as UnityEngine.RectTransform;
+			m_transform = GetComponent<UnityEngine.RectTransform>();
 		}
 		
 		duration = UnityEngine.Random.Range(3.0f, 6.0f);

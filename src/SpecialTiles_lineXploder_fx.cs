@@ -32,9 +32,9 @@ public class SpecialTiles_lineXploder_fx : MonoBehaviour {
 		for(int i = 0; i < lines.Length; i++)
 		{
 			Color color = lines[i].GetChild(0).GetComponent<Image>().color;
-			float a = (float)alphaCurve.Evaluate(timer);
-			float w = (float)widthCurve.Evaluate(timer * SPEED_MULTIPLIER);
-			float p = (float)shiftCurve.Evaluate(timer * SHIFT_SPEED);
+			float a = alphaCurve.Evaluate(timer);
+			float w = widthCurve.Evaluate(timer * SPEED_MULTIPLIER);
+			float p = shiftCurve.Evaluate(timer * SHIFT_SPEED);
 
 			if(lines[i].gameObject.activeSelf)
 			{
