@@ -145,11 +145,11 @@ public class GridSaveStruct
 				levelRules.stars_threshold_modifier[i] = starModifiers[i].AsFloat;
 		}
 		
-		int plusPuntegGioColo = -1;
+		int levelNumber = -1;
 		int theme = -1;
-		if (int.TryParse(gridName.Substring(6), out plusPuntegGioColo))
+		if (int.TryParse(gridName.Substring(6), out levelNumber))
 		{
-			theme = (plusPuntegGioColo - 1) / 15;
+			theme = (levelNumber - 1) / PathManager.LEVELS_PER_THEME;
 		}
 		
 		float minFast = 0.65f, maxFast = 1.75f, fastScore = 0.85f;
