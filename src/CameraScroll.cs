@@ -381,12 +381,12 @@ public class CameraScroll : MonoBehaviour
         {
             // Only levels 0 to 134 move the camera; other levels, or a missing theme, are recorded
             // in lastScrollToRequest and otherwise ignored.
-            if (level >= 0 && level < 135)
+            if (level >= 0 && level < PathManager.NUM_OF_LEVELS)
             {
                 inerting = false;
                 autoScrollStartY = t.position.y;
                 autoScrollInterpolator = 0;
-                var lev = level % 15;
+                var lev = level % PathManager.LEVELS_PER_THEME;
                 if (lev == 0 && level != 0) lev = 0;
                 // The target is the y of the button named Level1 to Level15 inside the theme.
                 // Example: level 37 finds theme 2 and lev 7, so the target is Level8.
@@ -399,6 +399,6 @@ public class CameraScroll : MonoBehaviour
     {
         // Integer division groups 15 levels per numbered child: level 37 gives 37 / 15 = 2, so
         // child "2". Returns null if there is no such child.
-        return content.Find(Mathf.RoundToInt(level / 15).ToString());
+        return content.Find(Mathf.RoundToInt(level / PathManager.LEVELS_PER_THEME).ToString());
     }
 }

@@ -204,7 +204,7 @@ public class GameUI : MonoBehaviour
 			Image charImg = objectives.Find(GAME_TOKEN.ToString())
 				.Find("Arrow").Find("Char").GetComponent<Image>();
 
-			charImg.sprite = tokenSprites[MatchManager.Instance.levelNumber / 15];
+			charImg.sprite = tokenSprites[MatchManager.Instance.levelNumber / PathManager.LEVELS_PER_THEME];
 			charImg.SetNativeSize();
 			charImg.preserveAspect = true;
 			charImg.GetComponent<RectTransform>().sizeDelta = new Vector2(80f, 80f);

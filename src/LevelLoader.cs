@@ -21,7 +21,7 @@ public static class LevelLoader
 	private static string LEVEL_FILENAME_PREFIX = "level_";
 	private static readonly string DOWNLOADED_LEVELS_FILE_EXTENSION = ".vbl"; //"Verboom Level"
 	private static readonly string DOWNLOADED_LEVELS_URL = "http://levels.example/DownloadableLevels/";
-	public static bool[] onlineLevelCheck = new bool[135];
+	public static bool[] onlineLevelCheck = new bool[PathManager.NUM_OF_LEVELS];
 	private static bool encryptedLevelData = true;
 
 	private static string versionUrl = "http://levels.example/DownloadableLevels/version.html";

@@ -39,7 +39,7 @@ public class SocialManager
     public static void Init()
     {
         myScores.Clear();
-        for (int i = 0; i < 135; i++)
+        for (int i = 0; i < PathManager.NUM_OF_LEVELS; i++)
             myScores.Add(BetterPrefs.GetInt("S_" + i, -1));
         for (int p = 0; p < 9; p++)
         {
@@ -379,7 +379,7 @@ public class SocialManager
                 Anal.LogFBAppEvent(Anal.FB_EVENTS.UnlockedLevel, 0f, parameters);
 
                 //notifica livello successivo
-                if ((level + 1) % 15 == 0 && level + 1 < 135)
+                if ((level + 1) % PathManager.LEVELS_PER_THEME == 0 && level + 1 < PathManager.NUM_OF_LEVELS)
                 {
                     if (level + 1 == 15)
                         Manager.Instance.UnlockedSeconds = 86400;
@@ -390,15 +390,15 @@ public class SocialManager
                     Notifications.ScheduleNotification(nd.ToJSON().ToString(), DateTime.Now.AddDays(3), (int)NotificationData.Type.OpenFriend, false);
                 }
             }
-            if (score > 0 && level % 15 == 0)
+            if (score > 0 && level % PathManager.LEVELS_PER_THEME == 0)
             {
-                if (IsPanelLocked(level / 15))
+                if (IsPanelLocked(level / PathManager.LEVELS_PER_THEME))
                 {
                     if (Manager.Log) Debug.Log("Sbocco forzatamente livello : " + level);
                     int randomID = UnityEngine.Random.Range(0, 1000000);
                     for (int i = 0; i < 3; i++)
                     {
-                        SetLock(level / 15, "p" + i + randomID);
+                        SetLock(level / PathManager.LEVELS_PER_THEME, "p" + i + randomID);
                     }
                 }
             }
@@ -1206,7 +1206,7 @@ public class SocialManager
             foreach (FBFriend f in Friends)
             {
                 f.scores = new List<int>();
-                for (int i = 0; i < 135; i++)
+                for (int i = 0; i < PathManager.NUM_OF_LEVELS; i++)
                 {
                     f.scores.Add(-1);
                 }

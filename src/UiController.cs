@@ -172,7 +172,7 @@ public class UiController : MonoBehaviour
 			for (int i = 0; i < SocialManager.FBook.Friends.Count; i++) {
 				if (Manager.Log) Debug.Log(SocialManager.FBook.Friends[i].firstName + " " + SocialManager.FBook.Friends[i].scores[0]);
 				int closerLevel = 0;
-				for (int j = 0; j < 135; j++) {
+				for (int j = 0; j < PathManager.NUM_OF_LEVELS; j++) {
 					int score = SocialManager.FBook.Friends[i].scores[j];
 					if (Manager.Log) Debug.Log("Punteggio di " + SocialManager.FBook.Friends[i].firstName + " livello " + j + " score " + score);
 					if (score <= 0 && closerLevel == 0) {
@@ -532,7 +532,7 @@ public class UiController : MonoBehaviour
 				if (Manager.Log) Debug.Log("Friends count: " + SocialManager.FBook.Friends.Count);
 				for (int i = 0; i < SocialManager.FBook.Friends.Count; i++) {
 					int closerLevel = 0;
-					for (int j = 0; j < 135; j++) {
+					for (int j = 0; j < PathManager.NUM_OF_LEVELS; j++) {
 						int score = SocialManager.FBook.Friends[i].scores[j];
 						if (Manager.Log) Debug.Log("Punteggio di " + SocialManager.FBook.Friends[i].firstName + " livello " + j + " score " + score);
 						if (score <= 0 && closerLevel == 0) {
@@ -723,7 +723,7 @@ public class UiController : MonoBehaviour
 		} else if (RequestsScrollview.Instance.data[position].type == "LEVEL_ACCEPTED") {
 			if (Manager.Log) Debug.Log("Hanno accettato uno sblocco tema");
 			if (PathManager.HasLevelToUnlock()) {
-				SocialManager.SetLock(PathManager.GetLevelToUnlock() / 15, RequestsScrollview.Instance.data[position].id);
+				SocialManager.SetLock(PathManager.GetLevelToUnlock() / PathManager.LEVELS_PER_THEME, RequestsScrollview.Instance.data[position].id);
 				SocialManager.UploadScores();
 				Anal.LogEvent("Level "+PathManager.GetLevelToUnlock(),"GetFromFriend ","Button in map",1);
 				Dictionary<string,object> d = new Dictionary<string, object>();
@@ -766,7 +766,7 @@ public class UiController : MonoBehaviour
 			} else if (RequestsScrollview.Instance.data[i].type == "LEVEL_ACCEPTED") {
 				if (Manager.Log) Debug.Log("AcceptAllRequests: Hanno accettato uno sblocco tema");
 				if (PathManager.HasLevelToUnlock()) {
-					SocialManager.SetLock (PathManager.GetLevelToUnlock () / 15, RequestsScrollview.Instance.data [i].id);
+					SocialManager.SetLock (PathManager.GetLevelToUnlock () / PathManager.LEVELS_PER_THEME, RequestsScrollview.Instance.data [i].id);
 					Anal.LogEvent("Level "+PathManager.GetLevelToUnlock(),"GetFromFriend ","Button in map",1);
 				}
 			} else if (RequestsScrollview.Instance.data[i].type == "LIFE_REQUEST") {
@@ -908,7 +908,7 @@ public class UiController : MonoBehaviour
 	}
 
 	public void UpdateLockInterface(int level){
-		List<string> lockStatus = SocialManager.GetLock (level / 15);
+		List<string> lockStatus = SocialManager.GetLock (level / PathManager.LEVELS_PER_THEME);
 		if (lockStatus != null) {
 			for (int i = 0; i < Mathf.Min(lockStatus.Count, 3); i++) {
 				if (!lockStatus [i].Equals (string.Empty)) {
@@ -956,7 +956,7 @@ public class UiController : MonoBehaviour
 						tParams["fb_level"] = level; //the level in which the currency was spent
 						Anal.LogFBAppEvent(Anal.FB_EVENTS.SpentCredits,toSub,tParams);
 
-						var lockStatus = SocialManager.GetLock (PathManager.CurrentLevel / 15);
+						var lockStatus = SocialManager.GetLock (PathManager.CurrentLevel / PathManager.LEVELS_PER_THEME);
 						int lastLockedPanel = PathManager.GetLastLockedPanel();
 						Anal.LogEvent("Level "+PathManager.CurrentLevel,"UnlockWithCoins ","Button in map", PathManager.CurrentLevel);
 						Dictionary<string,object> d = new Dictionary<string, object>();
@@ -973,7 +973,7 @@ public class UiController : MonoBehaviour
 							}
 						}
 						SocialManager.UploadScores ();
-						UpdateLockInterface (lastLockedPanel * 15);
+						UpdateLockInterface (lastLockedPanel * PathManager.LEVELS_PER_THEME);
 						PathManager.UIAnimator.SetTrigger ("BackPressed");
 				}
 	}
