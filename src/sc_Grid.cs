@@ -516,11 +516,11 @@ public class sc_Grid : MonoBehaviour
                                             if(slotToRespawn != null && slotToRespawn.GetCeilingSlot() != null && slotToRespawn.GetCeilingSlot().slotType == sc_Slot.SlotType.Hidden && slotToRespawn.reservedFor == null && slotToRespawn.isEmpty && slotToRespawn.IsPlayable)
                                             {
                                                 bool isSpaceZero = false;
-                                                sc_Slot ew = slotToRespawn.GetCeilingSlot();
-                                                if (ew.GetNeighbour(sc_Slot.NeighbourDir.N) != null && ew.GetNeighbour(sc_Slot.NeighbourDir.N).slotType != sc_Slot.SlotType.Hidden &&
-                                                    ew.GetNeighbour(sc_Slot.NeighbourDir.E) != null && ew.GetNeighbour(sc_Slot.NeighbourDir.E).slotType != sc_Slot.SlotType.Hidden &&
-                                                    ew.GetNeighbour(sc_Slot.NeighbourDir.S) != null && ew.GetNeighbour(sc_Slot.NeighbourDir.S).slotType != sc_Slot.SlotType.Hidden &&
-                                                    ew.GetNeighbour(sc_Slot.NeighbourDir.W) != null && ew.GetNeighbour(sc_Slot.NeighbourDir.W).slotType != sc_Slot.SlotType.Hidden) isSpaceZero = true;
+                                                sc_Slot ceilingSlot = slotToRespawn.GetCeilingSlot();
+                                                if (ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.N) != null && ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.N).slotType != sc_Slot.SlotType.Hidden &&
+                                                    ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.E) != null && ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.E).slotType != sc_Slot.SlotType.Hidden &&
+                                                    ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.S) != null && ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.S).slotType != sc_Slot.SlotType.Hidden &&
+                                                    ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.W) != null && ceilingSlot.GetNeighbour(sc_Slot.NeighbourDir.W).slotType != sc_Slot.SlotType.Hidden) isSpaceZero = true;
                                                 if (!isSpaceZero)
                                                 {
                                                     findPosition = true;
@@ -731,15 +731,15 @@ public class sc_Grid : MonoBehaviour
 
     public void RespawnTileOnColumn(int columnIndex, char tileCharacter, sc_Grid.GridOrientation orientation, sc_Tile.TileType tileType = sc_Tile.TileType.Normal)
     {
-        GameObject gg = Instantiate(prefab_Tile.gameObject) as GameObject;
-        sc_Tile newTile = gg.GetComponent<sc_Tile>();
+        GameObject tileObject = Instantiate(prefab_Tile.gameObject) as GameObject;
+        sc_Tile newTile = tileObject.GetComponent<sc_Tile>();
         newTile.Character = tileCharacter;
         newTile.freshSpawn = true;
         newTile.diagonalFallAllowed = true;// temporary before fix pathfind
         
         #region Rotate_Tile
         newTile.RotateTile(orientation);
-        gg.SetActive(false);
+        tileObject.SetActive(false);
         #endregion
 
 
