@@ -61,7 +61,7 @@ public class BuyCoinsPopupManager : MonoBehaviour
 			playerLives.text = Manager.Instance.Lifes.ToString();
 		if (playerLives_timeout!=null && Manager.Instance!=null)
 		{
-			if (Manager.Instance.Lifes < 5)
+			if (Manager.Instance.Lifes < Manager.MAX_LIFES)
 				playerLives_timeout.text = string.Format("{0}{1}:{2}{3}",
 				                                         Manager.Instance.Seconds/60 < 10 ? "0" : string.Empty, Manager.Instance.Seconds/60,
 				                                         Manager.Instance.Seconds%60 < 10 ? "0" : string.Empty, Manager.Instance.Seconds%60);

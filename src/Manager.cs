@@ -16,8 +16,8 @@ public class Manager : MonoBehaviour
 	public static event Action<bool> OnFacebookLogin;
 	public static event Action OnFacebookLogout;
 
-	const int MAX_LIFES = 5;
-	const int LIFE_SECONDS = 30 * 60;
+	public const int MAX_LIFES = 5;
+	public const int LIFE_SECONDS = 30 * 60;
 
 	AudioSource music;
 

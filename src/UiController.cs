@@ -265,7 +265,7 @@ public class UiController : MonoBehaviour
 	}
 	public void LifePopupPressed(){
 		SocialManager.FBook.ShareSbloccatoStory(()=>{},Peanult.Lives);
-		if (Manager.Instance.Lifes < 5 || PopupOpen == LIFE) {
+		if (Manager.Instance.Lifes < Manager.MAX_LIFES || PopupOpen == LIFE) {
 			OnPanelPressed(LIFE);		
 		}
 	}
@@ -819,10 +819,10 @@ public class UiController : MonoBehaviour
 			while (Manager.Instance.Seconds <= 0) {
 				if (Manager.Instance.Lifes <= 4) {
 					Manager.Instance.Lifes += 1;
-					Manager.Instance.Seconds =  30 * 60 - Mathf.Abs(Manager.Instance.Seconds);
+					Manager.Instance.Seconds =  Manager.LIFE_SECONDS - Mathf.Abs(Manager.Instance.Seconds);
 					UpdateHeader();
 				} else {
-					Manager.Instance.Seconds = 30 * 60;
+					Manager.Instance.Seconds = Manager.LIFE_SECONDS;
 				}
 
 			}
@@ -830,7 +830,7 @@ public class UiController : MonoBehaviour
 		var t = new TimeSpan(0,0,Manager.Instance.Seconds);
 		string time = string.Format("{0}:{1:00}", (int)t.TotalMinutes, t.Seconds);
 		if (Manager.Instance != null) {
-			if (Manager.Instance.Lifes < 5) {
+			if (Manager.Instance.Lifes < Manager.MAX_LIFES) {
 				Timer.text = time;
 			}
 		} else {
@@ -842,8 +842,8 @@ public class UiController : MonoBehaviour
 
 		LifeCounter.text = Manager.Instance.Lifes.ToString();
 		CoinsCounter.text = Manager.Instance.Coins.ToString();
-		if (Manager.Instance.Lifes >= 5) {
-			Manager.Instance.Seconds = 30 * 60;
+		if (Manager.Instance.Lifes >= Manager.MAX_LIFES) {
+			Manager.Instance.Seconds = Manager.LIFE_SECONDS;
 			AddLifes.sprite = Manager.Instance.AddDisabled;
 			Timer.text = "PIENO";
 		} else {
